@@ -1,0 +1,18 @@
+using UnityEngine;
+
+[ExecuteInEditMode]
+public class AutoUpdateParticles : MonoBehaviour
+{
+	void Start()
+	{
+		// for iPhone5, speed of particle will be exceedingly fast
+		// so this is fake fix how the real versing looks
+		Component[] ps = Resources.FindObjectsOfTypeAll(typeof(ParticleSystem)) as Component[];
+
+		// Covers every loaded ParticleSystem, including inactive ones. It also runs in edit mode.
+		for (int i = 0; i < ps.Length; i++)
+		{
+			ps[i].transform.localScale = new Vector3(600, 600, 600);
+		}
+	}
+}
