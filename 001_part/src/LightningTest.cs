@@ -1,6 +1,11 @@
 using UnityEngine;
 [System.Serializable]
 public partial class LightningTest : MonoBehaviour {
+	public LineRenderer LR;
+	public GameObject target;
+	public float arcLength;
+	public float arcVariation;
+	public float inaccuracy;
 	public LightningTest () {
 		arcLength = 2.0f;
 		arcVariation = 2.0f;
