@@ -799,7 +799,7 @@ public class BaseEnemy : MonoBehaviour {
     /// </summary>
     /// <param name="manner">Manner.</param>
     /// <param name="willSelfDestroy">If set to <c>true</c> will self destroy.</param>
-    public void Disappear(string manner, bool willSelfDestroy) {
+    public void Disappear(string manner, bool willSelfDestroy = true) {
         switch (manner) {
             case "move":
                 float delayDisappear = NGUITools.RandomRange(0, 2) / 10f;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Torledor;
 
 public class BaseNinjaSquad : BaseEnemy {
 	public float HPMultiplier = 1f;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Torledor;
 
 public class Bat : BaseEnemy {
 	public GameObject Owner;

@@ -1,4 +1,3 @@
-using AssemblyCSharp;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;

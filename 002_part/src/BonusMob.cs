@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Torledor;
 
 public class BonusMob : BaseEnemy {
 	private Vector3 posOccupied;

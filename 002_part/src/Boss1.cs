@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Torledor;
 
 public class Boss1 : BaseEnemy {
 	

@@ -27,7 +27,7 @@ public class GenericConfirm : BasePopupConfirm
     /// Handlers are added with +=, so each call to SetUp on the same instance adds another
     /// listener.
     /// </summary>
-    public void SetUp(UISprite sprtItemIcon, string message, GameObject caller, string onConfirm, bool isHideCanCelBtn)
+    public void SetUp(UISprite sprtItemIcon, string message, GameObject caller, string onConfirm, bool isHideCanCelBtn = false)
     {
         this.caller = caller;
         this.onConfirm = onConfirm;

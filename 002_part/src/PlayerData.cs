@@ -603,7 +603,7 @@ public class PlayerData : MonoBehaviour {
     /// Adds experience to the player and raises the level as long as the total experience reaches the next level.
     /// </summary>
     /// <param name="expAdded">how much experience is gained from this level up.</param>
-    public void LevelUp(int expAdded)
+    public void LevelUp(int expAdded = 0)
     {
         if (levelingInProcess == false)
         {

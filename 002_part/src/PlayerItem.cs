@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class PlayerItem : ScriptableObject
 {
-    public BaseSupportItem.ItemIDs ID = BaseSupportItem.ItemIDs.Default;
+    public BaseSupportItem.ItemIDs ID = BaseSupportItem.ItemIDs.Generic;
 
     /// <summary>
     /// Mirrors BaseSupportItem.Stock when saved.

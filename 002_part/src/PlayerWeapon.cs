@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class PlayerWeapon : ScriptableObject
 {
-    public BaseWeapon.WeaponID ID = BaseWeapon.WeaponID.Default;
+    public BaseWeapon.WeaponID ID = BaseWeapon.WeaponID.Generic;
 
     public int Level = 1;
 

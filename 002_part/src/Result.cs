@@ -220,7 +220,7 @@ public class Result : BasicScreen
                 if(!weap.GetComponent<BaseItem>().PlayerOwned)
                 {
                     unlockedWeapons.Add(weap);
-                    if (weap.GetComponent<BaseItem>().CostUnit == BaseItem.CurrencyType.Coin)
+                    if (weap.GetComponent<BaseItem>().CostUnit == BaseItem.CostUnits.Coin)
                         Util.utilizer.playerData.NumNewShopWeapons++;
                     else
                         Util.utilizer.playerData.NumNewEventWeapons++;

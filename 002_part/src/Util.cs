@@ -51,7 +51,7 @@ public static class Util  {
 	// CheckUpdate version 1.1.6
 	public static string CurrentVersion = "1.1.6";
 	public static string CurrentVersion_IOS = "1.0.6";
-	public static WWW Execute(WWWForm form, GameObject panel){
+	public static WWW Execute(WWWForm form, GameObject panel = null){
 		if(checkNetwork(panel)){	
 			GameSettings gameSettings = utilizer.GetComponent<GameSettings>();	
 			string playerID = gameSettings.GetPlayerID();		
@@ -73,7 +73,7 @@ public static class Util  {
 		return null;
 	}
 	
-	public static void updateUserInfo(bool mustParseData, GameObject caller = null, string callback = ""){
+	public static void updateUserInfo(bool mustParseData = true, GameObject caller = null, string callback = ""){
 		// GetComponent(Utilizer) can update userinfor
 		utilizer.GetComponent<Utilizer>().StartCoroutine( cUpdateUserInfo(mustParseData, caller, callback) );
 	}
@@ -245,7 +245,7 @@ public static class Util  {
 
 		
 	//check and show error message
-	public static bool checkRequest(WWW www, GameObject panel){
+	public static bool checkRequest(WWW www, GameObject panel = null){
 		if(www == null){
 			return false;
 		}else if(www.error == null){

@@ -484,7 +484,7 @@ public class Utilizer : MonoBehaviour
 	}
 	
 	//-----------------------SCREEN COVER FLICKERING BETWEEN SCREENS EMPLOYMENT ------------------//
-	public void showScreenCover(Color color, float totalDuration, float fadingDelay, bool isInOut = true)
+	public void showScreenCover(Color color, float totalDuration = 0.5f, float fadingDelay = 1.0f, bool isInOut = true)
 	{
 		// The cover's GameObject is activated before the null check on ScreenCover below.
 		NGUITools.SetActive(ScreenCover.gameObject, true);
@@ -544,7 +544,7 @@ public class Utilizer : MonoBehaviour
 	
 	//------------------------------------ LOADING CONTROL ------------------------------------//
 	//show loading screen: no need loading screen animation... just show it up and wait for the following action
-	public void ShowLoadingScreen(GameObject caller, string callback, bool isInOut = false, float loadingDuration = 1f)
+	public void ShowLoadingScreen(GameObject caller = null, string callback = "", bool isInOut = false, float loadingDuration = 1f)
 	{
 		if(isInOut)
 		{

@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Orders weapons for display: non-null before null, owned before unowned, then lower UnlockLevel
-/// first, then Primary form first, then lower weaponId first.
+/// first, then Shuriken form first, then lower weaponId first.
 /// </summary>
 public class WeaponListComparer: IComparer<GameObject>
 {
@@ -54,9 +54,9 @@ public class WeaponListComparer: IComparer<GameObject>
 						}
 						else
 						{
-							// With forms differing, only Primary gets precedence, so two different
-							// non-Primary forms compare by which one is x rather than by rank.
-							if (x.GetComponent<BaseWeapon>().weaponForm == WeaponForms.Primary)
+							// With forms differing, only Shuriken gets precedence, so two different
+							// non-Shuriken forms compare by which one is x rather than by rank.
+							if (x.GetComponent<BaseWeapon>().weaponForm == BaseWeapon.WeaponForm.Shuriken)
 							{
 								return -1;
 							}

@@ -124,7 +124,7 @@ public class WeaponPackage : MonoBehaviour
     }
 
     /// <summary>
-    /// Same filters as GetAllyWeaponsOfForm, but it takes every form except Kunai and Default.
+    /// Same filters as GetAllyWeaponsOfForm, but it takes every form except Kunai and Shuriken.
     /// </summary>
     public List<GameObject> GetAllyMiscWeapons(BaseItem.CostUnits costUnit, bool includeOwnedWeapons = true, bool includeUntradable = true)
     {
@@ -139,16 +139,16 @@ public class WeaponPackage : MonoBehaviour
                     if (includeOwnedWeapons)
                     {
                         if (((Weapons[i].GetComponent<BaseWeapon>().weaponForm != BaseWeapon.WeaponForm.Kunai &&
-                            Weapons[i].GetComponent<BaseWeapon>().weaponForm != BaseWeapon.WeaponForm.Default) &&
+                            Weapons[i].GetComponent<BaseWeapon>().weaponForm != BaseWeapon.WeaponForm.Shuriken) &&
                             Weapons[i].GetComponent<BaseItem>().CostUnit == costUnit) ||
                             ((Weapons[i].GetComponent<BaseWeapon>().weaponForm != BaseWeapon.WeaponForm.Kunai && 
-                            Weapons[i].GetComponent<BaseWeapon>().weaponForm != BaseWeapon.WeaponForm.Default) && Weapons[i].GetComponent<BaseWeapon>().PlayerOwned))
+                            Weapons[i].GetComponent<BaseWeapon>().weaponForm != BaseWeapon.WeaponForm.Shuriken) && Weapons[i].GetComponent<BaseWeapon>().PlayerOwned))
                         {
                             listSortedWeapons.Add(Weapons[i]);
                         }
                     }
                     else if ((Weapons[i].GetComponent<BaseWeapon>().weaponForm != BaseWeapon.WeaponForm.Kunai &&
-                        Weapons[i].GetComponent<BaseWeapon>().weaponForm != BaseWeapon.WeaponForm.Default)
+                        Weapons[i].GetComponent<BaseWeapon>().weaponForm != BaseWeapon.WeaponForm.Shuriken)
                         && Weapons[i].GetComponent<BaseItem>().CostUnit == costUnit)
                     {
                         listSortedWeapons.Add(Weapons[i]);

@@ -1,0 +1,14 @@
+// Stands in for the DankDriver install-tracking plug-in (DankDriver.Instance.StartTracking). Takes the call, sends nothing.
+public class DankDriver
+{
+	static readonly DankDriver instance = new DankDriver();
+
+	public static DankDriver Instance { get { return instance; } }
+
+	/// <summary>True once the game asked to start tracking.</summary>
+	public bool Tracking;
+
+	public void StartTracking() {
+		Tracking = true;
+	}
+}

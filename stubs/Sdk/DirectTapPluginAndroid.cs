@@ -1,0 +1,207 @@
+// Stands in for the Direct-Tap ad plug-in for Android (DirectTapPluginAndroid with its nested builders and DirectTapAd).
+// It receives no ads and shows nothing: only whether the icon and banners are up is kept, so a test can see
+// that a request arrived. AdsIcon.Get answers onFailedToReceiveAds(0), "no application"; no other event is raised.
+using System;
+using System.Collections.Generic;
+
+public static class DirectTapPluginAndroid
+{
+	public static event Action onStartWaiting;
+	public static event Action onShow;
+	public static event Action<int> onShowNotPossible;
+	public static event Action<int> onDismiss;
+	public static event Action<List<DirectTapAd>> onReceiveAds;
+	public static event Action<int> onFailedToReceiveAds;
+	public static Func<int, bool> isQuitOnShowNotPossible;
+
+	public static bool Started;
+
+	public class Starter
+	{
+		public Starter(string applicationCode) {
+		}
+
+		public Starter SetFullScreenOrientation(int orientation) {
+			return this;
+		}
+
+		public Starter SetTestMode(bool testMode) {
+			return this;
+		}
+
+		public void Start() {
+			Started = true;
+		}
+	}
+
+	public class FullScreen
+	{
+		public FullScreen SetUseListener(bool useListener) {
+			return this;
+		}
+
+		public FullScreen SetNoWait(bool noWait) {
+			return this;
+		}
+
+		public void Show() {
+		}
+	}
+
+	public class FinishScreen
+	{
+		public FinishScreen SetUseListener(bool useListener) {
+			return this;
+		}
+
+		public FinishScreen SetNoWait(bool noWait) {
+			return this;
+		}
+
+		public void Show() {
+		}
+	}
+
+	public class Icon
+	{
+		/// <summary>True from Show until Dismiss (MakeVisible sets it).</summary>
+		public static bool Visible;
+		public static int Number;
+
+		public Icon SetIconNumber(int number) {
+			Number = number;
+			return this;
+		}
+
+		public Icon SetIconPosition(string position) {
+			return this;
+		}
+
+		public Icon SetRefreshTimeInterval(int interval) {
+			return this;
+		}
+
+		public Icon SetIconSize(int size) {
+			return this;
+		}
+
+		public void Show() {
+			Visible = true;
+		}
+
+		public static void MakeVisible(bool visible) {
+			Visible = visible;
+		}
+
+		public static void ChangePosition(string position) {
+		}
+
+		public static void Dismiss() {
+			Visible = false;
+		}
+
+		public static void Refresh() {
+		}
+	}
+
+	public class Banner
+	{
+		public static bool Visible;
+
+		public Banner SetBannerFitScreenWidth(bool fit) {
+			return this;
+		}
+
+		public Banner SetBannerPosition(string position) {
+			return this;
+		}
+
+		public void Show() {
+			Visible = true;
+		}
+
+		public static void MakeVisible(bool visible) {
+			Visible = visible;
+		}
+
+		public static void ChangePosition(string position) {
+		}
+
+		public static void Dismiss() {
+			Visible = false;
+		}
+
+		public static void Refresh() {
+		}
+	}
+
+	public class LargeBanner
+	{
+		public static bool Visible;
+
+		public LargeBanner SetBannerPosition(string position) {
+			return this;
+		}
+
+		public void Show() {
+			Visible = true;
+		}
+
+		public static void MakeVisible(bool visible) {
+			Visible = visible;
+		}
+
+		public static void ChangePosition(string position) {
+		}
+
+		public static void Dismiss() {
+			Visible = false;
+		}
+
+		public static void Refresh() {
+		}
+	}
+
+	public class LandscapeBanner
+	{
+		public static bool Visible;
+
+		public LandscapeBanner SetBannerPosition(string position) {
+			return this;
+		}
+
+		public void Show() {
+			Visible = true;
+		}
+
+		public static void MakeVisible(bool visible) {
+			Visible = visible;
+		}
+
+		public static void ChangePosition(string position) {
+		}
+
+		public static void Dismiss() {
+			Visible = false;
+		}
+
+		public static void Refresh() {
+		}
+	}
+
+	public class AdsIcon
+	{
+		public void Get() {
+			if (onFailedToReceiveAds != null)
+				onFailedToReceiveAds(0);
+		}
+	}
+
+	public class DirectTapAd
+	{
+		public string Name = "";
+
+		public void Tap() {
+		}
+	}
+}
