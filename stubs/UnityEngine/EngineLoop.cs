@@ -27,6 +27,9 @@ namespace UnityEngine
 		public static float FrameTime = 1f / 30f;
 		public static bool QuitRequested { get; internal set; }
 		public static int LoadedLevel { get; private set; }
+		static long clockStartTicks = DateTimeOffset.UtcNow.UtcTicks;
+		/// <summary>The simulated clock (UTC ticks): when the player started, plus its simulated running time.</summary>
+		public static long ClockUtcTicks { get { return clockStartTicks + (long)((double)Time.unscaledTime * TimeSpan.TicksPerSecond); } }
 
 		class InvokeCall { public MonoBehaviour target; public string method; public float time; public float repeat; }
 
@@ -37,6 +40,7 @@ namespace UnityEngine
 			objects.Clear(); tracked.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
 			SceneBuilders.Clear(); Exceptions.Clear();
 			pendingLevel = -1; pendingLoad = null; QuitRequested = false; LoadedLevel = 0;
+			clockStartTicks = DateTimeOffset.UtcNow.UtcTicks;
 			Time.Reset();
 			Input.Reset();
 			Physics.Reset();

@@ -1,0 +1,91 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+// The start: splash, title screen, saved data, guest play, the back key and the update prompt.
+public class StartTests
+{
+	[Fact]
+	public void SplashLeadsToTheTitleWhoseAdsAndAnalyticsReachTheirStandInsAndTheServersNewsOpensTheNoticeBoard()
+	{
+		using (TestGame game = new TestGame())
+		{
+			Assert.StartsWith("[splash]", game.Show());
+			game.ToTitle();
+			Assert.True(DirectTapPluginAndroid.Icon.Visible);
+			Assert.Contains("TrackAppview StartGame Screen", GoogleAnalytics.Calls);
+
+			game.Do("tap BtnStart", "wait 3");
+			string screen = game.Show();
+			Assert.Contains("[popup pNoticeBoard]", screen);
+			Assert.Equal(2, Regex.Matches(screen, "TxtNoticeTitle: ").Count);
+			Assert.False(DirectTapPluginAndroid.Icon.Visible);
+			Assert.Empty(EngineLoop.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void ANewPlayerRegistersWithTheServerAndIsLoadedFromPlayerPrefsAtTheNextStart()
+	{
+		using (TestGame game = new TestGame())
+		{
+			game.ToMainMenu();
+			Assert.StartsWith("Me_", Util.utilizer.GetComponent<GameSettings>().GetPlayerID());
+
+			game.Restart(withServer: false);
+			game.ToMainMenu();
+			Assert.StartsWith("Me_", Util.utilizer.GetComponent<GameSettings>().GetPlayerID());
+			Assert.Contains("TxtCoin: 500", game.Show());
+			Assert.Equal(5, Util.utilizer.playerData.Diamond);
+		}
+	}
+
+	[Fact]
+	public void GuestPlayOpensTheMainMenuWithTheInfoBar()
+	{
+		using (TestGame game = new TestGame())
+		{
+			game.ToMainMenu();
+			string screen = game.Show();
+			Assert.Contains("[screen MainMenu]", screen);
+			Assert.Contains("[infobar InfoBar]\n  TxtLevel: 1\n  TxtCoin: 500\n  TxtDiamond: 5", screen);
+		}
+	}
+
+	[Fact]
+	public void TheBackKeyAsksBeforeQuittingCancelRestoresTheTimeScaleAndConfirmQuits()
+	{
+		using (TestGame game = new TestGame())
+		{
+			game.ToTitle();
+			game.Do("key Escape", "wait 1");
+			Assert.Contains("[popup pGenericConfirm]", game.Show());
+			Assert.Equal(0.5f, Time.timeScale);
+			game.Do("tap BtnCancel", "wait 2");
+			Assert.Equal(1f, Time.timeScale);
+			Assert.DoesNotContain("pGenericConfirm", game.Show());
+
+			game.Do("tap BtnStart");
+			Assert.True(game.Host.WaitUntil(() => game.CanClick("MainMenu"), 10f));
+			game.Do("key Escape", "wait 1", "tap BtnConfirm");
+			Assert.True(game.Host.Ended);
+		}
+	}
+
+	[Fact]
+	public void ANewerVersionOnTheStoreShowsTheUpdatePromptWhoseConfirmOpensTheStoreAndQuits()
+	{
+		using (TestGame game = new TestGame())
+		{
+			Assert.True(game.Host.WaitUntil(() => EngineLoop.LoadedLevel == 1 && Util.VersionOnStore.Length > 0, 20f));
+			Util.VersionOnStore = "9.9.9";
+			Assert.True(game.Host.WaitUntil(() => game.Show().Contains("[popup pGenericConfirm]"), 10f));
+			game.Do("wait 1");
+			Assert.Contains(LanguageManager.Instance.GetTextValue("popup.updateapp"), game.Show());
+			game.Do("tap BtnConfirm");
+			Assert.Equal(Util.LinkPlayStore, Application.OpenedURLs.Last());
+			Assert.True(game.Host.Ended);
+		}
+	}
+}

@@ -1,0 +1,79 @@
+using System;
+using System.IO;
+using System.Linq;
+using Host;
+using UnityEngine;
+using Xunit;
+
+// The program as a user starts it: the start (GameHost) with a data folder of its own, pointed at a server stand-in
+// started in-process on a free port, driven by the same typed commands.
+public sealed class TestGame : IDisposable
+{
+	public readonly string DataPath;
+	public readonly GameServerHost Server;
+	public GameHost Host { get; private set; }
+	readonly string facebookPlayer;
+
+	public TestGame(bool server = true, string facebookPlayer = null)
+	{
+		DataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+		Server = server ? new GameServerHost() : null;
+		this.facebookPlayer = facebookPlayer;
+		Start(server);
+	}
+
+	void Start(bool withServer)
+	{
+		Host = new GameHost(new GameOptions
+		{
+			DataPath = DataPath,
+			ServerUrl = withServer && Server != null ? Server.Url + "ninja/ninja_api/requestApi" : null,
+			FacebookPlayer = facebookPlayer,
+		});
+	}
+
+	/// <summary>Quits and starts the program again on the same data folder, pointed at the server or not.</summary>
+	public void Restart(bool withServer = true)
+	{
+		Host.Dispose();
+		Start(withServer);
+	}
+
+	/// <summary>Runs the commands; their output, joined.</summary>
+	public string Do(params string[] commands)
+	{
+		return string.Join("\n", commands.Select(c => Host.Execute(c)).Where(o => o.Length > 0));
+	}
+
+	public string Show() { return Host.Execute("show"); }
+
+	/// <summary>Through the splash screen to the title.</summary>
+	public TestGame ToTitle()
+	{
+		Assert.True(Host.WaitUntil(() => Show().Contains("[screen StartGame]") && CanClick("StartGame"), 20f), Show());
+		return this;
+	}
+
+	/// <summary>Guest play from the title into the main menu.</summary>
+	public TestGame ToMainMenu()
+	{
+		ToTitle();
+		Assert.Equal("", Do("tap BtnStart"));
+		Assert.True(Host.WaitUntil(() => CanClick("MainMenu"), 10f), Show());
+		return this;
+	}
+
+	/// <summary>Whether the screen of that name is up and takes clicks.</summary>
+	public bool CanClick(string screen)
+	{
+		GameObject go = Host.Find(screen + "(Clone)");
+		return go != null && go.GetComponent<BasicScreen>().CanClick;
+	}
+
+	public void Dispose()
+	{
+		Host.Dispose();
+		if (Server != null) Server.Dispose();
+		try { Directory.Delete(DataPath, true); } catch (IOException) { }
+	}
+}
