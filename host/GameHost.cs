@@ -4,6 +4,7 @@
 //                     several match; NAME#k takes the k-th in creation order; A/B takes a B under an A
 //   wait SECONDS      runs the game for that much simulated time
 //   show              the renderer's stand-in: the current screen, popups and notices with their visible labels and buttons
+//                     (a slider with its value, a toggle with on/off, an input with its text: NAME=VALUE)
 //   key Escape        Android's back key (pressed and released)
 //   type NAME TEXT    types TEXT into the UIInput NAME and submits it
 //   slide NAME VALUE  moves the UISlider NAME to VALUE (0 to 1)
@@ -226,6 +227,17 @@ namespace Host
 			return sb.ToString().TrimEnd();
 		}
 
+		// What a control shows beside its name: a slider's position, a toggle's check, an input's text.
+		static string State(Transform t)
+		{
+			UISlider slider = t.GetComponent<UISlider>();
+			if (slider != null) return "=" + slider.value.ToString("0.##", CultureInfo.InvariantCulture);
+			UIToggle toggle = t.GetComponent<UIToggle>();
+			if (toggle != null) return toggle.value ? "=on" : "=off";
+			UIInput input = t.GetComponent<UIInput>();
+			return input != null ? "=" + input.value : "";
+		}
+
 		static void Describe(Transform part, Transform t, StringBuilder sb, List<string> buttons)
 		{
 			if (t != part && PartKind(t.gameObject) != null || !t.gameObject.activeInHierarchy) return;
@@ -234,7 +246,7 @@ namespace Host
 				sb.AppendLine("  " + t.name + ": " + label.text.Replace("\n", " / "));
 			Collider c = t.GetComponent<Collider>();
 			if (t != part && c != null && c.enabled && (t.GetComponent<UIEventListener>() != null || t.GetComponent<UIButton>() != null || t.GetComponent<UIToggle>() != null || t.GetComponent<UISlider>() != null || t.GetComponent<UIInput>() != null))
-				buttons.Add(t.name);
+				buttons.Add(t.name + State(t));
 			for (int i = 0; i < t.childCount; i++) Describe(part, t.GetChild(i), sb, buttons);
 		}
 	}
