@@ -36,6 +36,9 @@ namespace Host
 			ResetStatics();
 			Directory.CreateDirectory(options.DataPath);
 			Application.persistentDataPath = options.DataPath;
+			string[] screen = (options.ScreenSize ?? "800x1200").Split('x');
+			Screen.width = int.Parse(screen[0]);
+			Screen.height = int.Parse(screen[1]);
 			PlayerPrefs.Reload();
 			log = options.LogPath == "-" ? Console.Error : new StreamWriter(options.LogPath ?? Path.Combine(options.DataPath, "game.log"), true) { AutoFlush = true };
 			UnityEngine.Debug.Out = log;

@@ -14,6 +14,8 @@ namespace Host
 		public string FacebookPlayer;
 		/// <summary>Where the game's log goes (--log, GAME_LOG): a file, or "-" for standard error; by default game.log in the data folder.</summary>
 		public string LogPath;
+		/// <summary>The device's screen in pixels, WIDTHxHEIGHT (--screen, GAME_SCREEN); 800x1200 by default.</summary>
+		public string ScreenSize;
 
 		public static GameOptions Parse(string[] args)
 		{
@@ -23,6 +25,7 @@ namespace Host
 				DataPath = Environment.GetEnvironmentVariable("GAME_DATA"),
 				FacebookPlayer = Environment.GetEnvironmentVariable("GAME_FB_PLAYER"),
 				LogPath = Environment.GetEnvironmentVariable("GAME_LOG"),
+				ScreenSize = Environment.GetEnvironmentVariable("GAME_SCREEN"),
 			};
 			for (int i = 0; i < args.Length; i++)
 			{
@@ -34,9 +37,11 @@ namespace Host
 					case "--data": o.DataPath = value; break;
 					case "--fb-player": o.FacebookPlayer = value; break;
 					case "--log": o.LogPath = value; break;
+					case "--screen": o.ScreenSize = value; break;
 					default: return null;
 				}
 			}
+			if (o.ScreenSize != null && !System.Text.RegularExpressions.Regex.IsMatch(o.ScreenSize, @"^[1-9]\d*x[1-9]\d*$")) return null;
 			if (string.IsNullOrEmpty(o.DataPath)) o.DataPath = Path.Combine(Directory.GetCurrentDirectory(), "data");
 			return o;
 		}

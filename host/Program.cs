@@ -10,7 +10,7 @@ public static class Program
 		GameOptions options = GameOptions.Parse(args);
 		if (options == null)
 		{
-			Console.Error.WriteLine("usage: Game [--server URL] [--data DIR] [--fb-player FILE] [--log FILE|-]");
+			Console.Error.WriteLine("usage: Game [--server URL] [--data DIR] [--fb-player FILE] [--log FILE|-] [--screen WxH]");
 			return 2;
 		}
 		GameHost game = new GameHost(options);

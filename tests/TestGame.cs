@@ -12,13 +12,14 @@ public sealed class TestGame : IDisposable
 	public readonly string DataPath;
 	public readonly GameServerHost Server;
 	public GameHost Host { get; private set; }
-	readonly string facebookPlayer;
+	readonly string facebookPlayer, screen;
 
-	public TestGame(bool server = true, string facebookPlayer = null)
+	public TestGame(bool server = true, string facebookPlayer = null, string screen = null)
 	{
 		DataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 		Server = server ? new GameServerHost() : null;
 		this.facebookPlayer = facebookPlayer;
+		this.screen = screen;
 		Start(server);
 	}
 
@@ -29,6 +30,7 @@ public sealed class TestGame : IDisposable
 			DataPath = DataPath,
 			ServerUrl = withServer && Server != null ? Server.Url + "ninja/ninja_api/requestApi" : null,
 			FacebookPlayer = facebookPlayer,
+			ScreenSize = screen,
 		});
 	}
 
