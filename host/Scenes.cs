@@ -48,7 +48,7 @@ namespace Host
 			return move;
 		}
 
-		// Scene 1: the game. The UI root (camera, InfoBar, covers, background, ambient effects) and the root tagged
+		// Scene 1: the game. The UI root (camera, InfoBar, covers, background, ambient effects, debug tools) and the root tagged
 		// "Utilizer" with the services, the player's data and the packages.
 		internal static void BuildGame()
 		{
@@ -56,6 +56,7 @@ namespace Host
 			UIRoot uiRoot = Add<UIRoot>(ui);
 			uiRoot.scalingStyle = UIRoot.Scaling.FixedSize;
 			uiRoot.manualHeight = 1200;
+			Add<UIRootAdjustment>(ui);
 			Add<UIPanel>(ui);
 			Camera camera = Camera(ui);
 
@@ -85,6 +86,7 @@ namespace Host
 			Texture(background, Color.white);
 			Add<MovingBackground>(background);
 			GameObject ambient = Node("Ambient", ui);
+			Add<AutoUpdateParticles>(ambient);
 			GameObject[] effects = new GameObject[5];
 			string[] effectNames = { "AmbFireflies", "AmbLeaves", "AmbRain", "AmbSakura", "AmbSnow" };
 			for (int i = 0; i < effects.Length; i++)
@@ -93,6 +95,16 @@ namespace Host
 				Add<ParticleSystem>(effects[i]);
 				effects[i].SetActive(false);
 			}
+			// The debug tools: the time slider (0..2 times the speed, 1 at the middle) and the frame rate.
+			GameObject timeMachine = Node("TimeMachine", ui);
+			UISlider timeSlider = Add<UISlider>(timeMachine);
+			timeSlider.value = 0.5f;
+			Add<BoxCollider>(timeMachine).size = new Vector3(300f, 40f, 0f);
+			Add<TimeMachine>(timeMachine).slider = timeSlider;
+			GameObject fps = Node("FPS", ui);
+			Add<UISprite>(Node("FPSbg", fps));
+			Label(Node("TxtFPS", fps), "");
+			Add<FPS>(fps);
 			GameObject bgm = Node("BgmAudioSource", ui);
 			AudioSource music = Add<AudioSource>(bgm);
 			music.loop = true;

@@ -1,0 +1,44 @@
+using UnityEngine;
+using Xunit;
+
+// The small components that the game scene and the prefabs hold, where they hold them.
+public class ComponentTests
+{
+	[Fact]
+	public void TheGameScenesRootFitsATallScreenItsWeatherEffectsAreScaledAndItsBackgroundScrollsAtTheMainMenusSpeed()
+	{
+		using (TestGame game = new TestGame(screen: "720x1280"))
+		{
+			game.ToMainMenu();
+			Assert.Equal(1422, game.Host.Find("UI Root").GetComponent<UIRoot>().manualHeight);	// 800 * 1280 / 720
+			foreach (GameObject effect in new[] { Util.utilizer.AmbFireflies, Util.utilizer.AmbLeaves, Util.utilizer.AmbRain, Util.utilizer.AmbSakura, Util.utilizer.AmbSnow })
+				Assert.Equal(new Vector3(600f, 600f, 600f), effect.transform.localScale);
+
+			UITexture background = Util.utilizer.MovingBackground.GetComponent<UITexture>();
+			game.Do("wait 1");
+			float before = background.uvRect.x;
+			game.Do("wait 3");
+			Assert.Equal(3f / 31.415928f, background.uvRect.x - before, 3);	// moveBackground(1) at the main menu
+			Assert.Empty(EngineLoop.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void TheTimeSliderSetsTheTimeScaleFromZeroToTwoAndTheCounterShowsTheFrameRate()
+	{
+		using (TestGame game = new TestGame())
+		{
+			game.ToTitle();
+			Assert.Equal(1f, Time.timeScale);
+			game.Do("slide TimeMachine 1", "wait 1");
+			Assert.Equal(2f, Time.timeScale);
+			UILabel fps = game.Host.Find("TxtFPS").GetComponent<UILabel>();
+			Assert.Equal("30.00 FPS", fps.text);
+			game.Do("slide TimeMachine 0");
+			Assert.Equal(0f, Time.timeScale);
+			game.Do("slide TimeMachine 0.5");
+			Assert.Equal(1f, Time.timeScale);
+			Assert.Empty(EngineLoop.Exceptions);
+		}
+	}
+}
