@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -38,6 +39,21 @@ public class ComponentTests
 			Assert.Equal(0f, Time.timeScale);
 			game.Do("slide TimeMachine 0.5");
 			Assert.Equal(1f, Time.timeScale);
+			Assert.Empty(EngineLoop.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void TheInfoPadsArrowFloatsUpAndDownByItsRange()
+	{
+		using (TestGame game = new TestGame())
+		{
+			game.ToMainMenu();
+			Assert.True(game.Host.WaitUntil(() => game.Show().Contains("[info pFloatingInfoPad]"), 5f));
+			Transform arrow = game.Host.Find("SprtArrow").transform;
+			game.Do("wait 1");
+			float[] ys = Enumerable.Range(0, 60).Select(i => { game.Host.Step(); return arrow.localPosition.y; }).ToArray();
+			Assert.Equal(20f, ys.Max() - ys.Min(), 0);
 			Assert.Empty(EngineLoop.Exceptions);
 		}
 	}
