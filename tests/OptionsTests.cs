@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -57,7 +58,8 @@ public class OptionsTests
 			string table = game.Show();
 			Assert.DoesNotContain("pOptions", table);
 			Assert.Contains("TxtName: Shuriken", table);
-			Assert.Contains("buttons: WeaponItem(Clone) InpBaseDmg=10 InpGrowthFactor=0.1 InpStock=30 InpRecoveryRate=1", table);
+			Assert.Equal(Util.utilizer.weaponPackage.GetWeaponsOfSide(BaseItem.ItemTypes.AllyWeapon).Count, Regex.Matches(table, "WeaponItem\\(Clone\\)").Count);
+			Assert.Contains("InpBaseDmg=10 InpGrowthFactor=0.1 InpStock=30 InpRecoveryRate=1", table);
 
 			game.Do("tap BtnLoad", "wait 1");
 			Assert.Contains("TxtContent: File not found", game.Show());
