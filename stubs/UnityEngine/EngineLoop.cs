@@ -33,14 +33,15 @@ namespace UnityEngine
 
 		class InvokeCall { public MonoBehaviour target; public string method; public float time; public float repeat; }
 
-		/// <summary>Empties the world and clears the clock, as a fresh start of the player.</summary>
+		/// <summary>Empties the world and restarts the clock, as a fresh start of the player.</summary>
 		public static void Reset()
 		{
 			foreach (GameObject go in objects.ToArray()) { go.destroyed = true; foreach (Component c in go.components) c.destroyed = true; }
 			objects.Clear(); tracked.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
 			SceneBuilders.Clear(); Exceptions.Clear();
 			pendingLevel = -1; pendingLoad = null; QuitRequested = false; LoadedLevel = 0;
-			clockStartTicks = DateTimeOffset.UtcNow.UtcTicks;
+			// A restart never goes back in time: it starts no earlier than the last run's simulated clock had reached.
+			clockStartTicks = Math.Max(DateTimeOffset.UtcNow.UtcTicks, ClockUtcTicks);
 			Time.Reset();
 			Input.Reset();
 			Physics.Reset();

@@ -155,6 +155,8 @@ namespace UnityEngine
 					rb.transform.rotation = Quaternion.Euler(rb.angularVelocity * Mathf.Rad2Deg * dt) * rb.transform.rotation;
 			}
 
+			// Contacts need a Rigidbody on one side: without any, and with nothing touching before, there is nothing to report.
+			if (touching.Count == 0 && !bodies.Exists(rb => !rb.destroyed)) return;
 			List<Collider> live = colliders.FindAll(Live);
 			Vector3[] min = new Vector3[live.Count], max = new Vector3[live.Count];
 			Rigidbody[] body = new Rigidbody[live.Count];
