@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -45,6 +48,95 @@ public class MainMenuTests
 			game.Do("wait 1300");
 			Assert.Contains("TxtQuestNum: 5/5\n  TxtCounter: 20:00", game.Show());
 			Assert.Empty(EngineLoop.Exceptions);
+		}
+	}
+
+	// The ranking rows, top down: position, name and points.
+	static List<string> Rows(TestGame game)
+	{
+		return EngineLoop.AllObjects().Where(go => go.name == "RankingListItem(Clone)" && go.activeInHierarchy)
+			.Select(go => go.GetComponent<UserItem>()).Select(u => u.Position + " " + u.Name + " " + u.Score).ToList();
+	}
+
+	// The tap that reaches the send/share button of the ranking row of that player.
+	static string SendButtonOf(TestGame game, string name)
+	{
+		List<GameObject> buttons = EngineLoop.AllObjects().FindAll(go => go.name == "BtnSend" && go.activeInHierarchy);
+		return "BtnSend#" + (buttons.FindIndex(b => b.transform.parent.GetComponent<UserItem>().Name == name) + 1);
+	}
+
+	[Fact]
+	public void TheRankingTabsListThePlayersTheServerRanksWithTheBlankAvatarAndTheListIsCachedToTheRankFile()
+	{
+		using (GameServerHost server = new GameServerHost())
+		using (FbPlayer kenji = new FbPlayer("fb_kenji", "Kenji"))
+		using (FbPlayer aiko = new FbPlayer("fb_aiko", "Aiko", kenji))
+		{
+			kenji.Register(server);
+			using (TestGame guest = new TestGame(sharedServer: server)) guest.ToMainMenu();
+			using (TestGame game = aiko.ConnectOnTitle(new TestGame(facebookPlayer: aiko.Path, sharedServer: server)))
+			{
+				game.Do("wait 3");
+				Assert.Equal(new[] { "1 Aiko 0", "2 Kenji 0" }, Rows(game));
+				Texture blank = Resources.Load<Texture2D>("Textures/avatar50");
+				List<GameObject> avatars = EngineLoop.AllObjects().FindAll(go => go.name == "TexPlayerAvatar");
+				Assert.Equal(2, avatars.Count);
+				Assert.All(avatars, go => Assert.Same(blank, go.GetComponent<UITexture>().material.mainTexture));
+
+				game.Do("tap BtnArrowRight", "wait 3");
+				Assert.Contains("RankingTitleWorld: Top World", game.Show());
+				Assert.Equal(new[] { "1 Guest 0", "2 Aiko 0", "3 Kenji 0" }, Rows(game));
+				game.Do("tap BtnArrowRight", "wait 3");
+				Assert.Contains("RankingTitleAllTime: All Time", game.Show());
+				Assert.Equal(3, Rows(game).Count);
+				game.Do("tap BtnArrowLeft", "wait 0.5", "tap BtnArrowLeft", "wait 3");
+				Assert.Contains("RankingTitleLocal: Top Friends", game.Show());
+				Assert.Equal(2, Rows(game).Count);
+
+				Assert.Contains("\"top_friends\"", File.ReadAllText(Path.Combine(game.DataPath, "fb_aiko_rank")));
+				Assert.Empty(EngineLoop.Exceptions);
+			}
+		}
+	}
+
+	[Fact]
+	public void SendingAQuestFromAFriendsRowShowsTheServersCoinsAndTurnsTheRowToWaitingAndTheOwnRowSharesOnFacebook()
+	{
+		using (GameServerHost server = new GameServerHost())
+		using (FbPlayer kenji = new FbPlayer("fb_kenji", "Kenji"))
+		using (FbPlayer aiko = new FbPlayer("fb_aiko", "Aiko", kenji))
+		{
+			kenji.Register(server);
+			using (TestGame game = aiko.ConnectOnTitle(new TestGame(facebookPlayer: aiko.Path, sharedServer: server)))
+			{
+				game.Do("wait 3", "tap " + SendButtonOf(game, "Kenji"), "wait 0.5");
+				string screen = game.Show();
+				Assert.Contains("TxtContent: Quest scroll sent! You got 100 coins.", screen);
+				Assert.Contains("TxtCoin: 600", screen);
+				Transform row = EngineLoop.AllObjects().Find(go => go.name == "RankingListItem(Clone)" && go.GetComponent<UserItem>().Name == "Kenji").transform;
+				Assert.Equal(0, row.GetComponent<UserItem>().Type);
+				Assert.True(row.Find("BtnSend/BgWait").gameObject.activeInHierarchy);
+				Assert.False(row.Find("BtnSend").GetComponent<BoxCollider>().enabled);
+
+				game.Do("tap " + SendButtonOf(game, "Aiko"), "wait 0.5");
+				Assert.Contains("TxtContent: " + LanguageManager.Instance.GetTextValue("notice.share_success"), game.Show());
+				Assert.Empty(EngineLoop.Exceptions);
+			}
+		}
+	}
+
+	[Fact]
+	public void TheMailboxBadgeCountsTheQuestsTheServerHoldsForThePlayer()
+	{
+		using (GameServerHost server = new GameServerHost())
+		using (FbPlayer kenji = new FbPlayer("fb_kenji", "Kenji"))
+		using (FbPlayer aiko = new FbPlayer("fb_aiko", "Aiko", kenji))
+		{
+			kenji.Register(server);
+			using (TestGame game = aiko.ConnectOnTitle(new TestGame(facebookPlayer: aiko.Path, sharedServer: server)))
+				game.Do("wait 3", "tap " + SendButtonOf(game, "Kenji"), "wait 0.5");
+			using (TestGame game = kenji.ConnectOnTitle(new TestGame(facebookPlayer: kenji.Path, sharedServer: server)))
+				Assert.Contains("MailboxNotifNum: 1", game.Show());
 		}
 	}
 

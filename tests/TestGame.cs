@@ -13,11 +13,14 @@ public sealed class TestGame : IDisposable
 	public readonly GameServerHost Server;
 	public GameHost Host { get; private set; }
 	readonly string facebookPlayer, screen;
+	readonly bool ownsServer;
 
-	public TestGame(bool server = true, string facebookPlayer = null, string screen = null)
+	/// <summary>sharedServer: a server stand-in that another TestGame (e.g. a friend's device) uses too; it outlives this one.</summary>
+	public TestGame(bool server = true, string facebookPlayer = null, GameServerHost sharedServer = null, string screen = null)
 	{
 		DataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-		Server = server ? new GameServerHost() : null;
+		ownsServer = sharedServer == null;
+		Server = sharedServer ?? (server ? new GameServerHost() : null);
 		this.facebookPlayer = facebookPlayer;
 		this.screen = screen;
 		Start(server);
@@ -75,7 +78,7 @@ public sealed class TestGame : IDisposable
 	public void Dispose()
 	{
 		Host.Dispose();
-		if (Server != null) Server.Dispose();
+		if (Server != null && ownsServer) Server.Dispose();
 		try { Directory.Delete(DataPath, true); } catch (IOException) { }
 	}
 }

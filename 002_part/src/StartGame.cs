@@ -86,7 +86,7 @@ public class StartGame : BasicScreen {
 	{
 		if(CanClick)
 		{
-			// Cleared here and never set again on this screen, so the start button acts only once.
+			// Cleared here so the start button acts only once; a cancelled Facebook login gives it back.
 			CanClick = false;
 			string player_id = Util.utilizer.GetComponent<GameSettings>().GetPlayerID();
 			if (player_id == null || player_id.Length == 0 || player_id.StartsWith("Me_")
@@ -151,6 +151,7 @@ public class StartGame : BasicScreen {
 		else
 		{
 			Util.utilizer.ShowNotice(LanguageManager.Instance.GetTextValue("notice.facebookcancel"), Vector3.zero,mPanel);
+			CanClick = true;
 		}
 		progressBar.SetActive(false);
 	}

@@ -54,6 +54,9 @@ internal sealed class Api {
 		string userID = f["user_id"] ?? "";
 		if(method == "2" && userID == REGISTRY) return UpdateUser(f, Register(), now);
 		if(method == "10") return NewFacebookUser(f, userID);
+		// Method 1 is how a device that held another player takes over a Facebook account (FBManager.setInfoPlayer):
+		// a Facebook user seen for the first time starts as a new user.
+		if(method == "1" && userID.Length > 0 && !users.ContainsKey(userID)) NewUser(userID);
 		User u;
 		if(!users.TryGetValue(userID, out u)) throw new Refusal(method == null || !IsMethod(method) ? "Server_error_01" : "Server_error_04");
 		switch(method){

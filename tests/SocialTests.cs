@@ -1,0 +1,130 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+using UnityEngine;
+using Xunit;
+
+// A local Facebook player for the start's facebookPlayer setting: a JSON file, deleted with this.
+public sealed class FbPlayer : IDisposable
+{
+	public readonly string Id, Name, Path;
+
+	public FbPlayer(string id, string name, params FbPlayer[] friends) : this(id, name, friends.Select(f => (f.Id, f.Name)).ToArray()) { }
+
+	public FbPlayer(string id, string name, (string id, string name)[] friends)
+	{
+		Id = id;
+		Name = name;
+		Path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "fb-player-" + Guid.NewGuid().ToString("N") + ".json");
+		File.WriteAllText(Path, JsonSerializer.Serialize(new
+		{
+			id, name, picture = "http://images.example/" + id + ".png",
+			friends = friends.Select(f => new { f.id, f.name, picture = "http://images.example/" + f.id + ".png" })
+		}));
+	}
+
+	/// <summary>A device with this player set connects with Facebook on the title and goes on to the main menu.</summary>
+	public TestGame ConnectOnTitle(TestGame game)
+	{
+		game.ToTitle();
+		Assert.Equal("", game.Do("tap BtnConnectFB"));
+		Assert.True(game.Host.WaitUntil(() => game.CanClick("MainMenu"), 15f), game.Show());
+		game.Do("tap BtnClose", "wait 1");
+		return game;
+	}
+
+	/// <summary>The player connects once on a device of their own, so the server knows them.</summary>
+	public void Register(GameServerHost server)
+	{
+		using (TestGame game = new TestGame(facebookPlayer: Path, sharedServer: server)) ConnectOnTitle(game);
+	}
+
+	public void Dispose() { File.Delete(Path); }
+}
+
+// Facebook link, mailbox, invites and news.
+public class SocialTests
+{
+	static string PlayerID() { return Util.utilizer.GetComponent<GameSettings>().GetPlayerID(); }
+
+	[Fact]
+	public void ConnectingWithFacebookOnTheTitleOrTheMainMenuMakesTheGuestThatPlayerAndKeepsTheFriends()
+	{
+		using (FbPlayer aiko = new FbPlayer("fb_aiko", "Aiko"))
+		using (FbPlayer kenji = new FbPlayer("fb_kenji", "Kenji", aiko))
+		{
+			using (TestGame game = kenji.ConnectOnTitle(new TestGame(facebookPlayer: kenji.Path)))
+			{
+				Assert.Equal("fb_kenji", PlayerID());
+				Assert.Equal("Kenji", Util.utilizer.GetComponent<GameSettings>().GetPlayerName());
+				Assert.Equal(new[] { "fb_aiko" }, FBManager.inst.ListFriendFB.Select(f => f.ID));
+				Assert.DoesNotContain("BtnConnectFB", game.Show());
+				Assert.Empty(EngineLoop.Exceptions);
+			}
+			using (TestGame game = new TestGame(facebookPlayer: aiko.Path).ToMainMenu())
+			{
+				game.Do("tap BtnClose", "wait 1", "tap BtnConnectFB", "wait 3");
+				Assert.Equal("fb_aiko", PlayerID());
+				string screen = game.Show();
+				Assert.DoesNotContain("BtnConnectFB", screen);
+				Assert.Contains("TxtPlayerName: Aiko", screen);
+				Assert.Empty(EngineLoop.Exceptions);
+			}
+		}
+	}
+
+	[Fact]
+	public void WithoutALocalFacebookPlayerTheLoginIsCancelledAndTheScreensStayUsable()
+	{
+		using (TestGame game = new TestGame().ToTitle())
+		{
+			string cancelled = "TxtContent: " + LanguageManager.Instance.GetTextValue("notice.facebookcancel");
+			game.Do("tap BtnConnectFB", "wait 0.5");
+			Assert.Contains(cancelled, game.Show());
+			game.Do("tap BtnStart");
+			Assert.True(game.Host.WaitUntil(() => game.CanClick("MainMenu"), 10f));
+			game.Do("tap BtnClose", "wait 1", "tap BtnConnectFB", "wait 0.5");
+			Assert.Contains(cancelled, game.Show());
+			game.Do("tap BtnArrowRight", "wait 0.5");
+			Assert.Contains("RankingTitleWorld: Top World", game.Show());
+			Assert.StartsWith("Me_", PlayerID());
+		}
+	}
+
+	[Fact]
+	public void ALinkedPlayerWhoseFacebookLoginIsCancelledKeepsAUsableTitle()
+	{
+		using (FbPlayer kenji = new FbPlayer("fb_kenji", "Kenji"))
+		using (TestGame game = kenji.ConnectOnTitle(new TestGame(facebookPlayer: kenji.Path)))
+		{
+			File.Delete(kenji.Path);
+			game.Restart();
+			game.ToTitle();
+			game.Do("tap BtnStart", "wait 0.5");
+			Assert.Contains("TxtContent: " + LanguageManager.Instance.GetTextValue("notice.facebookcancel"), game.Show());
+			Assert.True(game.CanClick("StartGame"));
+			game.Do("key Escape", "wait 1");
+			Assert.Contains("[popup pGenericConfirm]", game.Show());
+		}
+	}
+
+	[Fact]
+	public void AnotherFacebookPlayerOnTheDeviceTakesOverWithTheServersRecordOfThatPlayer()
+	{
+		using (FbPlayer kenji = new FbPlayer("fb_kenji", "Kenji"))
+		using (TestGame game = kenji.ConnectOnTitle(new TestGame(facebookPlayer: kenji.Path)))
+		{
+			game.Do("tap BtnCoinPlus", "wait 1", "tap ConsumableItem(Clone)#1", "wait 1", "tap BtnConfirm", "wait 2");
+			Assert.Equal(5500, Util.utilizer.playerData.Coin);
+
+			using (FbPlayer taro = new FbPlayer("fb_taro", "Taro")) File.Copy(taro.Path, kenji.Path, true);
+			game.Restart();
+			game.ToMainMenu();
+			Assert.Equal("fb_taro", PlayerID());
+			Assert.Equal("Taro", Util.utilizer.GetComponent<GameSettings>().GetPlayerName());
+			Assert.Contains("[infobar InfoBar]\n  TxtLevel: 1\n  TxtCoin: 500\n  TxtDiamond: 5", game.Show());
+			Assert.Empty(EngineLoop.Exceptions);
+		}
+	}
+}
