@@ -59,10 +59,12 @@ public class MainMenuTests
 	}
 
 	// The tap that reaches the send/share button of the ranking row of that player.
-	static string SendButtonOf(TestGame game, string name)
+	internal static string SendButtonOf(TestGame game, string name)
 	{
 		List<GameObject> buttons = EngineLoop.AllObjects().FindAll(go => go.name == "BtnSend" && go.activeInHierarchy);
-		return "BtnSend#" + (buttons.FindIndex(b => b.transform.parent.GetComponent<UserItem>().Name == name) + 1);
+		int i = buttons.FindIndex(b => b.transform.parent.GetComponent<UserItem>().Name == name);
+		Assert.True(i >= 0, "no ranking row of " + name);
+		return "BtnSend#" + (i + 1);
 	}
 
 	[Fact]
@@ -109,7 +111,8 @@ public class MainMenuTests
 			kenji.Register(server);
 			using (TestGame game = aiko.ConnectOnTitle(new TestGame(facebookPlayer: aiko.Path, sharedServer: server)))
 			{
-				game.Do("wait 3", "tap " + SendButtonOf(game, "Kenji"), "wait 0.5");
+				game.Do("wait 3");
+				game.Do("tap " + SendButtonOf(game, "Kenji"), "wait 0.5");
 				string screen = game.Show();
 				Assert.Contains("TxtContent: Quest scroll sent! You got 100 coins.", screen);
 				Assert.Contains("TxtCoin: 600", screen);
@@ -134,7 +137,10 @@ public class MainMenuTests
 		{
 			kenji.Register(server);
 			using (TestGame game = aiko.ConnectOnTitle(new TestGame(facebookPlayer: aiko.Path, sharedServer: server)))
-				game.Do("wait 3", "tap " + SendButtonOf(game, "Kenji"), "wait 0.5");
+			{
+				game.Do("wait 3");
+				game.Do("tap " + SendButtonOf(game, "Kenji"), "wait 0.5");
+			}
 			using (TestGame game = kenji.ConnectOnTitle(new TestGame(facebookPlayer: kenji.Path, sharedServer: server)))
 				Assert.Contains("MailboxNotifNum: 1", game.Show());
 		}

@@ -127,4 +127,43 @@ public class SocialTests
 			Assert.Empty(EngineLoop.Exceptions);
 		}
 	}
+
+	[Fact]
+	public void TheMailboxListsQuestsFromFriendsWhichAreTakenOneOrAllAndSavedLeavingAnEmptyBox()
+	{
+		using (GameServerHost server = new GameServerHost())
+		using (FbPlayer kenji = new FbPlayer("fb_kenji", "Kenji"))
+		using (FbPlayer aiko = new FbPlayer("fb_aiko", "Aiko", kenji))
+		using (FbPlayer taro = new FbPlayer("fb_taro", "Taro", kenji))
+		{
+			kenji.Register(server);
+			foreach (FbPlayer friend in new[] { aiko, taro })
+				using (TestGame game = friend.ConnectOnTitle(new TestGame(facebookPlayer: friend.Path, sharedServer: server)))
+				{
+					game.Do("wait 3");
+					game.Do("tap " + MainMenuTests.SendButtonOf(game, "Kenji"), "wait 0.5");
+				}
+
+			using (TestGame game = kenji.ConnectOnTitle(new TestGame(facebookPlayer: kenji.Path, sharedServer: server)))
+			{
+				game.Do("tap BtnMailbox", "wait 1");
+				string screen = game.Show();
+				Assert.Contains("[popup pMailBox]\n  TxtNumItem: 2 items\n  TxtSubject: Aiko\n  TxtContent: Aiko sent you 1 quest scrolls.", screen);
+				Assert.Contains("TxtSubject: Taro", screen);
+
+				game.Do("tap BtnGetMail#1", "wait 1", "tap BtnConfirm", "wait 1");
+				Assert.Contains("TxtQuestNum: 6/5", game.Show());
+				Assert.Equal(1, EngineLoop.AllObjects().Count(go => go.name == "MailItem(Clone)"));
+				game.Do("tap BtnTakeAll", "wait 1", "tap BtnConfirm", "wait 2");
+				screen = game.Show();
+				Assert.DoesNotContain("pMailBox", screen);
+				Assert.DoesNotContain("MailboxNotifNum", screen);
+				Assert.Equal(7, PlayerPrefsX.GetIntArray("PlayerProperties")[8]);
+
+				game.Do("tap BtnMailbox", "wait 1");
+				Assert.Contains("[popup pMailBox]\n  TxtNoItems: No mail.\n  buttons: BtnBack", game.Show());
+				Assert.Empty(EngineLoop.Exceptions);
+			}
+		}
+	}
 }
