@@ -166,4 +166,62 @@ public class SocialTests
 			}
 		}
 	}
+
+	// The names listed in the invite popup, top down.
+	static string[] InviteRows(TestGame game)
+	{
+		return EngineLoop.AllObjects().Where(go => go.name == "InviteItem(Clone)" && go.activeInHierarchy)
+			.Select(go => go.transform.Find("TxtName").GetComponent<UILabel>().text).ToArray();
+	}
+
+	[Fact]
+	public void TheInviteListPagesAndSearchesTheFriendsAndAnInviteIsCountedByTheServer()
+	{
+		(string, string)[] friends = Enumerable.Range(1, 25).Select(i => ("fb_f" + i, i == 5 ? "Hanako" : "Friend " + i)).ToArray();
+		using (FbPlayer aiko = new FbPlayer("fb_aiko", "Aiko", friends))
+		using (TestGame game = aiko.ConnectOnTitle(new TestGame(facebookPlayer: aiko.Path)))
+		{
+			game.Do("tap BtnInvite", "wait 2");
+			Assert.Equal(friends.Take(20).Select(f => f.Item2), InviteRows(game));
+			Assert.Contains("PageIndex: 1/2", game.Show());
+			game.Do("tap BtnNext", "wait 1");
+			Assert.Equal(friends.Skip(20).Select(f => f.Item2), InviteRows(game));
+			Assert.Contains("PageIndex: 2/2", game.Show());
+
+			game.Do("type Input hana", "tap BtnSearch", "wait 1");
+			Assert.Equal(new[] { "Hanako" }, InviteRows(game));
+			game.Do("tap FriendList/BtnInvite#1", "wait 1");
+			Assert.Contains("TxtInvitedNum: 1", game.Show());
+			Assert.DoesNotContain("Hanako", InviteRows(game));
+
+			game.Do("tap BtnBack", "wait 2", "tap BtnInvite", "wait 2");
+			Assert.Contains("TxtInvitedNum: 1", game.Show());
+			Assert.Equal(friends.Select(f => f.Item2).Where(n => n != "Hanako").Take(20), InviteRows(game));
+			Assert.Empty(EngineLoop.Exceptions);
+		}
+	}
+
+	// Runs once the reward's data views exist: Rice2 (Prefabs/Object/Item, in ItemPackage) and MultiShuriken001
+	// (Prefabs/Object/Weapon, in WeaponPackage), which the shop issue writes.
+	[Fact(Skip = "needs the Rice2 item view and the MultiShuriken001 weapon view")]
+	public void TheInviteRewardsAtFiveTenTwentyAndThirtyInvitesAreGrantedOnceEachAndSaved()
+	{
+		(string, string)[] friends = Enumerable.Range(1, 31).Select(i => ("fb_f" + i, "Friend " + i)).ToArray();
+		using (FbPlayer aiko = new FbPlayer("fb_aiko", "Aiko", friends))
+		using (TestGame game = aiko.ConnectOnTitle(new TestGame(facebookPlayer: aiko.Path)))
+		{
+			game.Do("tap BtnInvite", "wait 2");
+			for (int invited = 1; invited <= 31; invited++)
+			{
+				game.Do("tap FriendList/BtnInvite#1", "wait 1");
+				Assert.Contains("TxtInvitedNum: " + invited, game.Show());
+				Assert.Equal(invited >= 5 ? 3 : 0, Util.utilizer.itemPackage.GetItem(BaseSupportItem.ItemIDs.Rice2).GetComponent<BaseSupportItem>().Stock);
+				Assert.Equal(invited >= 10 ? 5500 : 500, Util.utilizer.playerData.Coin);
+				Assert.Equal(invited >= 30 ? 35 : 5, Util.utilizer.playerData.Diamond);
+			}
+			Assert.Contains(Util.utilizer.playerData.PlayerWeapons.ToArray(), w => w.ID == BaseWeapon.WeaponID.MultiShuriken001);
+			Assert.Equal(new[] { 5500, 35 }, PlayerPrefsX.GetIntArray("PlayerProperties").Skip(1).Take(2));
+			Assert.Empty(EngineLoop.Exceptions);
+		}
+	}
 }
