@@ -224,4 +224,22 @@ public class SocialTests
 			Assert.Empty(EngineLoop.Exceptions);
 		}
 	}
+
+	[Fact]
+	public void TheServersNewsOpensInTheNoticeBoardOneItemPerEntryAndItsButtonClosesIt()
+	{
+		using (TestGame game = new TestGame().ToMainMenu())
+		{
+			game.Do("wait 1");
+			Assert.Contains("[popup pNoticeBoard]\n  TxtNoticeTitle: Welcome, ninja!\n  TxtNoticeContent: Send quest scrolls to your friends"
+				+ " from the ranking and get coins for each one.\n  TxtNoticeTitle: Invite rewards\n  TxtNoticeContent: Invite 20 friends"
+				+ " to get a special multi shuriken.\n  buttons: BtnClose", game.Show());
+			Assert.Equal(2, EngineLoop.AllObjects().Count(go => go.name == "NoticeItem(Clone)"));
+
+			game.Do("tap BtnClose", "wait 2");
+			Assert.DoesNotContain("pNoticeBoard", game.Show());
+			Assert.True(game.CanClick("MainMenu"));
+			Assert.Empty(EngineLoop.Exceptions);
+		}
+	}
 }
