@@ -9,6 +9,7 @@
 //   type NAME TEXT    types TEXT into the UIInput NAME and submits it
 //   slide NAME VALUE  moves the UISlider NAME to VALUE (0 to 1)
 //   pause / resume    the app goes to the background and comes back (OnApplicationPause)
+//   network off / on  the device loses its connection and gets it back
 //   quit              ends the program
 using System;
 using System.Collections.Generic;
@@ -43,6 +44,7 @@ namespace Host
 			log = options.LogPath == "-" ? Console.Error : new StreamWriter(options.LogPath ?? Path.Combine(options.DataPath, "game.log"), true) { AutoFlush = true };
 			UnityEngine.Debug.Out = log;
 			FB.LocalPlayerPath = options.FacebookPlayer;
+			Network.Connected = true;
 			EngineLoop.SceneBuilders[1] = BuildGameScene;
 			Scenes.BuildSplash();
 		}
@@ -131,6 +133,10 @@ namespace Host
 						float value;
 						if (words.Length < 3 || !float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out value)) return "usage: slide NAME VALUE";
 						return Slide(words[1], value);
+					case "network":
+						if (words.Length < 2 || words[1] != "on" && words[1] != "off") return "usage: network on|off";
+						Network.Connected = words[1] == "on";
+						return "";
 					case "pause": EngineLoop.SendToAll("OnApplicationPause", true); EngineLoop.SendToAll("OnApplicationFocus", false); return "";
 					case "resume": EngineLoop.SendToAll("OnApplicationFocus", true); EngineLoop.SendToAll("OnApplicationPause", false); return "";
 					case "quit": EngineLoop.SendToAll("OnApplicationQuit", null); Application.Quit(); return "";

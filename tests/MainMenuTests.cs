@@ -68,7 +68,7 @@ public class MainMenuTests
 	}
 
 	[Fact]
-	public void TheRankingTabsListThePlayersTheServerRanksWithTheBlankAvatarAndTheListIsCachedToTheRankFile()
+	public void TheRankingTabsListThePlayersTheServerRanksWithTheBlankAvatarAndTheRankFileShowsThemNextTimeOffline()
 	{
 		using (GameServerHost server = new GameServerHost())
 		using (FbPlayer kenji = new FbPlayer("fb_kenji", "Kenji"))
@@ -96,6 +96,16 @@ public class MainMenuTests
 				Assert.Equal(2, Rows(game).Count);
 
 				Assert.Contains("\"top_friends\"", File.ReadAllText(Path.Combine(game.DataPath, "fb_aiko_rank")));
+				Assert.Empty(EngineLoop.Exceptions);
+
+				// Next time, without a connection (so without Facebook), the list comes from the file.
+				game.Restart();
+				game.ToTitle();
+				game.Do("network off", "tap BtnStart");
+				Assert.True(game.Host.WaitUntil(() => game.CanClick("MainMenu"), 10f));
+				game.Do("wait 3");
+				Assert.False(FB.IsLoggedIn);
+				Assert.Equal(new[] { "1 Aiko 0", "2 Kenji 0" }, Rows(game));
 				Assert.Empty(EngineLoop.Exceptions);
 			}
 		}

@@ -1,7 +1,8 @@
 // Stand-in for Unity's static services: Time (simulated: fixed frames, timeScale scales deltaTime and WaitForSeconds,
 // realtimeSinceStartup runs unscaled), Input (touches and keys injected by the start), Screen, Application (Android, as
 // shipped; persistentDataPath from a setting; scene loading; Quit and OpenURL recorded), Debug (to a writer, with
-// Application.RegisterLogCallback), PlayerPrefs (a file under persistentDataPath), Network.player and AndroidJNI.
+// Application.RegisterLogCallback), PlayerPrefs (a file under persistentDataPath), Network.player (this machine's address, or
+// none while the device is offline) and AndroidJNI.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -258,6 +259,7 @@ namespace UnityEngine
 		{
 			get
 			{
+				if (!Network.Connected) return "0.0.0.0";
 				foreach (NetworkInterface ni in NetworkInterface.GetAllNetworkInterfaces())
 				{
 					if (ni.OperationalStatus != OperationalStatus.Up) continue;
@@ -271,6 +273,8 @@ namespace UnityEngine
 
 	public static class Network
 	{
+		/// <summary>Whether the device has a connection (the start's `network on|off`): without one the address is 0.0.0.0 and WWW fails.</summary>
+		public static bool Connected = true;
 		public static NetworkPlayer player { get { return new NetworkPlayer(); } }
 	}
 

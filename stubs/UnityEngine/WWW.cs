@@ -1,6 +1,7 @@
 // Stand-in for Unity's WWW and WWWForm: real HTTP through HttpClient (a GET, or a POST of the form's fields, url-encoded
 // as Unity sends them) and file:// reads. The request completes before the next frame. This machine reaches no outside
-// host, so an address that isn't this machine fails at once as an unreachable host would.
+// host, so an address that isn't this machine fails at once as an unreachable host would; while the device is offline
+// (Network.Connected) every request but a file read fails.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -78,6 +79,7 @@ namespace UnityEngine
 				body = File.ReadAllBytes(uri.LocalPath);
 				return;
 			}
+			if (!Network.Connected) { error = "Cannot connect to destination host"; return; }
 			if (!uri.IsLoopback) { error = "Could not resolve host: " + uri.Host; return; }
 			HttpRequestMessage request = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, uri);
 			if (postData != null)
