@@ -167,6 +167,22 @@ public class SocialTests
 		}
 	}
 
+	[Fact]
+	public void OfflineTheMailboxIsAnEmptyBoxThatItsBackButtonCloses()
+	{
+		using (TestGame game = new TestGame().ToTitle())
+		{
+			game.Do("network off", "tap BtnStart");
+			Assert.True(game.Host.WaitUntil(() => game.CanClick("MainMenu"), 10f));
+			game.Do("tap BtnMailbox", "wait 1");
+			Assert.Contains("[popup pMailBox]\n  TxtNoItems: No mail.\n  buttons: BtnBack", game.Show());
+			game.Do("tap BtnBack", "wait 2");
+			Assert.DoesNotContain("pMailBox", game.Show());
+			Assert.True(game.CanClick("MainMenu"));
+			Assert.Empty(EngineLoop.Exceptions);
+		}
+	}
+
 	// The names listed in the invite popup, top down.
 	static string[] InviteRows(TestGame game)
 	{

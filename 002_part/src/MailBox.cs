@@ -35,7 +35,7 @@ public class MailBox : BasicScreen
 		
 		txtNumItem = Util.utilizer.FindChildByName(this.transform, "TxtNumItem").gameObject;
 		string textNum = LanguageManager.Instance.GetTextValue("message.count_mail_item");
-		textNum = textNum.Replace("[quantity]", usersSendQuest.Count.ToString());
+		textNum = textNum.Replace("[quantity]", (usersSendQuest != null ? usersSendQuest.Count : 0).ToString());
 		txtNumItem.GetComponent<UILabel>().text = textNum;
 		
 		mClippedPannelInbox = Util.utilizer.FindChildByName(this.transform, "ClippedPanelInbox").gameObject;
