@@ -72,7 +72,8 @@ namespace UnityEngine
 
 		void Fetch(byte[] postData, Dictionary<string, string> headers)
 		{
-			Uri uri = new Uri(url);
+			Uri uri;
+			if (!Uri.TryCreate(url, UriKind.Absolute, out uri) || uri.IsFile != url.StartsWith("file:", StringComparison.OrdinalIgnoreCase)) { error = "<url> malformed"; return; }
 			if (uri.IsFile)
 			{
 				if (!File.Exists(uri.LocalPath)) { error = "Couldn't open file " + uri.LocalPath; return; }
