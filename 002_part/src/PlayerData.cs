@@ -735,6 +735,7 @@ public class PlayerData : MonoBehaviour {
         PlayerWeapon newWeapon = (PlayerWeapon)ScriptableObject.CreateInstance("PlayerWeapon");
         newWeapon.ID = weapon.GetComponent<BaseWeapon>().weaponId;
         newWeapon.Level = weapon.GetComponent<BaseWeapon>().Level;
+        newWeapon.BonusStats = weapon.GetComponent<BaseWeapon>().BonusStats;
 
         for (int i = 0; i < PlayerWeapons.size; i ++)
         {

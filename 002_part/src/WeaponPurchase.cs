@@ -306,7 +306,6 @@ public class WeaponPurchase : BasePopupConfirm
 		WWW www = Util.Execute(form, this.gameObject);
 		yield return www;
 		if (Util.checkRequest(www, this.gameObject)) {
-			Util.utilizer.playerData.UpdatePlayerWeapons(weapon);
 			if (caller.GetComponent<ItemInfoBoard>() != null) {
 				caller.GetComponent<ItemInfoBoard>().lastClickedItem.SendMessage("ShowPurchaseEffect", SendMessageOptions.DontRequireReceiver);
 			}
@@ -336,8 +335,9 @@ public class WeaponPurchase : BasePopupConfirm
 			}
 
 #endregion
-			// Level goes up after the new bonuses are stored, and the save follows so both persist
-			// together.
+			// The player's weapon is added and saved once the new bonuses are stored, so both
+			// persist together.
+			Util.utilizer.playerData.UpdatePlayerWeapons(weapon);
 			weapon.GetComponent<BaseWeapon>().LevelUp(1);
 			gameSettings.SavePlayerProperties();
 			//------ tracking

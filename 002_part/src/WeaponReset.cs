@@ -376,7 +376,6 @@ public class WeaponReset : BasePopupConfirm
 		yield return www;
         if (Util.checkRequest(www, this.gameObject))
         {
-            Util.utilizer.playerData.UpdatePlayerWeapons(weapon);
             GameSettings gameSettings = Util.utilizer.GetComponent<GameSettings>();
             IDictionary response = (IDictionary)Json.Deserialize(www.text);
             IList dat = (IList)response["dat"];
@@ -397,6 +396,7 @@ public class WeaponReset : BasePopupConfirm
                     weapon.GetComponent<BaseWeapon>().BonusStats[j] = stat;
                 }
             }
+            Util.utilizer.playerData.UpdatePlayerWeapons(weapon);
             weapon.GetComponent<BaseWeapon>().LevelUp(1);
             
 			gameSettings.SavePlayerProperties();
