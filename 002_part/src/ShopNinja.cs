@@ -109,7 +109,7 @@ public class ShopNinja : BasicScreen {
 	void OnBackClicked (GameObject go) {
 		if (CanClick) {
             GoogleAnalytics.instance.TrackSession(false);
-			Util.utilizer.switchScreen(go, BasicScreen.ScreenID.Generic);
+			Util.utilizer.switchScreen(go, BasicScreen.ScreenID.Generic, true);
 		}
 	}
 
@@ -407,6 +407,6 @@ public class ShopNinja : BasicScreen {
 	}
 
 	void switchBack () {
-		Util.utilizer.switchScreen(gameObject, BasicScreen.ScreenID.Generic);
+		Util.utilizer.switchScreen(gameObject, BasicScreen.ScreenID.Generic, true);
 	}
 }
