@@ -219,7 +219,7 @@ public class SocialTests
 
 	// Runs once the reward's data views exist: Rice2 (Prefabs/Object/Item, in ItemPackage) and MultiShuriken001
 	// (Prefabs/Object/Weapon, in WeaponPackage), which the shop issue writes.
-	[Fact(Skip = "needs the Rice2 item view and the MultiShuriken001 weapon view")]
+	[Fact]
 	public void TheInviteRewardsAtFiveTenTwentyAndThirtyInvitesAreGrantedOnceEachAndSaved()
 	{
 		(string, string)[] friends = Enumerable.Range(1, 31).Select(i => ("fb_f" + i, "Friend " + i)).ToArray();
