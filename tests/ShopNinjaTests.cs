@@ -9,6 +9,51 @@ public class ShopNinjaTests
 		Assert.True(text.Contains(part), "missing \"" + part + "\" in:\n" + text);
 	}
 
+	static string Icon(TestGame game, string screen)
+	{
+		return game.Host.Find(screen + "(Clone)/SprtCharacterIcon").GetComponent<UISprite>().spriteName;
+	}
+
+	// Back and Select go back through switchScreen(Generic, true), whose getScreen loads the Battle view; Prepare shows
+	// the icon. Runs once Prefabs/UI/Battle and Prefabs/UI/Prepare (the battle issue) are in (it passes with them).
+	[Fact(Skip = "needs the Battle and Prepare views")]
+	public void PrevAndNextCycleTheNinjasBuyingOneSpendsTheDiamondsSelectMakesItThePlayersAndBackReturnsToTheScreenItCameFrom()
+	{
+		using (TestGame game = new TestGame())
+		{
+			game.ToMainMenu();
+			ShopTests.Earn(game, 5);	// 55 diamonds
+			game.Do("tap BtnClose", "wait 1", "tap BtnChangeNinja", "wait 3");
+			string shop = game.Show();
+			Has(shop, "[screen ShopNinja]\n  TxtDiamond: 55\n  TxtDesc: An apprentice ninja.\n  buttons: BtnBack BtnDiamondPlus BtnPrev BtnNext");
+			game.Do("tap BtnNext", "wait 1");
+			Has(game.Show(), "TxtDesc: A ninja with a nose for treasure. Earns extra coins.\n  TxtBonusStat1: +20\n  TxtCost: 50\n  buttons: BtnBack BtnDiamondPlus BtnPrev BtnNext BtnBuy");
+			game.Do("tap BtnNext", "wait 1", "tap BtnNext", "wait 1");
+			Has(game.Show(), "TxtDesc: An apprentice ninja.");
+			game.Do("tap BtnPrev", "wait 1");
+			Has(game.Show(), "TxtDesc: A fierce ninja. Deals extra damage.\n  TxtBonusStat1: +20\n  TxtCost: 80");
+			game.Do("tap BtnPrev", "wait 1", "tap BtnBuy", "wait 1");
+			Has(game.Show(), "[popup pGenericConfirm]\n  TxtMessage: ");
+			game.Do("tap BtnConfirm", "wait 2");
+			Assert.Equal(5, Util.utilizer.playerData.Diamond);
+			Assert.Equal(new[] { 0, 1 }, PlayerPrefsX.GetIntArray("PlayerCharacterIDs"));
+			Has(game.Show(), "TxtDiamond: 5\n  TxtDesc: A ninja with a nose for treasure. Earns extra coins.");
+			Has(game.Show(), "buttons: BtnBack BtnDiamondPlus BtnPrev BtnNext BtnSelect");
+
+			game.Do("tap BtnSelect", "wait 3");
+			Assert.Equal(new[] { 1 }, PlayerPrefsX.GetIntArray("CharacterID"));
+			Assert.True(game.CanClick("MainMenu"), game.Show());
+			Assert.Equal("icon_takara", Icon(game, "MainMenu"));
+
+			game.Do("tap BtnStartQuest", "wait 3");
+			Assert.Equal("icon_takara", Icon(game, "Prepare"));
+			game.Do("tap BtnChangeNinja", "wait 3", "tap BtnBack", "wait 3");
+			Assert.True(game.CanClick("Prepare"), game.Show());
+			Assert.Null(game.Host.Find("ShopNinja(Clone)"));
+			Assert.Empty(EngineLoop.Exceptions);
+		}
+	}
+
 	// No button in the code opens the luxury shop (code-notes-B §3.14): the test switches to it by its screen id from
 	// the shop, as the code's own switchScreen would, which is its only way in.
 	[Fact]
