@@ -10,6 +10,12 @@
 //   slide NAME VALUE  moves the UISlider NAME to VALUE (0 to 1)
 //   pause / resume    the app goes to the background and comes back (OnApplicationPause)
 //   network off / on  the device loses its connection and gets it back
+//   touch A           a finger down at A in one frame and lifted there in the next (the battle's touch)
+//   swipe A B [SEC]   a finger down at A, moved frame by frame toward B and lifted at B SEC seconds of simulated
+//                     time later (default 0.4; the battle throws on 50 or more units in 0.01 to 1.5 s, faster for a
+//                     shorter swipe time). A and B are screen points "x,y" (pixels, origin bottom-left, 800x1200 by
+//                     default) or names of active objects as for tap (their screen point through the UI camera; a
+//                     named B is followed while it moves, and may turn active after the finger went down)
 //   quit              ends the program
 using System;
 using System.Collections.Generic;
@@ -137,6 +143,8 @@ namespace Host
 						if (words.Length < 2 || words[1] != "on" && words[1] != "off") return "usage: network on|off";
 						Network.Connected = words[1] == "on";
 						return "";
+					case "touch": return words.Length > 1 ? Touch(words[1]) : "usage: touch A";
+					case "swipe": return words.Length > 2 ? Swipe(words[1], words[2]) : "usage: swipe A B [SECONDS]";
 					case "pause": EngineLoop.SendToAll("OnApplicationPause", true); EngineLoop.SendToAll("OnApplicationFocus", false); return "";
 					case "resume": EngineLoop.SendToAll("OnApplicationFocus", true); EngineLoop.SendToAll("OnApplicationPause", false); return "";
 					case "quit": EngineLoop.SendToAll("OnApplicationQuit", null); Application.Quit(); return "";
@@ -175,6 +183,64 @@ namespace Host
 			if (c == null || !c.enabled) return "tap: " + name + " can't be touched (no enabled collider)";
 			UICamera.Tap(go);
 			return "";
+		}
+
+		// A screen point: "x,y" in pixels, or the screen point of the named active object through the UI camera.
+		bool ScreenPoint(string spec, out Vector2 point)
+		{
+			point = Vector2.zero;
+			string[] xy = spec.Split(',');
+			float x, y;
+			if (xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x) && float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y))
+			{
+				point = new Vector2(x, y);
+				return true;
+			}
+			GameObject go = Find(spec);
+			Camera cam = UICamera.mainCamera;
+			if (go == null || cam == null) return false;
+			Vector3 p = cam.WorldToScreenPoint(go.transform.position);
+			point = new Vector2(p.x, p.y);
+			return true;
+		}
+
+		const int FingerId = 0;
+
+		void Finger(TouchPhase phase, Vector2 at, Vector2 from)
+		{
+			Input.QueueTouch(new UnityEngine.Touch { fingerId = FingerId, phase = phase, position = at, deltaPosition = at - from, deltaTime = EngineLoop.FrameTime, tapCount = 1 });
+			Step();
+		}
+
+		string Touch(string spec)
+		{
+			Vector2 at;
+			if (!ScreenPoint(spec, out at)) return "touch: no screen point or active object " + spec;
+			Finger(TouchPhase.Began, at, at);
+			Finger(TouchPhase.Ended, at, at);
+			return "";
+		}
+
+		string Swipe(string from, string rest)
+		{
+			string[] parts = rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			float seconds = 0.4f;
+			if (parts.Length > 1 && !float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) return "usage: swipe A B [SECONDS]";
+			Vector2 a, b = Vector2.zero;
+			if (!ScreenPoint(from, out a)) return "swipe: no screen point or active object " + from;
+			bool found = false;
+			Vector2 last = a;
+			Finger(TouchPhase.Began, a, a);
+			int frames = Math.Max(1, (int)Math.Round(seconds / EngineLoop.FrameTime));
+			for (int i = 1; i <= frames; i++)
+			{
+				Vector2 now;
+				if (ScreenPoint(parts[0], out now)) { b = now; found = true; }
+				Vector2 at = found ? a + (b - a) * ((float)i / frames) : a;
+				Finger(i < frames ? TouchPhase.Moved : TouchPhase.Ended, at, last);
+				last = at;
+			}
+			return found ? "" : "swipe: no screen point or active object " + parts[0];
 		}
 
 		string Key(string key)

@@ -14,7 +14,7 @@ public static class Program
 			return 2;
 		}
 		GameHost game = new GameHost(options);
-		Console.WriteLine("started: the splash screen is up; type commands (tap NAME, wait SECONDS, show, key Escape, quit)");
+		Console.WriteLine("started: the splash screen is up; type commands (tap NAME, wait SECONDS, show, key Escape, touch A, swipe A B, quit)");
 		string line;
 		while (!game.Ended && (line = Console.ReadLine()) != null)
 		{
