@@ -876,7 +876,6 @@ public class Battle : BasicScreen
             IList dat = (IList) data["dat"];
             
             if (dat != null && dat.Count > 0) {
-                System.Array.Resize<GameObject>(ref GetComponent<UIPopUp>().Effects, dat.Count);
                 bonusData = string.Empty;
                 bonusData += www.text;
                 yield return null;
