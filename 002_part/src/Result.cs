@@ -456,10 +456,10 @@ public class Result : BasicScreen
                     int eventValue = System.Convert.ToInt32(dataObj["value"].ToString());
                     switch (eventID)
                     {
-                        case EVENT_COIN:
+                        case EVENT_EXP:
                             showEventExpIncrement(eventValue);
                             break;
-                        case EVENT_EXP:
+                        case EVENT_COIN:
                             break;
                     }
                 }
@@ -512,13 +512,13 @@ public class Result : BasicScreen
 
                 EventContent1.GetComponent<UILabel>().text = contentText;
 
-                if(eventID == EVENT_EXP)
+                if(eventID == EVENT_COIN)
                 {
                     TypeEvent1.GetComponent<UISprite>().spriteName = "coins";
                     TypeEvent1.GetComponent<UISprite>().MakePixelPerfect();
                 }
 
-                showEventCoinIncrement(System.Convert.ToInt32(contentText));
+                if(eventID == EVENT_COIN) showEventCoinIncrement(System.Convert.ToInt32(contentText));
             }
         }
         else if(eventsData.Count == 2)
@@ -530,11 +530,11 @@ public class Result : BasicScreen
                 string contentText = dataObj["value"].ToString();
                 switch (eventID)
                 {
-                    case EVENT_COIN:
+                    case EVENT_EXP:
                         NGUITools.SetActiveSelf(Event1, true);
                         EventContent1.GetComponent<UILabel>().text = contentText;
                         break;
-                    case EVENT_EXP:
+                    case EVENT_COIN:
                         NGUITools.SetActiveSelf(Event2, true);
                         EventContent2.GetComponent<UILabel>().text = contentText;
                         showEventCoinIncrement(System.Convert.ToInt32(contentText));
