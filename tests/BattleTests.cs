@@ -10,10 +10,15 @@ public class BattleTests
 {
 	static Battle Battle { get { return Util.utilizer.goTargetScreen.GetComponent<Battle>(); } }
 
-	// Main menu → Prepare → Battle: the level selector is up and takes clicks.
+	// Start → main menu → Prepare → Battle: the level selector is up and takes clicks.
 	static void EnterBattle(TestGame game)
 	{
 		game.ToMainMenu();
+		ToBattle(game);
+	}
+
+	static void ToBattle(TestGame game)
+	{
 		game.Do("wait 1", "tap BtnStartQuest");
 		Assert.True(game.Host.WaitUntil(() => game.CanClick("Prepare") && game.Host.Find("BtnBattle").GetComponent<UIEventListener>() != null, 5f), game.Show());
 		game.Do("tap BtnBattle");
@@ -248,6 +253,37 @@ public class BattleTests
 			Assert.Equal(504, properties[1]);	// coins
 			Assert.Equal(4, properties[8]);	// quest scrolls
 			Assert.Equal(new[] { 100, 1, 4 }, PlayerPrefsX.GetIntArray("PlayerRecords").Take(3));	// best score, kills, coins
+			Assert.True(game.Host.WaitUntil(() => game.CanClick("Result"), 5f), game.Show());
+			Assert.Empty(EngineLoop.Exceptions);
+		}
+	}
+
+	[Fact]
+	public void WithARevivalStoneTheContinuePopupRevivesWithFullHPAndUsesTheStoneAndTheNextDeathEndsTheBattle()
+	{
+		using (TestGame game = new TestGame())
+		{
+			game.ToMainMenu();
+			ShopTests.ToShop(game);
+			game.Do("tap BtnShopItem", "wait 3", "tap ShopItem(Clone)#10", "wait 1", "tap BtnBuy", "wait 1", "tap BtnConfirm", "wait 2");	// a revival stone, 2 diamonds
+			Assert.Equal(new[] { 10 }, PlayerPrefsX.GetIntArray("PlayerItemsInUse"));
+			game.Do("tap BtnBack");
+			Assert.True(game.Host.WaitUntil(() => game.CanClick("MainMenu"), 5f), game.Show());
+			ToBattle(game);
+			StartFirstStage(game);
+
+			Assert.True(game.Host.WaitUntil(() => Battle.Over, 200f), game.Show());
+			Assert.True(game.Host.WaitUntil(() => game.CanClick("pContinueConfirm"), 3f), game.Show());
+			Assert.Contains("[popup pContinueConfirm]\n  TxtTitle: Use a [36FF24]Revival Stone[-] to continue?\n  buttons: BtnQuit BtnContinue", game.Show());
+			game.Do("tap BtnContinue");
+			Assert.Equal(Util.utilizer.playerData.HP, Battle.PlayerHP);
+			Assert.Equal(0, PlayerPrefsX.GetIntArray("PlayerItemStock")[9]);
+			Assert.Equal(0, Util.utilizer.playerData.ItemsInUse.size);
+			Assert.True(game.Host.WaitUntil(() => !Battle.Over, 3f));
+			Assert.DoesNotContain("pContinueConfirm", game.Show());
+
+			Assert.True(game.Host.WaitUntil(() => Battle.Over, 200f), game.Show());
+			TouchGameOver(game);
 			Assert.True(game.Host.WaitUntil(() => game.CanClick("Result"), 5f), game.Show());
 			Assert.Empty(EngineLoop.Exceptions);
 		}
