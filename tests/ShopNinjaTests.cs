@@ -15,8 +15,8 @@ public class ShopNinjaTests
 	}
 
 	// Back and Select go back through switchScreen(Generic, true), whose getScreen loads the Battle view; Prepare shows
-	// the icon. Runs once Prefabs/UI/Battle and Prefabs/UI/Prepare (the battle issue) are in (it passes with them).
-	[Fact(Skip = "needs the Battle and Prepare views")]
+	// the icon.
+	[Fact]
 	public void PrevAndNextCycleTheNinjasBuyingOneSpendsTheDiamondsSelectMakesItThePlayersAndBackReturnsToTheScreenItCameFrom()
 	{
 		using (TestGame game = new TestGame())
