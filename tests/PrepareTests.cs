@@ -222,4 +222,26 @@ public class PrepareTests
 			Assert.Empty(EngineLoop.Exceptions);
 		}
 	}
+	// Scrolls bought above 5 are the player's: the time-away credit (Prepare's, and the main menu's behind Back) adds
+	// nothing to them and takes none away.
+	[Fact]
+	public void TheTimeAwayCreditLeavesScrollsBoughtAboveFive()
+	{
+		using (TestGame game = AtMainMenu(new TestGame()))
+		{
+			SavedQuests(game, 4);
+			ToPrepare(game);
+			game.Do("tap BtnPlus", "wait 1", "tap ConsumableItem(Clone)#1", "wait 1", "tap BtnConfirm", "wait 2");	// 2 scrolls
+			Has(game.Show(), "TxtQuestNum: 6/5");
+
+			game.Do("tap BtnChangeNinja", "wait 1300", "tap BtnBack");
+			Assert.True(game.Host.WaitUntil(() => game.CanClick("Prepare"), 5f), game.Show());
+			Has(game.Show(), "TxtQuestNum: 6/5");
+			game.Do("wait 1", "tap BtnBack");
+			Assert.True(game.Host.WaitUntil(() => game.CanClick("MainMenu"), 5f), game.Show());
+			Has(game.Show(), "TxtQuestNum: 6/5");
+			Assert.Equal(6, Util.utilizer.playerData.MyQuests);
+			Assert.Empty(EngineLoop.Exceptions);
+		}
+	}
 }

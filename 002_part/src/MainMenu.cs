@@ -156,8 +156,8 @@ public class MainMenu : BasicScreen
 		if ( quests > 0 )
 		{
 			// The refill is capped so MyQuests never passes MAX_QUEST. Example: holding 4 with 3
-			// earned adds only 1.
-			int min = MAX_QUEST-Util.utilizer.playerData.MyQuests;
+			// earned adds only 1, and holding more than MAX_QUEST (bought) adds none.
+			int min = Mathf.Max(0, MAX_QUEST-Util.utilizer.playerData.MyQuests);
 			if(quests > min){
 				quests = min;
 			}

@@ -525,9 +525,8 @@ public class Prepare : BasicScreen {
 
 		if (quest > 0)
 		{
-			// If MyQuests is already at or above MAX_QUEST this is zero or negative, and the cap
-			// can make quest negative too.
-			int emptySlot = MAX_QUEST - Util.utilizer.playerData.MyQuests;
+			// No room once MyQuests is at or above MAX_QUEST: scrolls bought above it are kept.
+			int emptySlot = Mathf.Max(0, MAX_QUEST - Util.utilizer.playerData.MyQuests);
 
 			if (quest > emptySlot)
 			{
