@@ -12,6 +12,8 @@ namespace UnityEngine
 	{
 		static readonly List<GameObject> objects = new List<GameObject>();
 		static readonly List<Component> tracked = new List<Component>();
+		// The scripts still waiting for their Start, and those that take a per-frame message (FixedUpdate, Update, ...).
+		static readonly List<MonoBehaviour> unstarted = new List<MonoBehaviour>(), framed = new List<MonoBehaviour>();
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		static readonly List<InvokeCall> invokes = new List<InvokeCall>();
 		static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
@@ -37,7 +39,7 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			foreach (GameObject go in objects.ToArray()) { go.destroyed = true; foreach (Component c in go.components) c.destroyed = true; }
-			objects.Clear(); tracked.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
+			objects.Clear(); tracked.Clear(); unstarted.Clear(); framed.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
 			SceneBuilders.Clear(); Exceptions.Clear();
 			pendingLevel = -1; pendingLoad = null; QuitRequested = false; LoadedLevel = 0;
 			// A restart never goes back in time: it starts no earlier than the last run's simulated clock had reached.
@@ -49,7 +51,14 @@ namespace UnityEngine
 		}
 
 		internal static void AddObject(GameObject go) { objects.Add(go); }
-		internal static void Track(Component c) { tracked.Add(c); }
+		internal static void Track(Component c)
+		{
+			tracked.Add(c);
+			MonoBehaviour mb = c as MonoBehaviour;
+			if (mb == null) return;
+			unstarted.Add(mb);
+			if (Messages.FrameMask(mb) != 0) framed.Add(mb);
+		}
 		internal static IEnumerable<GameObject> SceneObjects()
 		{
 			foreach (GameObject go in objects.ToArray()) if (!go.destroyed) yield return go;
@@ -104,10 +113,11 @@ namespace UnityEngine
 
 		static void RunStarts()
 		{
-			foreach (Component c in tracked.ToArray())
+			foreach (MonoBehaviour mb in unstarted.ToArray())
 			{
-				MonoBehaviour mb = c as MonoBehaviour;
-				if (mb == null || mb.started || mb.destroyed || !mb.enabled || !mb.gameObject.activeInHierarchy) continue;
+				if (mb.destroyed) { unstarted.Remove(mb); continue; }
+				if (!mb.enabled || !mb.gameObject.activeInHierarchy) continue;
+				unstarted.Remove(mb);
 				mb.started = true;
 				Messages.Invoke(mb, "Start", null, false);
 			}
@@ -115,10 +125,9 @@ namespace UnityEngine
 
 		static void CallAll(string message, int bit)
 		{
-			foreach (Component c in tracked.ToArray())
+			foreach (MonoBehaviour mb in framed.ToArray())
 			{
-				MonoBehaviour mb = c as MonoBehaviour;
-				if (mb == null || (Messages.FrameMask(mb) & bit) == 0) continue;
+				if ((Messages.FrameMask(mb) & bit) == 0) continue;
 				if (!mb.started || mb.destroyed || !mb.enabled || !mb.gameObject.activeInHierarchy) continue;
 				Messages.Invoke(mb, message, null, false);
 			}
@@ -251,6 +260,7 @@ namespace UnityEngine
 		static void Forget(Component c)
 		{
 			tracked.Remove(c);
+			if (c is MonoBehaviour) { unstarted.Remove((MonoBehaviour)c); framed.Remove((MonoBehaviour)c); }
 			MonoBehaviour mb = c as MonoBehaviour;
 			if (mb != null) { StopCoroutinesOf(mb, null); CancelInvoke(mb, null); }
 			Physics.Forget(c);
