@@ -3,11 +3,15 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The bonus stage (issue 18), from the start: a saved game (written between two
+// The bonus stage and the treasure chest (issue 18), from the start: a saved game past the checkpoint (written between two
 // sessions as GameSettings writes it) → main menu → Prepare → Battle's level selector.
 public class BonusTests
 {
 	internal static Battle Battle { get { return Util.utilizer.goTargetScreen.GetComponent<Battle>(); } }
+
+	// The exp of level 100 (PlayerData.GetExpAtLevel): 4360 HP and 3x attack, so stage 5's enemies fall to one or a few
+	// shurikens as they come.
+	internal const int Level100Exp = 77839200;
 
 	/// <summary>A saved game: stages passed, the battle tutorial done and the exp given, sent to the server as exp added
 	/// since the last sync (method 2) when the next session starts; then that session's main menu.</summary>
@@ -37,6 +41,33 @@ public class BonusTests
 	{
 		Vector3 p = UICamera.mainCamera.WorldToScreenPoint(target.transform.position);
 		Assert.Equal("", game.Do("swipe 400,100 " + (int)p.x + "," + (int)p.y));
+	}
+
+	/// <summary>Runs the stage until the condition holds, throwing at every enemy in place as it comes.</summary>
+	internal static bool FightUntil(TestGame game, System.Func<bool> condition, float seconds)
+	{
+		for (float t = 0f; t < seconds; t += 0.4f)
+		{
+			if (condition()) return true;
+			BaseEnemy enemy = Object.FindObjectsOfType(typeof(BaseEnemy)).Cast<BaseEnemy>()
+				.FirstOrDefault(e => e.CanBeHit && e.CurrentHP > 0 && e.GetComponent<iTween>() == null);
+			if (enemy != null && !Battle.Over) ThrowAt(game, enemy);
+			else game.Do("wait 0.4");
+		}
+		return condition();
+	}
+
+	/// <summary>From the level selector, the checkpoint of stage 5 (the saved game passed stage 4), fought through to
+	/// its boss, the treasure chest: it takes hits once its intro is over and its clock runs.</summary>
+	internal static TreasureChest ToTreasureChest(TestGame game)
+	{
+		game.Do("tap BtnStagePorter");
+		Assert.True(game.Host.WaitUntil(() => game.Show().Contains("TxtStageLevel: 5"), 6f), game.Show());
+		Assert.True(FightUntil(game, () => Battle.IsBossPart, 100f), game.Show());
+		TreasureChest chest = null;
+		Assert.True(game.Host.WaitUntil(() => (chest = (TreasureChest)Object.FindObjectOfType(typeof(TreasureChest))) != null && chest.CanBeHit, 15f), game.Show());
+		Assert.False(Battle.Over);
+		return chest;
 	}
 
 	/// <summary>The seconds a clock shows, in the unit it counts.</summary>
@@ -123,6 +154,46 @@ public class BonusTests
 			Assert.True(game.Host.WaitUntil(() => game.CanClick("Result"), 5f), game.Show());
 			Assert.Contains("TxtKills: " + killed.Count + "\n  TxtBoss: 0\n  TxtCoins: " + coins, game.Show());
 			Assert.Equal(new[] { 5 }, PlayerPrefsX.GetIntArray("StagePassed"));
+			Assert.Empty(EngineLoop.Exceptions);
+		}
+	}
+
+	// The chest of stage 5 (TreasureChest.json: HP 25, CoinDrop 100, DiamondDropRate 1000, 10 s) grown to stage 5
+	// (BaseEnemy.Grow(20)): 75 HP, 160 coins, 160 exp, a sure diamond. The clock running out first: BattleComponentTests.
+	[Fact]
+	public void TheTreasureChestOfStage5ComesWithItsCountdownAndBreakingItInTimeGivesItsRewardStopsTheClockAndStage6Begins()
+	{
+		using (TestGame game = new TestGame())
+		{
+			SavedPlayer(game, 4, Level100Exp);
+			ToLevelSelector(game);
+			TreasureChest chest = ToTreasureChest(game);
+			Assert.Equal(75, chest.CurrentHP);
+			Assert.Null(game.Host.Find("Popup"));	// Bonus Stage, Ready, Go are over
+			DigitalClock clock = Battle.Clock;
+			Assert.True(clock.gameObject.activeInHierarchy);
+			Assert.Equal(DigitalClock.Units.second, clock.TimeUnit);
+			Assert.InRange(Shown(clock), 9, 10);
+			int coins = Battle.Coin, diamonds = Battle.Diamond, exp = Battle.ExpGained, score = Battle.Score;
+
+			ThrowAt(game, chest);
+			Assert.True(game.Host.WaitUntil(() => chest.CurrentHP == 45, 1f), chest.CurrentHP.ToString());	// 10 x 3.0 a shuriken
+			Assert.NotNull(chest.GetComponent<iTween>());	// it shakes when hit
+			for (int i = 0; i < 5 && chest.CurrentHP > 0; i++) ThrowAt(game, chest);
+			Assert.True(game.Host.WaitUntil(() => Battle.Bosses == 1, 1f));
+			Assert.Equal(coins + 160, Battle.Coin);
+			Assert.Equal(diamonds + 1, Battle.Diamond);
+			Assert.Equal(exp + 160, Battle.ExpGained);
+			Assert.Equal(score + 1000, Battle.Score);
+			Assert.Equal("treasure_chest1", Avatar(chest));	// broken open
+			int left = Shown(clock);
+			Assert.True(left > 0);
+			Assert.True(game.Host.WaitUntil(() => !clock.gameObject.activeInHierarchy, 1f));	// stopped and put away
+			Assert.Equal(left, Shown(clock));
+
+			Assert.True(game.Host.WaitUntil(() => game.Show().Contains("TxtStageLevel: 6"), 6f), game.Show());
+			Assert.Equal(6, Battle.StageLevel);
+			Assert.False(Battle.Over);
 			Assert.Empty(EngineLoop.Exceptions);
 		}
 	}

@@ -220,7 +220,7 @@ public class TreasureChest : BaseEnemy
 	}
 
 	void OnTriggerEnter (Collider collider) {
-		if (collider.GetComponent<BaseWeapon>() != null && collider.GetComponent<BaseItem>().ItemType == BaseItem.ItemTypes.EnemyWeapon && CanBeHit) {
+		if (collider.GetComponent<BaseWeapon>() != null && collider.GetComponent<BaseItem>().ItemType == BaseItem.ItemTypes.AllyWeapon && CanBeHit) {
 			iTween.ShakePosition (gameObject, iTween.Hash ("time", 1, "x", 2, "y", 2, "islocal", true));
 		}
 	}
