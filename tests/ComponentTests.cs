@@ -57,4 +57,21 @@ public class ComponentTests
 			Assert.Empty(EngineLoop.Exceptions);
 		}
 	}
+
+	[Fact]
+	public void TheTitlesLogoFadesInAndTheMainMenusQuestButtonShakes()
+	{
+		using (TestGame game = new TestGame())
+		{
+			game.ToTitle();
+			Assert.Equal(1f, game.Host.Find("SprtLogo").GetComponent<UISprite>().alpha);
+			game.Do("tap BtnStart");
+			Assert.True(game.Host.WaitUntil(() => game.CanClick("MainMenu"), 10f));
+			Transform quest = game.Host.Find("BtnStartQuest").transform;
+			float[] angles = Enumerable.Range(0, 60).Select(i => { game.Host.Step(); float z = quest.localEulerAngles.z; return z > 180f ? z - 360f : z; }).ToArray();
+			Assert.InRange(angles.Max(), 5f, 5.7f);	// 5 degrees plus a eighth to an eleventh of it, each way
+			Assert.InRange(angles.Min(), -5.7f, -5f);
+			Assert.Empty(EngineLoop.Exceptions);
+		}
+	}
 }
