@@ -141,6 +141,30 @@ public class WeaponTests
 	}
 
 	[Fact]
+	public void ShurikenSplitStopsAtTheEnemyAndBreaksIntoEightHalfDamagePiecesThatFlyOutAllRoundAndSpareIt()
+	{
+		using (TestGame game = new TestGame())
+		{
+			Fight(game, BaseWeapon.WeaponID.ShurikenSplit8);
+			BaseEnemy twin = Next(game, "RangedNinja1(Clone)");
+			ThrowAt(game, twin);
+			Assert.True(game.Host.WaitUntil(() => twin.CurrentHP < 19, 1f));
+			Assert.Equal(3, twin.CurrentHP);	// 19 - 16
+			Shuriken[] pieces = Thrown<Shuriken>("Shuriken");
+			Assert.Equal(8, pieces.Length);
+			Assert.All(pieces, p => Assert.Equal(8, p.Damage));	// half of 16
+			Assert.Single(pieces.Select(p => p.transform.position).Distinct());	// where the shuriken split
+			game.Do("wait 0.3");
+			Assert.Equal(3, twin.CurrentHP);
+			Assert.Empty(Thrown<ShurikenSplit>("ShurikenSplit8"));
+			// spread out all round: more than 100 px apart both ways
+			Assert.True(pieces.Max(p => p.transform.position.x) - pieces.Min(p => p.transform.position.x) > 100f / 600f);
+			Assert.True(pieces.Max(p => p.transform.position.y) - pieces.Min(p => p.transform.position.y) > 100f / 600f);
+			Assert.Empty(EngineLoop.Exceptions);
+		}
+	}
+
+	[Fact]
 	public void IcyShurikenFreezesTheEnemyItHitsForTwoSecondsInFrostThenItMovesOnAgain()
 	{
 		using (TestGame game = new TestGame())

@@ -668,9 +668,8 @@ public class BaseWeapon : BaseItem {
 			GameObject go = NGUITools.AddChild(transform.parent.gameObject,Piece);
 			go.transform.localPosition = transform.localPosition;
 			if(go.GetComponent<BaseWeapon>()!=null){
-				if(ignoredObject.GetComponent<BaseWeapon>()!=null)
-					if(ignoredObject.GetComponent<BaseWeapon>().weaponForm!=WeaponForm.Shield)
-						go.GetComponent<BaseWeapon>().IgnoreList.Add(ignoredId);
+				if(ignoredObject.GetComponent<BaseWeapon>()==null || ignoredObject.GetComponent<BaseWeapon>().weaponForm!=WeaponForm.Shield)
+					go.GetComponent<BaseWeapon>().IgnoreList.Add(ignoredId);
 				if(ownerId != -1){
 					go.GetComponent<BaseWeapon>().IgnoreList.Add(ownerId);
 				}
