@@ -284,6 +284,26 @@ public class WeaponTests
 	}
 
 	[Fact]
+	public void ALevelThreeShurikenWithATwentyPercentAttackBonusTakes31HPOffTheBoss()
+	{
+		using (TestGame game = new TestGame())
+		{
+			SaveWeapons(game, new[] { BaseWeapon.WeaponID.Shuriken, BaseWeapon.WeaponID.Shuriken1 }, new[] { 1, 3 }, new[] { "0,0,0,0,", "20,0,0,0," }, BaseWeapon.WeaponID.Shuriken1, BaseWeapon.WeaponID.Shuriken);
+			game.Restart();
+			ToFirstStage(game);
+			Assert.Contains("TxtWeaponLevel: 3", game.Show());
+			BaseEnemy boss = Next(game, "Boss1(Clone)", 100f);
+			Assert.Equal(55, boss.CurrentHP);
+			ThrowAt(game, boss);
+			Assert.True(game.Host.WaitUntil(() => boss.CurrentHP < 55, 1f));
+			// 12 and a tenth more for its star is 13.2; level 3 adds 13.2·0.1·3², so 25.08; the 20% bonus makes 30.1, rounded
+			// up to 31, and the player's attack 1.02 keeps it 31 (a level-1 shuriken without bonus takes 14)
+			Assert.Equal(24, boss.CurrentHP);
+			Assert.Empty(EngineLoop.Exceptions);
+		}
+	}
+
+	[Fact]
 	public void DraggingFromTheWeaponPackOntoTheSecondSlotTakesTheKunaiWhoseAvatarShowsOnThePackAndWhichTheNextSwipeThrows()
 	{
 		using (TestGame game = new TestGame())

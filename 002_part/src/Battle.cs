@@ -1634,6 +1634,7 @@ public class Battle : BasicScreen
         for (int i = 0; i < WeaponInUse.GetComponent<BaseWeapon>().NumberOfShots; i++) 
         {
             GameObject weaponToAdd = NGUITools.AddChild(mPanel, WeaponInUse);
+            weaponToAdd.GetComponent<BaseWeapon>().SetStats(mWeaponInUse.BonusStats);
             weaponToAdd.GetComponent<BaseWeapon>().Initialize(mWeaponInUse.Level);
             weaponToAdd.transform.localPosition = startPos;
             weaponToAdd.transform.localScale = weaponToAdd.GetComponent<BaseWeapon>().ScaleInBattle;
@@ -1670,6 +1671,7 @@ public class Battle : BasicScreen
         GameObject weaponToAdd = NGUITools.AddChild(mPanel, WeaponInUse);
         weaponToAdd.transform.localPosition = explodePos;
         weaponToAdd.transform.localScale = weaponToAdd.GetComponent<BaseWeapon>().ScaleInBattle;
+        weaponToAdd.GetComponent<BaseWeapon>().SetStats(mWeaponInUse.BonusStats);
         weaponToAdd.GetComponent<BaseWeapon>().Initialize(mWeaponInUse.Level);
         if (weaponToAdd.GetComponent<Bomb>() != null) {
             weaponToAdd.GetComponent<Bomb>().StartCounting();
