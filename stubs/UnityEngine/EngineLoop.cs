@@ -45,6 +45,8 @@ namespace UnityEngine
 			// A restart never goes back in time: it starts no earlier than the last run's simulated clock had reached.
 			clockStartTicks = Math.Max(DateTimeOffset.UtcNow.UtcTicks, ClockUtcTicks);
 			Time.Reset();
+			// Each start of the player draws the same random numbers, so that a run is repeatable from its commands.
+			Random.InitState(0);
 			Input.Reset();
 			Physics.Reset();
 			Resources.UnloadAll();
