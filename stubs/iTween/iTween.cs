@@ -191,9 +191,8 @@ public class iTween : MonoBehaviour {
 		if (args.Contains("speed")) {
 			float speed = GetFloat("speed", 0f);
 			float distance = path != null ? PathLength() : Vector3.Distance(from, to);
-			if (speed > 0f) {
-				duration = distance / speed;
-			}
+			// As iTween, the time is distance / speed: a speed of 0 never arrives.
+			duration = speed > 0f ? distance / speed : float.PositiveInfinity;
 		}
 		SendCallback("onstart");
 	}
