@@ -28,6 +28,8 @@ public class NinjaEnemy7 : BaseEnemy
 		this.EnemyName = this.enemyRate.ToString() + " " + this.EnemyName;
 		
 		this.CurrentHP = this.HP;
+		// Disappear("move") leaves at moveSpeed * 4; unset, the ninja never left.
+		this.moveSpeed = this.baseMoveSpeed;
 		
 		// Projectiles are thrown downward.
 		this.weaponForce.y = -100f;
