@@ -303,6 +303,7 @@ public class EnemyTests
 				else
 				{
 					Assert.Equal(new[] { 31, 0, 48 }, new[] { Battle.Coin - coin, Battle.Diamond - diamond, Battle.ExpGained - exp });	// and the rice (the watch checks the HP)
+					Assert.Equal(0, Util.utilizer.playerData.ItemsInUse.size);	// used at once: the player, who has none, gets none equipped
 					frogDown = true;
 				}
 			}

@@ -873,8 +873,9 @@ public class PlayerData : MonoBehaviour {
 				break;
             }
         }
-        // At most 3 support items are equipped at once.
-        if (itemIsNew && ItemsInUse.size < 3)
+        // At most 3 support items are equipped at once, and only ones in stock: an enemy's drop, used at once
+        // (BaseEnemy.dropItems), left an item the player does not own equipped at 0.
+        if (itemIsNew && ItemsInUse.size < 3 && newItem.CurrentInStock > 0)
         {
             ItemsInUse.Add(newItem);
         }
