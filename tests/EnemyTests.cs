@@ -42,12 +42,18 @@ public class EnemyTests
 	static IEnumerable<T> All<T>() where T : Component { return UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>(); }
 
 	// A short slow swipe up that starts on the target, just below its middle: the shot starts where the finger went down,
-	// so it starts inside the target (a falling cart's middle reaches the start point as the finger lifts) and nothing
-	// else is in its way.
+	// so it starts inside the target (a falling cart's middle reaches the start point as the finger lifts). It starts at
+	// the middle or, when another enemy or a shield covers that, 50 px to a side.
 	static void ShootAt(TestGame game, Component target)
 	{
-		Vector3 p = UICamera.mainCamera.WorldToScreenPoint(target.transform.position);
-		Assert.Equal("", game.Do("swipe " + (int)p.x + "," + (int)(p.y - 40) + " " + (int)p.x + "," + (int)(p.y + 20) + " 0.2"));
+		Camera camera = UICamera.mainCamera;
+		Vector3 p = camera.WorldToScreenPoint(target.transform.position);
+		Vector3[][] others = All<Collider>().Where(c => c.enabled && c.gameObject != target.gameObject
+			&& (c.GetComponent<BaseEnemy>() != null && c.GetComponent<BaseEnemy>().CanBeHit || c.GetComponent<BaseWeapon>() != null && c.GetComponent<BaseWeapon>().weaponForm == BaseWeapon.WeaponForm.Shield))
+			.Select(c => new[] { camera.WorldToScreenPoint(c.bounds.min), camera.WorldToScreenPoint(c.bounds.max) }).ToArray();
+		float x = new[] { 0f, -50f, 50f }.Select(dx => p.x + dx)
+			.Where(sx => !others.Any(b => b[0].x - 20f <= sx && sx <= b[1].x + 20f && b[0].y - 20f <= p.y + 40f && p.y - 60f <= b[1].y + 20f)).DefaultIfEmpty(p.x).First();
+		Assert.Equal("", game.Do("swipe " + (int)x + "," + (int)(p.y - 40) + " " + (int)x + "," + (int)(p.y + 20) + " 0.2"));
 	}
 
 	sealed class Seen
