@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The bosses of stages 1 and 2 (issue 17), each met in a battle from the start: it comes after the stage's time,
+// The bosses of stages 1, 2 and 3 (issue 17), each met in a battle from the start: it comes after the stage's time,
 // its attacks hurt the player, it answers hits as its code says, and its death brings the next stage. Stages 2 to 6 are
 // fought by a veteran from a saved game, who throws at each enemy as it stands (a quick swipe: one throw hardly ever
 // misses a standing enemy).
@@ -236,5 +236,107 @@ public class BossTestsA
 			Assert.True(game.Host.WaitUntil(() => boss == null, 3f));
 			Assert.Empty(EngineLoop.Exceptions);
 		}
+	}
+
+	static Bat[] BatsOf(Boss4 boss)
+	{
+		return Object.FindObjectsOfType(typeof(Bat)).Cast<Bat>().Where(b => b.Owner == boss.gameObject).ToArray();
+	}
+
+	// A veteran (level 150, saved) fights through stages 1 and 2 to stage 3's boss. Its moves come at random (the bat form
+	// in a fifth of its turns, about 2.5 s each): the test meets them for up to 250 s, in which the two bat forms it needs
+	// come but for a chance of about one in a hundred million.
+	[Fact]
+	public void Boss4TeleportsAndSlashesForItsDamageTurnsIntoBatsThatChargeForHalfOfItAndDashesReformsAndItsDeathBringsStageFour()
+	{
+		using (TestGame game = new TestGame())
+		{
+			game.ToMainMenu();
+			Veteran(game, 150);
+			EnterStage(game);
+			for (int stage = 2; stage <= 3; stage++) Assert.True(FightUntil(game, () => Battle.StageLevel == stage && !Battle.IsBossPart, 200f), game.Show());
+			Assert.True(FightUntil(game, () => Battle.IsBossPart, 100f), game.Show());
+			Boss4 boss = Boss<Boss4>(game);
+			Assert.Equal(160, boss.CurrentHP);	// 80 grown to level 10
+			Assert.Equal(48, boss.Damage);
+			Assert.True(ClearField(game), game.Show());
+
+			// it shows at (0, 200) as its five bats fly into it and fade; they are the battle's enemies, each worth half its damage
+			Assert.True(game.Host.WaitUntil(() => BatsOf(boss).Length == 5, 3f), game.Show());
+			Bat[] fused = BatsOf(boss);
+			game.Do("wait 0.1");
+			Assert.All(fused, b => Assert.True(Battle.EnemiesInBattle.Contains(b.gameObject) && b.Damage == 24 && !b.CanBeHit));
+			Assert.True(game.Host.WaitUntil(() => boss.CanBeHit, 3f));
+			Assert.Equal(new Vector2(0, 200), (Vector2)boss.transform.localPosition);
+			Assert.All(fused, b => Assert.Equal(new Vector2(0, 350), (Vector2)b.transform.localPosition));
+			Assert.All(fused, b => Assert.Equal(0f, Child(b, "Panel").GetComponent<UIPanel>().alpha));
+
+			// its turns, met as they come: it goes dark and comes back elsewhere to slash (the slash shows, its volley hits for 48);
+			// or it spreads its wings into the bats, which charge from it while it waits aside at x -600: the first time they are
+			// left alone, they hit for 24 each, the first to land sends it dashing across in its slash form and it reforms at
+			// (0, 200) with five new bats; the next time the player's fire sweeps the screen and kills them all, and it reforms at
+			// once, neither dashing nor hurting the player
+			GameObject avatar = Child(boss, "SprtAvatar"), slash = Child(boss, "SprtSlash"), slashForm = Child(boss, "SlashForm");
+			bool dark = false, teleported = false, slashShown = false, slashHit = false, dashed = false, burnt = false;
+			Vector3 at = boss.transform.localPosition;
+			int hp = Battle.PlayerHP;
+			for (float until = Time.time + 250f; Time.time < until && !(slashHit && dashed && burnt); )
+			{
+				game.Host.WaitUntil(() => false, 0.01f);
+				int drop = hp - Battle.PlayerHP;
+				hp = Battle.PlayerHP;
+				if (!avatar.activeSelf && !boss.CanBeHit) { dark = true; at = boss.transform.localPosition; }
+				if (dark && avatar.activeSelf && boss.CanBeHit && boss.transform.localPosition != at) teleported = true;
+				if (teleported && slash.activeSelf) slashShown = true;
+				if (slashShown && drop == 48) slashHit = true;
+				Bat[] charging = BatsOf(boss).Where(b => b.CanBeHit).ToArray();
+				if (charging.Length == 0 || boss.transform.localPosition.x != -600) continue;
+				dark = teleported = slashShown = false;
+				if (!dashed)
+				{
+					int before = Battle.PlayerHP;
+					Assert.True(game.Host.WaitUntil(() => Battle.PlayerHP < before, 3f));	// the first bats to land (some may land together)
+					Assert.Equal(0, (before - Battle.PlayerHP) % 24);
+					Assert.True(slashForm.activeSelf);
+					Assert.True(game.Host.WaitUntil(() => !slashForm.activeSelf && boss.CanBeHit, 3f));
+					dashed = true;
+				}
+				else
+				{
+					int kills = Battle.Kills;
+					Assert.Equal("", game.Do("tap BtnSkill1"));
+					Assert.True(game.Host.WaitUntil(() => charging.All(b => b.CurrentHP <= 0), 3f), game.Show());
+					Assert.True(game.Host.WaitUntil(() => boss.CanBeHit, 2f));
+					Assert.Equal(kills + 5, Battle.Kills);
+					Assert.Equal(160, boss.CurrentHP);	// out of the fire's reach
+					burnt = true;
+				}
+				Assert.Equal(new Vector2(0, 200), (Vector2)boss.transform.localPosition);
+				Assert.Equal(5, BatsOf(boss).Count(b => b.CurrentHP > 0 && !b.CanBeHit));	// its new bats
+				hp = Battle.PlayerHP;
+			}
+			Assert.True(slashHit && dashed && burnt, "slash " + slashHit + " dashed " + dashed + " burnt " + burnt);
+
+			Assert.True(FightUntil(game, () => Battle.Bosses == 3, 40f), game.Show());
+			Assert.True(game.Host.WaitUntil(() => game.Show().Contains("TxtStageLevel: 4"), 6f), game.Show());
+			Assert.True(game.Host.WaitUntil(() => boss == null, 3f));
+			Assert.Empty(EngineLoop.Exceptions);
+		}
+	}
+
+	// Shoots the enemies of the stage that are still about (not the boss or its own), until none is left.
+	static bool ClearField(TestGame game, float seconds = 20f)
+	{
+		System.Func<BaseEnemy[]> left = () => Object.FindObjectsOfType(typeof(BaseEnemy)).Cast<BaseEnemy>()
+			.Where(e => e.enemyRate != BaseEnemy.EnemyRate.Boss && !(e is Boss6Ki) && !(e is Bat) && e.CurrentHP > 0).ToArray();
+		for (float t = 0f; t < seconds; t += 0.4f)
+		{
+			BaseEnemy[] enemies = left();
+			if (enemies.Length == 0) return true;
+			BaseEnemy target = enemies.FirstOrDefault(e => e.CanBeHit && e.GetComponent<iTween>() == null);
+			if (target != null) ThrowAt(game, target);
+			else game.Do("wait 0.4");
+		}
+		return left().Length == 0;
 	}
 }
