@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The bosses of stages 1, 2 and 3 (issue 17), each met in a battle from the start: it comes after the stage's time,
+// The bosses of stages 1 to 4 (issue 17), each met in a battle from the start: it comes after the stage's time,
 // its attacks hurt the player, it answers hits as its code says, and its death brings the next stage. Stages 2 to 6 are
 // fought by a veteran from a saved game, who throws at each enemy as it stands (a quick swipe: one throw hardly ever
 // misses a standing enemy).
@@ -319,6 +319,80 @@ public class BossTestsA
 
 			Assert.True(FightUntil(game, () => Battle.Bosses == 3, 40f), game.Show());
 			Assert.True(game.Host.WaitUntil(() => game.Show().Contains("TxtStageLevel: 4"), 6f), game.Show());
+			Assert.True(game.Host.WaitUntil(() => boss == null, 3f));
+			Assert.Empty(EngineLoop.Exceptions);
+		}
+	}
+
+	// A veteran (level 100, saved) fights through stages 1 to 3 to stage 4's boss. Its moves come at random (a melee charge
+	// in about a quarter of its turns, about 2 s each): the test waits up to 120 s for the first and 150 s for the next, in
+	// which they come but for a chance under one in a million.
+	[Fact]
+	public void Boss5DefendsSlashesChargesAtThePlayerUnlessHitFourTimesAndAfterFifteenQuickHitsGoesInsaneAndItsDeathBringsStageFive()
+	{
+		using (TestGame game = new TestGame())
+		{
+			game.ToMainMenu();
+			Veteran(game, 100);
+			EnterStage(game);
+			for (int stage = 2; stage <= 4; stage++) Assert.True(FightUntil(game, () => Battle.StageLevel == stage && !Battle.IsBossPart, 200f), game.Show());
+			Assert.True(FightUntil(game, () => Battle.IsBossPart, 100f), game.Show());
+			Boss5 boss = Boss<Boss5>(game);
+			Assert.Equal(750, boss.CurrentHP);	// 300 grown to level 15
+			Assert.Equal(50, boss.Damage);
+
+			// it comes as five shadows flying in from the sides onto it, then stands defending (its guard takes half)
+			System.Func<int> shadows = () => boss.transform.parent.GetComponentsInChildren<UISprite>(true)
+				.Count(sprite => sprite.transform.parent == boss.transform.parent && sprite.spriteName == "boss5_1" && sprite.alpha == 0.5f);
+			Assert.True(game.Host.WaitUntil(() => shadows() == 5, 4f), game.Show());
+			Assert.True(ClearField(game), game.Show());
+			Assert.True(game.Host.WaitUntil(() => boss.CanBeHit, 6f), game.Show());
+			Assert.True(game.Host.WaitUntil(() => shadows() == 0, 2f));	// each gone as it lands
+			Assert.True(game.Host.WaitUntil(() => boss.Defense == 0.5f, 0.1f));	// defending, as its Update says
+
+			// its turns, watched: its slashes throw a shuriken that hits for its damage (50); a charge left alone ends with it
+			// leaping at the player for twice its damage (the hit limit of 4 over 2)
+			ParticleSystem charge = Child(boss, "eCharge").GetComponent<ParticleSystem>();
+			bool slashHit = false, charged = false, chargeHit = false;
+			int hp = Battle.PlayerHP, charges = 0;
+			Assert.True(game.Host.WaitUntil(() =>
+			{
+				int drop = hp - Battle.PlayerHP;
+				hp = Battle.PlayerHP;
+				if (drop == 50) slashHit = true;
+				if (charge.timesPlayed > charges) { charges = charge.timesPlayed; charged = true; }
+				if (charged && drop == 100) chargeHit = true;
+				return slashHit && chargeHit;
+			}, 120f), "slash " + slashHit + " charged " + charged + " hit " + chargeHit);
+
+			// the next charge, met with fifteen quick hits (30 each: it is not defending): the fourth puts the charge out, the
+			// warning shows from the fifth and grows at the tenth, and at the fifteenth it leaps at the player and strikes three
+			// times for its damage
+			Assert.True(game.Host.WaitUntil(() => charge.timesPlayed > charges, 150f));
+			GameObject warning = Child(boss, "AgroWarning");
+			for (int i = 1; i <= 15; i++)
+			{
+				int bossHP = boss.CurrentHP, tries = 0;
+				do Volley(game, boss, 1);	// again if the throw met one of its shurikens still in the air
+				while (!game.Host.WaitUntil(() => boss.CurrentHP < bossHP, 0.3f) && ++tries < 3);
+				Assert.Equal(bossHP - 30, boss.CurrentHP);
+				if (i < 15) Assert.Equal(i >= 4 ? 0f : 30f, charge.emissionRate);
+				if (i < 15) Assert.Equal(i >= 5, warning.activeSelf);
+				if (i >= 5 && i < 15) Assert.Equal(i >= 10 ? 1f : 0.75f, warning.transform.localScale.x);
+			}
+			Assert.Equal(300, boss.CurrentHP);
+			Assert.True(WaitForHit(game, 50, 1f));
+			Assert.True(WaitForHit(game, 50, 0.2f));
+			Assert.True(WaitForHit(game, 50, 0.2f));
+			Assert.InRange(boss.transform.localPosition.y, -20f, 20f);	// at the player's row (each strike jolts it by up to 5)
+
+			// back on guard, a hit takes half
+			Assert.True(game.Host.WaitUntil(() => boss.Defense == 0.5f, 3f));
+			Assert.True(Hit(game, boss));
+			Assert.Equal(285, boss.CurrentHP);
+
+			Assert.True(FightUntil(game, () => Battle.Bosses == 4, 60f), game.Show());
+			Assert.True(game.Host.WaitUntil(() => game.Show().Contains("TxtStageLevel: 5"), 6f), game.Show());
 			Assert.True(game.Host.WaitUntil(() => boss == null, 3f));
 			Assert.Empty(EngineLoop.Exceptions);
 		}
