@@ -252,15 +252,13 @@ public class Boss6 : BaseEnemy {
 				changeForm(forms.SoulAttack);
 				for(int i = 0; i < soulsHolder.size; i++){
 					soulsHolder[i].transform.parent = this.transform.parent;
-					// The computed share is overwritten two lines below, so every soul carries the
-					// boss's full Damage.
+					// Each soul carries its share of SoulDamageMultiplier times Damage, at least 1.
 					if((int) (SoulDamageMultiplier * Damage / NumSouls) > 0){
 						soulsHolder[i].GetComponent<Boss6Ki>().Damage = (int) (SoulDamageMultiplier * Damage / NumSouls);
 					}
 					else{
 						soulsHolder[i].GetComponent<Boss6Ki>().Damage = 1;
 					}
-					soulsHolder[i].GetComponent<Boss6Ki>().Damage = Damage; 
 					soulsHolder[i].GetComponent<Boss6Ki>().Attack();
 					// Staggers the throws by 0.05 seconds per soul.
 					yield return new WaitForSeconds(0.05f);

@@ -154,7 +154,7 @@ public class Boss6Ki : BaseEnemy {
 			if(CanBeHit){
 				Sleep();
 				if(collider.GetComponent<BaseWeapon>() != null){
-					collider.GetComponent<BaseWeapon>().ReactToEnemy(collider);
+					collider.GetComponent<BaseWeapon>().ReactToEnemy(gameObject);
 				}
 			}
 		}
