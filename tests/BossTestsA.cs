@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The bosses of stages 1 to 4 (issue 17), each met in a battle from the start: it comes after the stage's time,
+// The bosses of stages 1, 2, 3, 4 and 6 (issue 17), each met in a battle from the start: it comes after the stage's time,
 // its attacks hurt the player, it answers hits as its code says, and its death brings the next stage. Stages 2 to 6 are
 // fought by a veteran from a saved game, who throws at each enemy as it stands (a quick swipe: one throw hardly ever
 // misses a standing enemy).
@@ -412,5 +412,103 @@ public class BossTestsA
 			else game.Do("wait 0.4");
 		}
 		return left().Length == 0;
+	}
+
+	static Boss6Ki[] Souls() { return Object.FindObjectsOfType(typeof(Boss6Ki)).Cast<Boss6Ki>().ToArray(); }
+
+	// Throws at a soul in flight, aimed a few frames ahead of it; whether it is struck.
+	static bool StrikeAt(TestGame game, Boss6Ki soul)
+	{
+		Vector3 from = soul.transform.position;
+		EngineLoop.Step();
+		Vector3 p = UICamera.mainCamera.WorldToScreenPoint(soul.transform.position + (soul.transform.position - from) * 4);
+		Assert.Equal("", game.Do("swipe 400,100 " + (int)p.x + "," + (int)p.y + " 0.05", "wait 0.1"));
+		return !soul.CanBeHit && soul.GetComponent<iTween>() != null;	// asleep before its path ended
+	}
+
+	static bool Flying(Boss6Ki soul) { return soul.CanBeHit && soul.GetComponent<iTween>() != null; }
+
+	// A veteran (level 150, saved) who has passed stage 4 starts at the stage 5 checkpoint and fights to stage 6's boss. Its
+	// moves come at random (the charge in a fifth of its turns, about 3 s each): the test meets them for up to 300 s, in which
+	// the two charges it needs come but for a chance of about one in a hundred million; a throw aimed ahead of a soul in
+	// flight strikes it about two times in five, and each throw of souls gives several tries.
+	[Fact]
+	public void Boss6ThrowsItsSoulsForAShareOfItsDamageEachUnlessStruckSlashesWithItsCursedHandUnlessHitFiveTimesAndItsDeathBringsStageSeven()
+	{
+		using (TestGame game = new TestGame())
+		{
+			game.ToMainMenu();
+			Veteran(game, 150, 4);
+			EnterStage(game, 5);
+			Assert.True(FightUntil(game, () => Battle.StageLevel == 6 && !Battle.IsBossPart, 200f), game.Show());
+			Assert.True(FightUntil(game, () => Battle.IsBossPart, 100f), game.Show());
+			Boss6 boss = Boss<Boss6>(game);
+			Assert.InRange(boss.transform.localPosition.y, 300f, 350f);
+			Assert.False(boss.CanBeHit);
+			Assert.Equal(700, boss.CurrentHP);	// 200 grown to level 25
+			Assert.Equal(60, boss.Damage);
+			Assert.True(ClearField(game), game.Show());
+
+			// its six souls leave it for the ring around it, which turns; then it can be hit, its guard taking all but 2 of 10
+			GameObject ring = Child(boss, "SoulsRing");
+			Assert.NotNull(ring.GetComponent<AnimationSimpleRotate>());
+			Assert.True(game.Host.WaitUntil(() => boss.CanBeHit, 6f), game.Show());
+			Boss6Ki[] souls = Souls();
+			Assert.Equal(6, souls.Length);
+			Assert.All(souls, soul => Assert.Equal(ring.transform, soul.transform.parent.parent));
+			Assert.Equal(0.85f, boss.Defense);
+			Assert.True(Hit(game, boss, () => boss.Defense == 0.85f));
+			Assert.Equal(692, boss.CurrentHP);	// (10 - 8) by the veteran's attack of 4
+
+			// its turns, met as they come: the first throw of souls left alone hits the player for a sixth of 1.2 times its damage
+			// each (72 for six); the first charge left alone ends in the cursed hand's slash for 3.7 times it (222); the next charge
+			// met with five quick hits in its 1.5 s ends without a slash; in the next throw, a soul struck in flight falls asleep
+			// and deals nothing when its path ends (it does not burst) and the throw is spent on it
+			bool soulsHit = false, slashed = false, countered = false, struck = false;
+			int hp = Battle.PlayerHP;
+			for (float until = Time.time + 300f; Time.time < until && !(soulsHit && slashed && countered && struck); )
+			{
+				game.Host.WaitUntil(() => false, 0.01f);
+				if (hp - Battle.PlayerHP == 222) slashed = true;
+				hp = Battle.PlayerHP;
+				if (souls.Any(Flying) && (!soulsHit || !struck))
+				{
+					int[] bursts = souls.Select(soul => soul.eXplode0.timesPlayed).ToArray();
+					bool spent = false;
+					for (int i = 0; i < 10 && soulsHit && souls.Any(Flying) && !spent; i++)
+					{
+						Boss6Ki soul = souls.First(Flying);
+						if (!StrikeAt(game, soul)) continue;
+						// the throw stopped where it met the soul (the soul flies on along its path, asleep)
+						Assert.Contains(Object.FindObjectsOfType(typeof(Shuriken)).Cast<BaseWeapon>(), shuriken => !shuriken.SelfControl && shuriken.HitTarget
+							&& Vector3.Distance(shuriken.transform.localPosition, soul.transform.localPosition) < 150f);
+						spent = true;
+					}
+					Assert.True(game.Host.WaitUntil(() => !souls.Any(Flying), 2f));
+					game.Do("wait 0.5");
+					int landed = Enumerable.Range(0, 6).Count(i => souls[i].eXplode0.timesPlayed > bursts[i]);
+					Assert.Equal(12 * landed, hp - Battle.PlayerHP);
+					hp = Battle.PlayerHP;
+					if (!soulsHit) { Assert.Equal(6, landed); soulsHit = true; }
+					else if (spent) { Assert.InRange(landed, 0, 5); struck = true; }
+				}
+				if (boss.AvatarName == "boss6_3" && slashed && !countered)
+				{
+					Volley(game, boss, 5);
+					Assert.True(game.Host.WaitUntil(() => boss.AvatarName == "boss6_1", 2f));
+					game.Do("wait 1");
+					Assert.Equal(hp, Battle.PlayerHP);
+					Assert.False(Child(boss, "SprtCursedHand").activeSelf);
+					countered = true;
+				}
+			}
+			Assert.True(soulsHit && slashed && countered && struck, "souls " + soulsHit + " slash " + slashed + " countered " + countered + " struck " + struck);
+
+			Assert.True(FightUntil(game, () => boss.CurrentHP == 0, 120f), game.Show());
+			Assert.True(game.Host.WaitUntil(() => game.Show().Contains("TxtStageLevel: 7"), 6f), game.Show());
+			Assert.True(game.Host.WaitUntil(() => boss == null, 3f));
+			Assert.All(souls, soul => Assert.True(soul == null));
+			Assert.Empty(EngineLoop.Exceptions);
+		}
 	}
 }
