@@ -384,7 +384,8 @@ public class BossTestsA
 			Assert.True(WaitForHit(game, 50, 1f));
 			Assert.True(WaitForHit(game, 50, 0.2f));
 			Assert.True(WaitForHit(game, 50, 0.2f));
-			Assert.InRange(boss.transform.localPosition.y, -20f, 20f);	// at the player's row (each strike jolts it by up to 5)
+			float row = Battle.HitArea.transform.parent.parent.localPosition.y;
+			Assert.InRange(boss.transform.localPosition.y, row - 20f, row + 20f);	// at the player's row (each strike jolts it by up to 5)
 
 			// back on guard, a hit takes half
 			Assert.True(game.Host.WaitUntil(() => boss.Defense == 0.5f, 3f));
