@@ -1,0 +1,190 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Bosses 7 to 11 (issue 17, second half), each from the start: main menu → Prepare → Battle → the checkpoint before its
+// stage, through the stages before it, to its own stage's boss part. The player comes from a saved game written between
+// two sessions (the second one offline, so that the server's record doesn't replace it): stage 10 passed, level 80
+// (3560 HP, attack 2.6) and a level-10 shuriken (110 damage, 286 a hit), strong enough to finish the bosses met on the
+// way before they strike and to take the boss's own attacks for minutes. A boss's choice of move is random: each test
+// waits for the move it looks at with a bound past which missing it is less likely than one in a million.
+public class BossTestsB
+{
+	static Battle Battle { get { return Util.utilizer.goTargetScreen.GetComponent<Battle>(); } }
+
+	// The saved game: StagePassed 10 opens the checkpoints of stages 5 and 10.
+	static void SavedPlayer(TestGame game)
+	{
+		game.ToMainMenu();
+		int[] properties = PlayerPrefsX.GetIntArray("PlayerProperties");
+		properties[0] = 21000000;
+		PlayerPrefsX.SetIntArray("PlayerProperties", properties);
+		PlayerPrefsX.SetIntArray("StagePassed", new[] { 10 });
+		PlayerPrefsX.SetIntArray("PlayerWeaponIDs", new[] { (int)BaseWeapon.WeaponID.Shuriken });
+		PlayerPrefsX.SetIntArray("PlayerWeaponLevels", new[] { 10 });
+		PlayerPrefsX.SetStringArray("PlayerWeaponStats", new[] { "0,0,0,0," });
+		PlayerPrefsX.SetIntArray("PlayerWeaponInUse", new[] { (int)BaseWeapon.WeaponID.Shuriken });
+		PlayerPrefsX.SetBool("TutBattleDone", true);
+		game.Restart(false);
+		game.ToMainMenu();
+		Assert.Equal(80, Util.utilizer.playerData.Level);
+	}
+
+	// Main menu → Prepare → Battle → the checkpoint (1: stage 5, 2: stage 10).
+	static void StartAtCheckpoint(TestGame game, int checkpoint)
+	{
+		game.Do("wait 1", "tap BtnStartQuest");
+		Assert.True(game.Host.WaitUntil(() => game.CanClick("Prepare") && game.Host.Find("BtnBattle").GetComponent<UIEventListener>() != null, 5f), game.Show());
+		game.Do("tap BtnBattle");
+		Assert.True(game.Host.WaitUntil(() => { GameObject s = GameObject.Find("pLevelSelector(Clone)"); return s != null && s.GetComponent<LevelSelector>().CanClick; }, 10f), game.Show());
+		Assert.Equal("", game.Do("tap BtnStagePorter#" + checkpoint));
+		Assert.True(game.Host.WaitUntil(() => Battle.CanShoot && game.Show().Contains("TxtStageLevel: " + checkpoint * 5), 8f), game.Show());
+	}
+
+	static IEnumerable<T> All<T>() where T : Component
+	{
+		return UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>();
+	}
+
+	static T Find<T>() where T : Component
+	{
+		return All<T>().FirstOrDefault();
+	}
+
+	// An enemy in place that can be hit now, but for those the test spares.
+	static BaseEnemy Foe(Func<BaseEnemy, bool> spare)
+	{
+		return All<BaseEnemy>().FirstOrDefault(e => e.CanBeHit && e.CurrentHP > 0 && e.GetComponent<iTween>() == null && (spare == null || !spare(e)));
+	}
+
+	// A short quick swipe that ends on the target: the weapon leaves from where the finger went down, 150 points below
+	// it (or beside it and a little lower, low on the screen, above the bottom menus: a level swipe to the left would
+	// throw to the right, as Utilizer.DistanceToAngleInDegree gives 0 for any level swipe).
+	static void ThrowAt(TestGame game, Component target, float seconds = 0.1f)
+	{
+		Vector3 p = UICamera.mainCamera.WorldToScreenPoint(target.transform.position);
+		Vector3 from = p.y >= 380 ? p - new Vector3(0, 150, 0) : p + new Vector3(p.x > 400 ? -150 : 150, -10, 0);
+		Assert.Equal("", game.Do(string.Format(System.Globalization.CultureInfo.InvariantCulture, "swipe {0},{1} {2},{3} {4}", (int)from.x, (int)from.y, (int)p.x, (int)p.y, seconds)));
+	}
+
+	// Runs the battle until the condition holds, throwing at every enemy that can be hit as it comes, but for those spared.
+	static bool FightUntil(TestGame game, Func<bool> condition, float seconds, Func<BaseEnemy, bool> spare = null)
+	{
+		for (float t0 = Time.time; Time.time - t0 < seconds;)
+		{
+			if (condition()) return true;
+			Assert.False(Battle.Over, "the player died");
+			BaseEnemy enemy = Foe(spare);
+			if (enemy != null) ThrowAt(game, enemy);
+			else game.Do("wait 0.2");
+		}
+		return condition();
+	}
+
+	// Fights through the stages before this one (their bosses die as soon as they can be hit) to this stage's boss part:
+	// the boss comes only after the stage's 90 seconds.
+	static T ReachBoss<T>(TestGame game, int stage) where T : BaseEnemy
+	{
+		Func<BaseEnemy, bool> spare = e => e is T;
+		Assert.True(FightUntil(game, () => Battle.StageLevel == stage && !Battle.IsBossPart, 600f, spare), game.Show());
+		float start = Time.time;
+		Assert.True(FightUntil(game, () => Battle.IsBossPart, 100f, spare), game.Show());
+		Assert.InRange(Time.time - start, 88f, 91f);
+		Assert.Null(Find<T>());
+		T boss = null;
+		Assert.True(FightUntil(game, () => (boss = Find<T>()) != null && boss.CanBeHit, 15f, spare), game.Show());
+		Assert.Equal(BaseEnemy.EnemyRate.Boss, boss.enemyRate);
+		return boss;
+	}
+
+	// Throws at the target whenever it is in place and can be hit (and at every other enemy but for those spared) until
+	// the condition holds.
+	static bool HitUntil(TestGame game, BaseEnemy target, Func<bool> condition, float seconds, Func<BaseEnemy, bool> spare = null)
+	{
+		return FightUntil(game, () =>
+		{
+			if (condition()) return true;
+			if (target != null && target.CurrentHP > 0 && target.CanBeHit && target.GetComponent<iTween>() == null) ThrowAt(game, target);
+			return condition();
+		}, seconds, spare);
+	}
+
+	// A hit shows the boss's HP bar at what is left.
+	static void HitShowsHP(TestGame game, BaseEnemy boss, Func<BaseEnemy, bool> spare)
+	{
+		int hp = boss.CurrentHP;
+		Assert.True(HitUntil(game, boss, () => boss.CurrentHP < hp, 60f, spare), game.Show());
+		Assert.True(boss.CurrentHP > 0);
+		UISlider bar = Util.utilizer.FindChildByName(boss.transform, "HPBar").GetComponent<UISlider>();
+		Assert.True(bar.gameObject.activeSelf);
+		Assert.Equal((float)boss.CurrentHP / boss.HP, bar.value, 3);
+	}
+
+	// Throws at the boss (and all else) until it dies: it counts as a boss and the next stage begins.
+	static void KillBoss(TestGame game, BaseEnemy boss, int nextStage)
+	{
+		int bosses = Battle.Bosses;
+		Assert.True(HitUntil(game, boss, () => boss.CurrentHP == 0, 180f), game.Show());
+		Assert.Equal(bosses + 1, Battle.Bosses);
+		Assert.True(game.Host.WaitUntil(() => game.Show().Contains("TxtStageLevel: " + nextStage), 8f), game.Show());
+		Assert.True(boss == null);	// faded out and gone
+		Assert.False(Battle.Over);
+	}
+
+	// The enemy weapons of this damage that have hit the player.
+	static bool HitPlayer<T>(int damage) where T : BaseWeapon
+	{
+		return All<T>().Any(w => w.ItemType == BaseItem.ItemTypes.EnemyWeapon && w.HitTarget && w.BaseDamage == damage);
+	}
+
+	static int Played(Component owner, string effect)
+	{
+		return Util.utilizer.FindChildByName(owner.transform, effect).GetComponent<ParticleSystem>().timesPlayed;
+	}
+
+	[Fact]
+	public void Boss7ComesAfterStageSevensTimeItsLeavesAndTreeMonsterHurtThePlayerItsLogsStopThrowsAndItsDeathBringsStageEight()
+	{
+		using (TestGame game = new TestGame())
+		{
+			SavedPlayer(game);
+			StartAtCheckpoint(game, 1);
+			Boss7 boss = ReachBoss<Boss7>(game, 7);
+			Func<BaseEnemy, bool> family = e => e is Boss7 || e is TreeMonster || e is Boss7Log;
+
+			// it jumps about and shakes down leaves that hurt the player
+			int hp = Battle.PlayerHP;
+			Assert.True(FightUntil(game, () => HitPlayer<EnemyShuriken>(boss.Damage), 30f, family), game.Show());
+			Assert.True(Battle.PlayerHP < hp);
+
+			// a seed grows a tree monster that surfaces Steps times, nearer the player each time, then bites with its teeth
+			TreeMonster tree = null;
+			HashSet<TreeMonster> risen = new HashSet<TreeMonster>(All<TreeMonster>());
+			Assert.True(FightUntil(game, () => (tree = All<TreeMonster>().FirstOrDefault(t => !risen.Contains(t))) != null, 150f, family), game.Show());
+			List<float> surfaced = new List<float>();
+			hp = Battle.PlayerHP;
+			Assert.True(FightUntil(game, () =>
+			{
+				if (tree == null) return false;
+				if (tree.CanBeHit && (surfaced.Count == 0 || surfaced.Last() != tree.transform.localPosition.y)) surfaced.Add(tree.transform.localPosition.y);
+				return Played(tree, "eHitTarget") == 7;
+			}, 20f, family), string.Join(" ", surfaced));
+			Assert.Equal(tree.Steps, surfaced.Count);
+			for (int i = 1; i < surfaced.Count; i++) Assert.True(surfaced[i] < surfaced[i - 1], string.Join(" ", surfaced));
+			Assert.True(Battle.PlayerHP <= hp - 7 * tree.Damage);
+
+			// logs fall in front of it: a shuriken thrown at one stops in it
+			HashSet<Boss7Log> fallen = new HashSet<Boss7Log>(All<Boss7Log>());
+			Boss7Log log = null;
+			Assert.True(FightUntil(game, () => (log = All<Boss7Log>().FirstOrDefault(l => !fallen.Contains(l) && l.CanBeHit)) != null, 200f, family), game.Show());
+			int logHP = log.CurrentHP;
+			Assert.True(HitUntil(game, log, () => log.CurrentHP < logHP, 10f, family), game.Show());
+
+			HitShowsHP(game, boss, family);
+			KillBoss(game, boss, 8);
+			Assert.Empty(EngineLoop.Exceptions);
+		}
+	}
+}
