@@ -187,4 +187,68 @@ public class BossTestsB
 			Assert.Empty(EngineLoop.Exceptions);
 		}
 	}
+
+	[Fact]
+	public void Boss8ComesAfterStageEightsTimeItsSpiritWolfBitesUntilFiveHitsDriveItBackIsResealedAtZeroHPAndTheBosssDeathBringsStageNine()
+	{
+		using (TestGame game = new TestGame())
+		{
+			SavedPlayer(game);
+			StartAtCheckpoint(game, 1);
+			Boss8 boss = ReachBoss<Boss8>(game, 8);
+			Func<BaseEnemy, bool> family = e => e is Boss8 || e is Boss8Wolf;
+
+			// the wolf ran in first and brought its master out; now it sleeps in the seal
+			Boss8Wolf wolf = Find<Boss8Wolf>();
+			Transform seal = boss.Seal.transform;
+			Assert.Equal(seal, wolf.transform.parent);
+			Assert.False(wolf.CanBeHit);
+
+			// the master throws its notes at the player; now and then it plays the flute instead (below), and takes up its
+			// notes again once the wolf is back in the seal
+			int hp = Battle.PlayerHP;
+			bool notes = false, wolfFought = false;
+			Assert.True(FightUntil(game, () =>
+			{
+				if (HitPlayer<EnemyShuriken>(boss.Damage) && wolf.transform.parent == seal) notes = true;
+				if (wolf.transform.parent != seal && wolf.CanBeHit && !wolfFought)
+				{
+					FightTheWolf(game, boss, wolf, family);
+					wolfFought = true;
+				}
+				return notes && wolfFought;
+			}, 300f, e => e is Boss8 || e is Boss8Wolf && !wolfFought), game.Show());
+			Assert.True(Battle.PlayerHP < hp);
+
+			HitShowsHP(game, boss, family);
+			KillBoss(game, boss, 9);
+			Assert.True(wolf == null);	// it vanished with its master
+			Assert.Empty(EngineLoop.Exceptions);
+		}
+	}
+
+	// The flute calls the wolf out of the seal: it runs at the player and bites; five hits while it bites drive it back and
+	// it charges again; at zero HP it is sealed again (a kill, and it comes back with full HP next time) and its master
+	// takes up its own moves.
+	static void FightTheWolf(TestGame game, Boss8 boss, Boss8Wolf wolf, Func<BaseEnemy, bool> family)
+	{
+		Transform seal = boss.Seal.transform;
+		Assert.Equal(wolf.HP, wolf.CurrentHP);
+		Assert.NotNull(boss.GetComponent<AnimationBreathing>());
+		int hp = Battle.PlayerHP, bites = Played(wolf, "eHitTarget");
+		Assert.True(FightUntil(game, () => Played(wolf, "eHitTarget") > bites, 10f, family), game.Show());
+		Assert.True(Battle.PlayerHP <= hp - wolf.Damage);
+
+		int hit = (int)(Battle.WeaponInUse.GetComponent<BaseWeapon>().Damage * Util.utilizer.playerData.Attack);
+		Assert.True(HitUntil(game, wolf, () => wolf.transform.localPosition.y > -300f, 20f, family), game.Show());
+		Assert.InRange(wolf.CurrentHP, wolf.HP - wolf.HitLimit * hit, wolf.HP - hit);
+		Assert.True(FightUntil(game, () => wolf.transform.localPosition.y < -430f && wolf.GetComponent<iTween>() == null, 10f, family), game.Show());
+
+		int kills = Battle.Kills;
+		Assert.True(HitUntil(game, wolf, () => wolf.CurrentHP == 0, 20f, family), game.Show());
+		Assert.Equal(kills + 1, Battle.Kills);
+		Assert.True(FightUntil(game, () => wolf.transform.parent == seal && wolf.GetComponent<iTween>() == null, 10f, family), game.Show());
+		Assert.False(wolf.GetComponent<Collider>().enabled);
+		Assert.True(boss.CanBeHit);
+	}
 }

@@ -86,7 +86,9 @@ public class Boss8 : BaseEnemy {
 			this.Seal.transform.GetChild(0).transform.localPosition = Vector3.zero;
 		// Wait is (4..6)/(10*Speed) seconds: 0.4-0.6s at Speed 1, half that at Speed 2.
 		yield return new WaitForSeconds(NGUITools.RandomRange(4, 6)/(10f*this.Speed));
-		if (transform.root.GetComponent<Battle>() != null)
+		// A boss killed during its slash still stands up here when the slash ends; dead, it makes no
+		// further move (a flute call would send out a wolf that outlives it).
+		if (transform.root.GetComponent<Battle>() != null && this.CurrentHP > 0)
 		{
 			while (transform.root.GetComponent<Battle>().Over)
 				yield return null;
