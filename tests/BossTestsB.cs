@@ -251,4 +251,62 @@ public class BossTestsB
 		Assert.False(wolf.GetComponent<Collider>().enabled);
 		Assert.True(boss.CanBeHit);
 	}
+
+	[Fact]
+	public void Boss9ComesAfterStageNinesTimeShootsAsItMovesTurnsUnhittableIntoAFoxWhoseNineTailedFallAndBiteAndItsDeathBringsStageTen()
+	{
+		using (TestGame game = new TestGame())
+		{
+			SavedPlayer(game);
+			StartAtCheckpoint(game, 1);
+			Boss9 boss = ReachBoss<Boss9>(game, 9);
+			Func<BaseEnemy, bool> family = e => e is Boss9 || e is NineTailed;
+
+			// it moves about and shoots on the way; now and then it turns into a fox instead (below)
+			int hp = Battle.PlayerHP;
+			bool shots = false, foxed = false;
+			Assert.True(FightUntil(game, () =>
+			{
+				if (HitPlayer<EnemyShuriken>(boss.Damage)) shots = true;
+				if (!boss.CanBeHit && !foxed)
+				{
+					WatchTheFoxes(game, boss, family);
+					foxed = true;
+				}
+				return shots && foxed;
+			}, 300f, family), game.Show());
+			Assert.True(Battle.PlayerHP < hp);
+
+			HitShowsHP(game, boss, family);
+			KillBoss(game, boss, 10);
+			Assert.Empty(EngineLoop.Exceptions);
+		}
+	}
+
+	// It turns white into a fox that can't be hit, hearts fly up, and nine foxes fall one after another: one is shot, the
+	// others bite the player once each and fade; then it comes back and can be hit again.
+	static void WatchTheFoxes(TestGame game, Boss9 boss, Func<BaseEnemy, bool> family)
+	{
+		Assert.True(FightUntil(game, () => All<AnimationSimpleZoomInOut>().Any(h => h.name == "eHeart(Clone)"), 3f, family), game.Show());
+		HashSet<NineTailed> foxes = new HashSet<NineTailed>();
+		Dictionary<NineTailed, bool> bit = new Dictionary<NineTailed, bool>();
+		NineTailed shot = null;
+		int hp = Battle.PlayerHP;
+		Assert.True(FightUntil(game, () =>
+		{
+			foxes.UnionWith(All<NineTailed>());
+			if (ReferenceEquals(shot, null)) shot = All<NineTailed>().FirstOrDefault(f => f.CanBeHit);
+			if (!ReferenceEquals(shot, null) && shot != null && shot.CurrentHP > 0 && shot.CanBeHit && shot.transform.localPosition.y > -300f) ThrowAt(game, shot);
+			foreach (NineTailed f in All<NineTailed>()) bit[f] = Played(f, "eHitTarget") > 0;
+			bool falling = All<NineTailed>().Any(f => f.CurrentHP > 0);
+			if (foxes.Count < 9 || falling) Assert.False(boss.CanBeHit);
+			return foxes.Count == 9 && !falling;
+		}, 20f, family), game.Show());
+		Assert.Equal(0, shot.CurrentHP);
+		Assert.Equal(8, foxes.Count(f => !ReferenceEquals(f, shot) && bit[f]));
+		Assert.False(bit[shot]);
+		NineTailed fox = foxes.First(f => !ReferenceEquals(f, shot));
+		Assert.True(Battle.PlayerHP <= hp - 8 * fox.Damage);
+		Assert.True(FightUntil(game, () => boss.CanBeHit, 10f, family), game.Show());
+	}
 }
