@@ -309,4 +309,57 @@ public class BossTestsB
 		Assert.True(Battle.PlayerHP <= hp - 8 * fox.Damage);
 		Assert.True(FightUntil(game, () => boss.CanBeHit, 10f, family), game.Show());
 	}
+
+	[Fact]
+	public void Boss10ComesAfterStageElevensTimeDashesWithAShadowCloneThrowsKunaiTwirlsAChainBladeThatThreeHitsStopAndItsDeathBringsStageTwelve()
+	{
+		using (TestGame game = new TestGame())
+		{
+			SavedPlayer(game);
+			StartAtCheckpoint(game, 2);
+			Boss10 boss = ReachBoss<Boss10>(game, 11);
+			Func<BaseEnemy, bool> family = e => e is Boss10;
+			Assert.Equal(3, All<Boss10Clone>().Count());	// its shadow clones, made ready as it came in a flash of lightning
+
+			// it dashes with a shadow clone that throws a shuriken from where the boss was, and jumps to throw three kunai
+			// and comes down elsewhere; both hurt the player
+			int hp = Battle.PlayerHP;
+			bool cloned = false, teleported = false;
+			Vector3 at = boss.transform.localPosition;
+			Assert.True(FightUntil(game, () =>
+			{
+				if (All<Boss10Clone>().Any(c => !c.IsReady)) cloned = true;
+				if (!boss.CanBeHit && Util.utilizer.FindChildByName(boss.transform, "Panel").GetComponent<UIPanel>().alpha < 0.5f) teleported = true;
+				return cloned && teleported && HitPlayer<EnemyShuriken>(boss.Damage);
+			}, 90f, family), game.Show());
+			Assert.True(Battle.PlayerHP < hp);
+			Assert.True(FightUntil(game, () => boss.CanBeHit, 5f, family));
+			Assert.NotEqual(at, boss.transform.localPosition);
+
+			// low enough, it twirls a chain blade that grows and spins, cutting the player (1.7 times its damage), and draws
+			// it back in at full length or after five cuts
+			EnemyChainBlade chain = null;
+			Assert.True(FightUntil(game, () => (chain = Find<EnemyChainBlade>()) != null && chain.GetComponent<Collider>().enabled, 400f, family), game.Show());
+			Assert.Equal((int)(boss.Damage * chain.DamageMultiplier), chain.Damage);
+			hp = Battle.PlayerHP;
+			float longest = 0f;
+			Assert.True(FightUntil(game, () => { longest = Mathf.Max(longest, chain.Chain.fillAmount); return !chain.GetComponent<Collider>().enabled; }, 15f, family), game.Show());
+			Assert.True(Battle.PlayerHP <= hp - chain.Damage);
+			Assert.True(longest > 0.9f || Battle.PlayerHP <= hp - chain.HitLimit * chain.Damage, longest + " hp lost " + (hp - Battle.PlayerHP));
+
+			// three hits while it twirls stop the chain before it is out
+			Assert.True(FightUntil(game, () => chain.GetComponent<Collider>().enabled, 400f, family), game.Show());
+			longest = 0f;
+			int bossHP = boss.CurrentHP, hit = (int)(Battle.WeaponInUse.GetComponent<BaseWeapon>().Damage * Util.utilizer.playerData.Attack);
+			Assert.True(HitUntil(game, boss, () => { longest = Mathf.Max(longest, chain.Chain.fillAmount); return boss.CurrentHP <= bossHP - boss.HitLimit * hit; }, 5f, family), game.Show());
+			Assert.True(FightUntil(game, () => { longest = Mathf.Max(longest, chain.Chain.fillAmount); return !chain.GetComponent<Collider>().enabled; }, 5f, family), game.Show());
+			Assert.True(longest < 0.9f, "" + longest);
+			at = boss.transform.localPosition;
+			Assert.True(FightUntil(game, () => boss.transform.localPosition != at, 10f, family), game.Show());	// on the move again
+
+			HitShowsHP(game, boss, family);
+			KillBoss(game, boss, 12);
+			Assert.Empty(EngineLoop.Exceptions);
+		}
+	}
 }
