@@ -362,4 +362,50 @@ public class BossTestsB
 			Assert.Empty(EngineLoop.Exceptions);
 		}
 	}
+
+	[Fact]
+	public void Boss11LandsWithAQuakeSlashesFlingsItsBladesUpSmashesInAFuryThatSevenHitsCancelAndItsDeathBringsStageThirteen()
+	{
+		using (TestGame game = new TestGame())
+		{
+			SavedPlayer(game);
+			StartAtCheckpoint(game, 2);
+			Boss11 boss = ReachBoss<Boss11>(game, 12);
+			Func<BaseEnemy, bool> family = e => e is Boss11;
+			Assert.NotEmpty(All<eLandCracks>());	// its landing cracked the ground
+
+			// it slashes from afar, flings its blades up to fall on the player, and smashes in a fury: it darkens, dashes to
+			// the player and cuts twice, then jumps and brings its blades down for SmashMultiplier times its damage
+			int hp = Battle.PlayerHP, cuts = Played(boss, "eHitTarget");
+			HashSet<Boss11Blade> blades = new HashSet<Boss11Blade>();
+			Assert.True(FightUntil(game, () =>
+			{
+				blades.UnionWith(All<Boss11Blade>());
+				return HitPlayer<EnemySlash>(boss.Damage) && HitPlayer<Boss11Blade>(boss.Damage) && Played(boss, "eHitTarget") >= cuts + 3;
+			}, 300f, family), game.Show());
+			Assert.True(blades.Count >= 6);
+			Assert.True(Battle.PlayerHP <= hp - (2 + boss.SmashMultiplier) * boss.Damage);
+
+			// seven hits while it gathers its fury (in place, the ground shaking) calm it down before it strikes
+			UISprite avatar = Util.utilizer.FindChildByName(boss.transform, "SprtAvatar").GetComponent<UISprite>();
+			GameObject camera = Util.utilizer.WorldCamera.gameObject;
+			Assert.True(FightUntil(game, () => avatar.spriteName == boss.avatarNamePrefix + "0" && camera.GetComponent<iTween>() == null, 10f, family));
+			Assert.True(game.Host.WaitUntil(() => avatar.spriteName == boss.avatarNamePrefix + "10" && camera.GetComponent<iTween>() != null && boss.transform.localPosition.y > -100f, 300f), game.Show());
+			int bossHP = boss.CurrentHP, hit = (int)(Battle.WeaponInUse.GetComponent<BaseWeapon>().Damage * Util.utilizer.playerData.Attack);
+			cuts = Played(boss, "eHitTarget");
+			for (int i = 0; i < boss.OnFuriousHitLimit; i++) ThrowAt(game, boss, 0.05f);
+			game.Do("wait 0.1");
+			Assert.Equal(bossHP - boss.OnFuriousHitLimit * hit, boss.CurrentHP);
+			game.Do("wait 0.5");
+			Assert.Equal(Color.white, avatar.color);
+			float lowest = boss.transform.localPosition.y;
+			for (int i = 0; i < 15; i++, game.Do("wait 0.1")) lowest = Mathf.Min(lowest, boss.transform.localPosition.y);
+			Assert.True(lowest > -100f);	// no dash at the player
+			Assert.Equal(cuts, Played(boss, "eHitTarget"));
+
+			HitShowsHP(game, boss, family);
+			KillBoss(game, boss, 13);
+			Assert.Empty(EngineLoop.Exceptions);
+		}
+	}
 }
