@@ -71,6 +71,8 @@ public class EnemyTests
 		public Vector3 First;
 		public float Spawned, Moved = -1f;
 		public bool FlashedBeforeMoving;	// its SprtSlash was on before it left its place
+		public float Flashed = -1f;	// when its SprtSlash came on
+		public readonly List<KeyValuePair<float, float>> Pulse = new List<KeyValuePair<float, float>>();	// a pulsing shot's (time, scale) each frame
 		public float Angle;
 		public bool Spun;	// it turned on its way
 		public Seen Owner;
@@ -138,6 +140,9 @@ public class EnemyTests
 					shot.FlashedBeforeMoving = flash != null && flash.gameObject.activeSelf;
 				}
 				shot.Spun |= w.transform.eulerAngles.z != shot.Angle;
+				if (shot.Flashed < 0f && flash != null && flash.gameObject.activeSelf) shot.Flashed = Time.time;
+				AnimationSimpleZoomInOut pulse = w.GetComponentInChildren<AnimationSimpleZoomInOut>();
+				if (pulse != null) shot.Pulse.Add(new KeyValuePair<float, float>(Time.time, pulse.transform.localScale.x));
 				if (w.HitTarget && landed.Add(w))
 				{
 					damage += w.Damage;
@@ -200,6 +205,11 @@ public class EnemyTests
 			Shot charged = FirstShot(watch, charger);
 			Assert.InRange(charged.Moved - charged.Spawned, 0.8f, 0.95f);
 			Assert.True(charged.FlashedBeforeMoving);
+			// it pulses (its body's AnimationSimpleZoomInOut) while it waits, and stops once it has flashed (by the end of the
+			// pulse's leg, 0.25 s) for the rest of its flight
+			float[] waiting = charged.Pulse.Where(p => p.Key < charged.Flashed).Select(p => p.Value).ToArray(), flying = charged.Pulse.Where(p => p.Key > charged.Flashed + 0.3f).Select(p => p.Value).ToArray();
+			Assert.True(waiting.Max() > 1.05f && waiting.Min() < 0.95f, string.Join(" ", waiting));
+			Assert.True(flying.Length > 10 && flying.All(x => x == flying[0]), string.Join(" ", flying));
 			Assert.True(FirstShot(watch, whirler).Spun);
 
 			// the squad woke its members; its short sword ninjas flew in from the sides and slash, hop back up and slash again
