@@ -287,7 +287,23 @@ public class BossTestsB
 	// others bite the player once each and fade; then it comes back and can be hit again.
 	static void WatchTheFoxes(TestGame game, Boss9 boss, Func<BaseEnemy, bool> family)
 	{
-		Assert.True(FightUntil(game, () => All<AnimationSimpleZoomInOut>().Any(h => h.name == "eHeart(Clone)"), 3f, family), game.Show());
+		GameObject heart = null;
+		Assert.True(FightUntil(game, () => (heart = All<AnimationSimpleZoomInOut>().Where(h => h.name == "eHeart(Clone)").Select(h => h.gameObject).FirstOrDefault()) != null, 3f, family), game.Show());
+		// a heart pulses (its AnimationSimpleZoomInOut) as it rises, and 1.2 s after it came (within the last 0.2 s) its
+		// eAutoDestroy fades it out in 0.2 s and removes it
+		float came = Time.time, faded = 1f;
+		List<float> scales = new List<float>();
+		UIPanel panel = heart.transform.Find("Panel").GetComponent<UIPanel>();
+		Assert.True(game.Host.WaitUntil(() =>
+		{
+			if (heart == null) return true;
+			scales.Add(heart.transform.localScale.x);
+			if (Time.time - came > 1f) faded = Mathf.Min(faded, panel.alpha);
+			return false;
+		}, 2f));
+		Assert.InRange(Time.time - came, 1.2f, 1.5f);
+		Assert.True(scales.Max() > 1.05f && scales.Min() < 0.95f, string.Join(" ", scales));
+		Assert.True(faded < 0.5f, "" + faded);
 		HashSet<NineTailed> foxes = new HashSet<NineTailed>();
 		Dictionary<NineTailed, bool> bit = new Dictionary<NineTailed, bool>();
 		NineTailed shot = null;
@@ -375,31 +391,44 @@ public class BossTestsB
 			Assert.NotEmpty(All<eLandCracks>());	// its landing cracked the ground
 
 			// it slashes from afar, flings its blades up to fall on the player, and smashes in a fury: it darkens, dashes to
-			// the player and cuts twice, then jumps and brings its blades down for SmashMultiplier times its damage
+			// the player and cuts twice, then jumps and brings its blades down for SmashMultiplier times its damage; it
+			// breathes as it stands (its Body's AnimationBreathing, between 1 and 0.975 of its height)
 			int hp = Battle.PlayerHP, cuts = Played(boss, "eHitTarget");
 			HashSet<Boss11Blade> blades = new HashSet<Boss11Blade>();
+			Transform body = boss.Body.transform;
+			List<float> breaths = new List<float>();
 			Assert.True(FightUntil(game, () =>
 			{
 				blades.UnionWith(All<Boss11Blade>());
+				breaths.Add(body.localScale.y);
 				return HitPlayer<EnemySlash>(boss.Damage) && HitPlayer<Boss11Blade>(boss.Damage) && Played(boss, "eHitTarget") >= cuts + 3;
 			}, 300f, family), game.Show());
 			Assert.True(blades.Count >= 6);
 			Assert.True(Battle.PlayerHP <= hp - (2 + boss.SmashMultiplier) * boss.Damage);
+			Assert.True(breaths.Min() < 0.98f && breaths.Max() > 0.995f && breaths.Any(y => y > 0.98f && y < 0.995f), string.Join(" ", breaths));
 
 			// seven hits while it gathers its fury (in place, the ground shaking) calm it down before it strikes
 			UISprite avatar = Util.utilizer.FindChildByName(boss.transform, "SprtAvatar").GetComponent<UISprite>();
 			GameObject camera = Util.utilizer.WorldCamera.gameObject;
 			Assert.True(FightUntil(game, () => avatar.spriteName == boss.avatarNamePrefix + "0" && camera.GetComponent<iTween>() == null, 10f, family));
 			Assert.True(game.Host.WaitUntil(() => avatar.spriteName == boss.avatarNamePrefix + "10" && camera.GetComponent<iTween>() != null && boss.transform.localPosition.y > -100f, 300f), game.Show());
+			float fury = Time.time;
 			int bossHP = boss.CurrentHP, hit = (int)(Battle.WeaponInUse.GetComponent<BaseWeapon>().Damage * Util.utilizer.playerData.Attack);
 			cuts = Played(boss, "eHitTarget");
 			for (int i = 0; i < boss.OnFuriousHitLimit; i++) ThrowAt(game, boss, 0.05f);
 			game.Do("wait 0.1");
 			Assert.Equal(bossHP - boss.OnFuriousHitLimit * hit, boss.CurrentHP);
-			game.Do("wait 0.5");
+			// its fury stopped its breath (its last breath ends within 0.55 s) until it stands again (1.4 s)
+			List<float> held = new List<float>();
+			game.Host.WaitUntil(() => { if (Time.time - fury > 0.6f) held.Add(body.localScale.y); return false; }, 0.5f);
 			Assert.Equal(Color.white, avatar.color);
 			float lowest = boss.transform.localPosition.y;
-			for (int i = 0; i < 15; i++, game.Do("wait 0.1")) lowest = Mathf.Min(lowest, boss.transform.localPosition.y);
+			for (int i = 0; i < 15; i++, game.Do("wait 0.1"))
+			{
+				lowest = Mathf.Min(lowest, boss.transform.localPosition.y);
+				if (Time.time - fury < 1.35f) held.Add(body.localScale.y);
+			}
+			Assert.True(held.Count > 10 && held.All(y => y == held[0]), string.Join(" ", held));
 			Assert.True(lowest > -100f);	// no dash at the player
 			Assert.Equal(cuts, Played(boss, "eHitTarget"));
 
