@@ -337,6 +337,18 @@ public class BossTestsB
 			Func<BaseEnemy, bool> family = e => e is Boss10;
 			Assert.Equal(3, All<Boss10Clone>().Count());	// its shadow clones, made ready as it came in a flash of lightning
 
+			// each time its electric aura comes back, its avatar flickers (its AnimationFlickering): grey, white, grey, white
+			// (a grey from 0.7 to 1 each time: all eight of the first four flickers white is less likely than one in 60000)
+			UISprite avatar = Util.utilizer.FindChildByName(boss.transform, "SprtAvatar").GetComponent<UISprite>();
+			List<float> greys = new List<float>();
+			Assert.True(game.Host.WaitUntil(() =>
+			{
+				Color c = avatar.color;
+				if (c.r == c.g && c.g == c.b && c.r < 0.95f) greys.Add(c.r);
+				return greys.Count > 0 && c == Color.white;
+			}, 4f), game.Show());
+			Assert.True(greys.Min() >= 0.7f, string.Join(" ", greys));
+
 			// it dashes with a shadow clone that throws a shuriken from where the boss was, and jumps to throw three kunai
 			// and comes down elsewhere; both hurt the player
 			int hp = Battle.PlayerHP;
@@ -359,17 +371,43 @@ public class BossTestsB
 			Assert.Equal((int)(boss.Damage * chain.DamageMultiplier), chain.Damage);
 			hp = Battle.PlayerHP;
 			float longest = 0f;
-			Assert.True(FightUntil(game, () => { longest = Mathf.Max(longest, chain.Chain.fillAmount); return !chain.GetComponent<Collider>().enabled; }, 15f, family), game.Show());
+			// it spins (its AnimationSimpleRotate) while it twirls; each cut sparks (eChainBladeHit), gone after a second
+			// (its eAutoDestroy)
+			HashSet<float> angles = new HashSet<float>();
+			Dictionary<GameObject, float> sparks = new Dictionary<GameObject, float>(), gone = new Dictionary<GameObject, float>();
+			Action watchSparks = () =>
+			{
+				foreach (eAutoDestroy e in All<eAutoDestroy>()) if (!sparks.ContainsKey(e.gameObject)) sparks[e.gameObject] = Time.time;
+				foreach (GameObject g in sparks.Keys) if (g == null && !gone.ContainsKey(g)) gone[g] = Time.time;
+			};
+			Assert.True(FightUntil(game, () =>
+			{
+				longest = Mathf.Max(longest, chain.Chain.fillAmount);
+				angles.Add(chain.transform.localEulerAngles.z);
+				watchSparks();
+				return !chain.GetComponent<Collider>().enabled;
+			}, 15f, family), game.Show());
+			Assert.True(angles.Count > 3, string.Join(" ", angles));
+			Assert.True(game.Host.WaitUntil(() => { watchSparks(); return gone.Count == sparks.Count; }, 1.5f));
+			Assert.NotEmpty(sparks);
+			Assert.All(sparks, s => Assert.InRange(gone[s.Key] - s.Value, 0.75f, 1.3f));
 			Assert.True(Battle.PlayerHP <= hp - chain.Damage);
 			Assert.True(longest > 0.9f || Battle.PlayerHP <= hp - chain.HitLimit * chain.Damage, longest + " hp lost " + (hp - Battle.PlayerHP));
 
+			// drawn in, it stops spinning (Stop) till it twirls again
+			float still = chain.transform.localEulerAngles.z;
+			angles.Clear();
+
 			// three hits while it twirls stop the chain before it is out
-			Assert.True(FightUntil(game, () => chain.GetComponent<Collider>().enabled, 400f, family), game.Show());
+			Assert.True(FightUntil(game, () => { if (!chain.GetComponent<Collider>().enabled) angles.Add(chain.transform.localEulerAngles.z); return chain.GetComponent<Collider>().enabled; }, 400f, family), game.Show());
+			Assert.Equal(new[] { still }, angles);
 			longest = 0f;
 			int bossHP = boss.CurrentHP, hit = (int)(Battle.WeaponInUse.GetComponent<BaseWeapon>().Damage * Util.utilizer.playerData.Attack);
-			Assert.True(HitUntil(game, boss, () => { longest = Mathf.Max(longest, chain.Chain.fillAmount); return boss.CurrentHP <= bossHP - boss.HitLimit * hit; }, 5f, family), game.Show());
+			angles.Clear();
+			Assert.True(HitUntil(game, boss, () => { longest = Mathf.Max(longest, chain.Chain.fillAmount); angles.Add(chain.transform.localEulerAngles.z); return boss.CurrentHP <= bossHP - boss.HitLimit * hit; }, 5f, family), game.Show());
 			Assert.True(FightUntil(game, () => { longest = Mathf.Max(longest, chain.Chain.fillAmount); return !chain.GetComponent<Collider>().enabled; }, 5f, family), game.Show());
 			Assert.True(longest < 0.9f, "" + longest);
+			Assert.True(angles.Count > 1, string.Join(" ", angles));	// spinning again (Play)
 			at = boss.transform.localPosition;
 			Assert.True(FightUntil(game, () => boss.transform.localPosition != at, 10f, family), game.Show());	// on the move again
 
