@@ -338,7 +338,7 @@ public class BossTestsB
 			Assert.Equal(3, All<Boss10Clone>().Count());	// its shadow clones, made ready as it came in a flash of lightning
 
 			// each time its electric aura comes back, its avatar flickers (its AnimationFlickering): grey, white, grey, white
-			// (a grey from 0.7 to 1 each time: all eight of the first four flickers white is less likely than one in 60000)
+			// (a grey of 0.7, 0.8, 0.9 or 1 each time: the ten of the first five coming out 1 is less likely than one in a million)
 			UISprite avatar = Util.utilizer.FindChildByName(boss.transform, "SprtAvatar").GetComponent<UISprite>();
 			List<float> greys = new List<float>();
 			Assert.True(game.Host.WaitUntil(() =>
@@ -346,7 +346,7 @@ public class BossTestsB
 				Color c = avatar.color;
 				if (c.r == c.g && c.g == c.b && c.r < 0.95f) greys.Add(c.r);
 				return greys.Count > 0 && c == Color.white;
-			}, 4f), game.Show());
+			}, 6f), game.Show());
 			Assert.True(greys.Min() >= 0.7f, string.Join(" ", greys));
 
 			// it dashes with a shadow clone that throws a shuriken from where the boss was, and jumps to throw three kunai
