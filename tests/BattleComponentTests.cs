@@ -5,7 +5,7 @@ using Xunit;
 // The small components of the battle and the ninja shop (issue 19), where their holders put them.
 public class BattleComponentTests
 {
-	static Battle Battle { get { return BonusTests.Battle; } }
+	static Battle Battle { get { return Fight.Battle; } }
 
 	// Battle's DigitalClock, set up by the treasure chest of stage 5 (AppearDuration 10 s, seconds unit, callback "vanish"):
 	// it shows seconds and hundredths, counts down with the game's time and at zero calls the chest back, which fades

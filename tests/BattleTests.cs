@@ -2,13 +2,14 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static Fight;
 
 // The battle (issue 14), each job from the start: main menu → Prepare → Battle → a stage. Stage 1's enemies throw at
 // most about 240 HP worth of shurikens at a player of 400 HP, so a player who doesn't fight lives to meet the boss,
 // whose 33-damage volleys then end the run; one who shoots the enemies as they come keeps nearly all of it.
 public class BattleTests
 {
-	static Battle Battle { get { return Util.utilizer.goTargetScreen.GetComponent<Battle>(); } }
+	static Battle Battle { get { return Fight.Battle; } }
 
 	// Start → main menu → Prepare → Battle: the level selector is up and takes clicks.
 	static void EnterBattle(TestGame game)
@@ -46,33 +47,6 @@ public class BattleTests
 	{
 		Assert.True(game.Host.WaitUntil(() => game.Show().Contains("TxtText2: Touch to continue\n  buttons: PopupBackground"), 4f), game.Show());
 		game.Do("tap PopupBackground");
-	}
-
-	// An enemy in place (no longer flying in or out) that can be hit, by name or any.
-	static BaseEnemy Hittable(string name = null)
-	{
-		return Object.FindObjectsOfType(typeof(BaseEnemy)).Cast<BaseEnemy>()
-			.FirstOrDefault(e => (name == null || e.name == name) && e.CanBeHit && e.CurrentHP > 0 && e.GetComponent<iTween>() == null);
-	}
-
-	// A swipe from the bottom of the screen to where the enemy is.
-	static void ThrowAt(TestGame game, BaseEnemy enemy)
-	{
-		Vector3 p = UICamera.mainCamera.WorldToScreenPoint(enemy.transform.position);
-		Assert.Equal("", game.Do("swipe 400,100 " + (int)p.x + "," + (int)p.y));
-	}
-
-	// Runs the battle until the condition holds, throwing at every enemy that can be hit as it comes.
-	static bool FightUntil(TestGame game, System.Func<bool> condition, float seconds)
-	{
-		for (float t = 0f; t < seconds; t += 0.4f)
-		{
-			if (condition()) return true;
-			BaseEnemy enemy = Hittable();
-			if (enemy != null && !Battle.Over) ThrowAt(game, enemy);
-			else game.Do("wait 0.4");
-		}
-		return condition();
 	}
 
 	[Fact]

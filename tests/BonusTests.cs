@@ -2,12 +2,13 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Fight;
 
 // The bonus stage and the treasure chest (issue 18), from the start: a saved game past the checkpoint (written between two
 // sessions as GameSettings writes it) → main menu → Prepare → Battle's level selector.
 public class BonusTests
 {
-	internal static Battle Battle { get { return Util.utilizer.goTargetScreen.GetComponent<Battle>(); } }
+	internal static Battle Battle { get { return Fight.Battle; } }
 
 	// The exp of level 100 (PlayerData.GetExpAtLevel): 4360 HP and 3x attack, so stage 5's enemies fall to one or a few
 	// shurikens as they come.
@@ -34,27 +35,6 @@ public class BonusTests
 		Assert.True(game.Host.WaitUntil(() => game.CanClick("Prepare") && game.Host.Find("BtnBattle").GetComponent<UIEventListener>() != null, 5f), game.Show());
 		game.Do("tap BtnBattle");
 		Assert.True(game.Host.WaitUntil(() => game.CanClick("pLevelSelector"), 10f), game.Show());
-	}
-
-	/// <summary>A swipe from the bottom of the screen to the target.</summary>
-	internal static void ThrowAt(TestGame game, Component target)
-	{
-		Vector3 p = UICamera.mainCamera.WorldToScreenPoint(target.transform.position);
-		Assert.Equal("", game.Do("swipe 400,100 " + (int)p.x + "," + (int)p.y));
-	}
-
-	/// <summary>Runs the stage until the condition holds, throwing at every enemy in place as it comes.</summary>
-	internal static bool FightUntil(TestGame game, System.Func<bool> condition, float seconds)
-	{
-		for (float t = 0f; t < seconds; t += 0.4f)
-		{
-			if (condition()) return true;
-			BaseEnemy enemy = Object.FindObjectsOfType(typeof(BaseEnemy)).Cast<BaseEnemy>()
-				.FirstOrDefault(e => e.CanBeHit && e.CurrentHP > 0 && e.GetComponent<iTween>() == null);
-			if (enemy != null && !Battle.Over) ThrowAt(game, enemy);
-			else game.Do("wait 0.4");
-		}
-		return condition();
 	}
 
 	/// <summary>From the level selector, the checkpoint of stage 5 (the saved game passed stage 4), fought through to

@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Fight;
 
 // The bosses of stages 1, 2, 3, 4 and 6 (issue 17), each met in a battle from the start: it comes after the stage's time,
 // its attacks hurt the player, it answers hits as its code says, and its death brings the next stage. Stages 2 to 6 are
@@ -8,7 +9,7 @@ using Xunit;
 // misses a standing enemy).
 public class BossTestsA
 {
-	static Battle Battle { get { return Util.utilizer.goTargetScreen.GetComponent<Battle>(); } }
+	static Battle Battle { get { return Fight.Battle; } }
 
 	// Main menu → Prepare → Battle → the first stage, or the checkpoint's, the tutorial skipped: the stage's banner shows.
 	static void EnterStage(TestGame game, int checkpoint = 0)
@@ -35,20 +36,6 @@ public class BossTestsA
 		game.ToMainMenu();
 		Assert.True(game.Host.WaitUntil(() => Util.utilizer.playerData.Level == level, 5f), "level " + Util.utilizer.playerData.Level);
 		if (game.Host.Find("pNoticeBoard(Clone)") != null) game.Do("tap BtnClose", "wait 1");
-	}
-
-	// An enemy in place (no longer moving) that can be hit.
-	static BaseEnemy Hittable()
-	{
-		return Object.FindObjectsOfType(typeof(BaseEnemy)).Cast<BaseEnemy>()
-			.FirstOrDefault(e => e.CanBeHit && e.CurrentHP > 0 && e.GetComponent<iTween>() == null);
-	}
-
-	// A swipe from the bottom of the screen to where the enemy is.
-	static void ThrowAt(TestGame game, BaseEnemy enemy)
-	{
-		Vector3 p = UICamera.mainCamera.WorldToScreenPoint(enemy.transform.position);
-		Assert.Equal("", game.Do("swipe 400,100 " + (int)p.x + "," + (int)p.y));
 	}
 
 	// Throws that many at the enemy's place, a quick swipe each, without waiting for them to land.
