@@ -63,8 +63,13 @@ namespace Host
 		static void ResetStatics()
 		{
 			foreach (System.Type t in typeof(GameHost).Assembly.GetTypes())
+			{
 				if ((t.Namespace == null || t.Namespace == "Facebook") && !t.IsGenericTypeDefinition && t != typeof(Util) && !t.IsDefined(typeof(CompilerGeneratedAttribute)))
 					ResetType(t);
+				// A generic base closed over a class of the game's (e.g. an SDK view kind) holds statics of its own.
+				if (t.BaseType != null && t.BaseType.IsConstructedGenericType && t.BaseType.Assembly == t.Assembly)
+					ResetType(t.BaseType);
+			}
 		}
 
 		static void ResetType(System.Type t)

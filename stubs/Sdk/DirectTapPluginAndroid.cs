@@ -62,10 +62,37 @@ public static class DirectTapPluginAndroid
 		}
 	}
 
-	public class Icon
+	// The ad views take the same calls; each kind (T, the view's own class) keeps its own visibility.
+	public class AdView<T> where T : AdView<T>
 	{
 		/// <summary>True from Show until Dismiss (MakeVisible sets it).</summary>
 		public static bool Visible;
+
+		public T SetBannerPosition(string position) {
+			return (T)this;
+		}
+
+		public void Show() {
+			Visible = true;
+		}
+
+		public static void MakeVisible(bool visible) {
+			Visible = visible;
+		}
+
+		public static void ChangePosition(string position) {
+		}
+
+		public static void Dismiss() {
+			Visible = false;
+		}
+
+		public static void Refresh() {
+		}
+	}
+
+	public class Icon : AdView<Icon>
+	{
 		public static int Number;
 
 		public Icon SetIconNumber(int number) {
@@ -84,110 +111,18 @@ public static class DirectTapPluginAndroid
 		public Icon SetIconSize(int size) {
 			return this;
 		}
-
-		public void Show() {
-			Visible = true;
-		}
-
-		public static void MakeVisible(bool visible) {
-			Visible = visible;
-		}
-
-		public static void ChangePosition(string position) {
-		}
-
-		public static void Dismiss() {
-			Visible = false;
-		}
-
-		public static void Refresh() {
-		}
 	}
 
-	public class Banner
+	public class Banner : AdView<Banner>
 	{
-		public static bool Visible;
-
 		public Banner SetBannerFitScreenWidth(bool fit) {
 			return this;
 		}
-
-		public Banner SetBannerPosition(string position) {
-			return this;
-		}
-
-		public void Show() {
-			Visible = true;
-		}
-
-		public static void MakeVisible(bool visible) {
-			Visible = visible;
-		}
-
-		public static void ChangePosition(string position) {
-		}
-
-		public static void Dismiss() {
-			Visible = false;
-		}
-
-		public static void Refresh() {
-		}
 	}
 
-	public class LargeBanner
-	{
-		public static bool Visible;
+	public class LargeBanner : AdView<LargeBanner> { }
 
-		public LargeBanner SetBannerPosition(string position) {
-			return this;
-		}
-
-		public void Show() {
-			Visible = true;
-		}
-
-		public static void MakeVisible(bool visible) {
-			Visible = visible;
-		}
-
-		public static void ChangePosition(string position) {
-		}
-
-		public static void Dismiss() {
-			Visible = false;
-		}
-
-		public static void Refresh() {
-		}
-	}
-
-	public class LandscapeBanner
-	{
-		public static bool Visible;
-
-		public LandscapeBanner SetBannerPosition(string position) {
-			return this;
-		}
-
-		public void Show() {
-			Visible = true;
-		}
-
-		public static void MakeVisible(bool visible) {
-			Visible = visible;
-		}
-
-		public static void ChangePosition(string position) {
-		}
-
-		public static void Dismiss() {
-			Visible = false;
-		}
-
-		public static void Refresh() {
-		}
-	}
+	public class LandscapeBanner : AdView<LandscapeBanner> { }
 
 	public class AdsIcon
 	{
