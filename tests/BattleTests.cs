@@ -42,6 +42,17 @@ public class BattleTests
 		Assert.True(Battle.CanShoot && !Battle.Paused);
 	}
 
+	// Into the first stage, where a throw kills the first ninja to land.
+	static void FirstKill(TestGame game)
+	{
+		EnterBattle(game);
+		StartFirstStage(game);
+		BaseEnemy ninja = null;
+		Assert.True(game.Host.WaitUntil(() => (ninja = Hittable("RangedNinja0(Clone)")) != null, 16f), game.Show());
+		ThrowAt(game, ninja);
+		Assert.True(game.Host.WaitUntil(() => Battle.Kills == 1, 1f));
+	}
+
 	// The game-over popup takes touches once its second line shows.
 	static void TouchGameOver(TestGame game)
 	{
@@ -206,12 +217,7 @@ public class BattleTests
 	{
 		using (TestGame game = new TestGame())
 		{
-			EnterBattle(game);
-			StartFirstStage(game);
-			BaseEnemy ninja = null;
-			Assert.True(game.Host.WaitUntil(() => (ninja = Hittable("RangedNinja0(Clone)")) != null, 16f), game.Show());
-			ThrowAt(game, ninja);
-			Assert.True(game.Host.WaitUntil(() => Battle.Kills == 1, 1f));
+			FirstKill(game);
 
 			int hp = Battle.PlayerHP;
 			Assert.True(game.Host.WaitUntil(() => Battle.PlayerHP < hp, 20f));	// its shurikens reach the HitArea
@@ -301,12 +307,7 @@ public class BattleTests
 	{
 		using (TestGame game = new TestGame())
 		{
-			EnterBattle(game);
-			StartFirstStage(game);
-			BaseEnemy ninja = null;
-			Assert.True(game.Host.WaitUntil(() => (ninja = Hittable("RangedNinja0(Clone)")) != null, 16f), game.Show());
-			ThrowAt(game, ninja);
-			Assert.True(game.Host.WaitUntil(() => Battle.Kills == 1, 1f));
+			FirstKill(game);
 			BaseWeapon shuriken = Battle.WeaponInUse.GetComponent<BaseWeapon>();
 			System.Func<int[]> counters = () => new[] { Battle.Kills, Battle.Score, Battle.Coin, Battle.ExpGained, Battle.PlayerHP, Battle.SkillPower, shuriken.CurrentInStock, shuriken.Level };
 			int[] before = counters();
