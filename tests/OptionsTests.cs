@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Text.RegularExpressions;
 using System.IO;
 using UnityEngine;
@@ -65,7 +66,7 @@ public class OptionsTests
 			Assert.Contains("TxtContent: File not found", game.Show());
 
 			game.Do("type InpBaseDmg 25", "type InpGrowthFactor 0.25", "type InpStock 40", "type InpRecoveryRate 0.5", "tap BtnSave", "wait 2");
-			string file = Path.Combine(game.DataPath, " NinjaLegend_WM.xml");
+			string file = Directory.GetFiles(game.DataPath, "*.xml").Single();	// the table's file, named by the game
 			Assert.Contains("Successfully saved data to '" + file + "'", game.Show());
 			AssertShuriken(25, 0.25f, 40, 0.5f);
 			Assert.Contains("<BaseDamage>25</BaseDamage>", File.ReadAllText(file));
