@@ -262,9 +262,8 @@ namespace UnityEngine
 		static void Forget(Component c)
 		{
 			tracked.Remove(c);
+			// Its coroutines and Invokes end at their next turn, where their owner is found destroyed.
 			if (c is MonoBehaviour) { unstarted.Remove((MonoBehaviour)c); framed.Remove((MonoBehaviour)c); }
-			MonoBehaviour mb = c as MonoBehaviour;
-			if (mb != null) { StopCoroutinesOf(mb, null); CancelInvoke(mb, null); }
 			Physics.Forget(c);
 		}
 
