@@ -46,18 +46,7 @@ static public class NGUITools
 	/// </summary>
 	static public GameObject AddChild (GameObject parent)
 	{
-		GameObject go = new GameObject();
-
-		if (parent != null)
-		{
-			Transform t = go.transform;
-			t.parent = parent.transform;
-			t.localPosition = Vector3.zero;
-			t.localRotation = Quaternion.identity;
-			t.localScale = Vector3.one;
-			go.layer = parent.layer;
-		}
-		return go;
+		return Attach(new GameObject(), parent);
 	}
 
 	/// <summary>
@@ -65,8 +54,11 @@ static public class NGUITools
 	/// </summary>
 	static public GameObject AddChild (GameObject parent, GameObject prefab)
 	{
-		GameObject go = Object.Instantiate(prefab) as GameObject;
+		return Attach(Object.Instantiate(prefab) as GameObject, parent);
+	}
 
+	static GameObject Attach (GameObject go, GameObject parent)
+	{
 		if (go != null && parent != null)
 		{
 			Transform t = go.transform;

@@ -31,7 +31,6 @@ public abstract class UITweener : MonoBehaviour
 	public float delay = 0f;
 	public float duration = 1f;
 	public bool steeperCurves = false;
-	public int tweenGroup = 0;
 
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 
@@ -58,12 +57,6 @@ public abstract class UITweener : MonoBehaviour
 			}
 			return mAmountPerDelta;
 		}
-	}
-
-	public float tweenFactor
-	{
-		get { return mFactor; }
-		set { mFactor = Mathf.Clamp01(value); }
 	}
 
 	float Now { get { return ignoreTimeScale ? Time.realtimeSinceStartup : Time.time; } }
@@ -190,23 +183,12 @@ public abstract class UITweener : MonoBehaviour
 		return val;
 	}
 
-	public void PlayForward () { Play(true); }
-
-	public void PlayReverse () { Play(false); }
-
 	public void Play (bool forward)
 	{
 		mAmountPerDelta = Mathf.Abs(amountPerDelta);
 		if (!forward) mAmountPerDelta = -mAmountPerDelta;
 		enabled = true;
 		Update();
-	}
-
-	public void ResetToBeginning ()
-	{
-		mStarted = false;
-		mFactor = (amountPerDelta < 0f) ? 1f : 0f;
-		Sample(mFactor, false);
 	}
 
 	abstract protected void OnUpdate (float factor, bool isFinished);
@@ -229,7 +211,15 @@ public abstract class UITweener : MonoBehaviour
 		comp.callWhenFinished = null;
 		comp.enabled = true;
 
-		if (duration <= 0f)
+		return EndIfInstant(comp);
+	}
+
+	/// <summary>
+	/// A tween of no duration is put at its end at once and turned off (each Begin, once its from and to are set).
+	/// </summary>
+	static protected T EndIfInstant<T> (T comp) where T : UITweener
+	{
+		if (comp.duration <= 0f)
 		{
 			comp.Sample(1f, true);
 			comp.enabled = false;
@@ -275,12 +265,7 @@ public class TweenAlpha : UITweener
 		comp.from = comp.value;
 		comp.to = alpha;
 
-		if (duration <= 0f)
-		{
-			comp.Sample(1f, true);
-			comp.enabled = false;
-		}
-		return comp;
+		return EndIfInstant(comp);
 	}
 }
 
@@ -324,12 +309,7 @@ public class TweenColor : UITweener
 		comp.from = comp.value;
 		comp.to = color;
 
-		if (duration <= 0f)
-		{
-			comp.Sample(1f, true);
-			comp.enabled = false;
-		}
-		return comp;
+		return EndIfInstant(comp);
 	}
 }
 
@@ -355,24 +335,17 @@ public class TweenPosition : UITweener
 		comp.from = comp.value;
 		comp.to = pos;
 
-		if (duration <= 0f)
-		{
-			comp.Sample(1f, true);
-			comp.enabled = false;
-		}
-		return comp;
+		return EndIfInstant(comp);
 	}
 }
 
 /// <summary>
-/// Tweens transform.localRotation between two sets of Euler angles, angle by angle (so 0 to 360 is a full turn),
-/// or along the shortest way with quaternionLerp.
+/// Tweens transform.localRotation between two sets of Euler angles, angle by angle (so 0 to 360 is a full turn).
 /// </summary>
 public class TweenRotation : UITweener
 {
 	public Vector3 from;
 	public Vector3 to;
-	public bool quaternionLerp = false;
 
 	public Quaternion value
 	{
@@ -382,8 +355,7 @@ public class TweenRotation : UITweener
 
 	protected override void OnUpdate (float factor, bool isFinished)
 	{
-		value = quaternionLerp ? Quaternion.Slerp(Quaternion.Euler(from), Quaternion.Euler(to), factor) :
-			Quaternion.Euler(new Vector3(
+		value = Quaternion.Euler(new Vector3(
 			Mathf.Lerp(from.x, to.x, factor),
 			Mathf.Lerp(from.y, to.y, factor),
 			Mathf.Lerp(from.z, to.z, factor)));
@@ -395,25 +367,17 @@ public class TweenRotation : UITweener
 		comp.from = comp.value.eulerAngles;
 		comp.to = rot.eulerAngles;
 
-		if (duration <= 0f)
-		{
-			comp.Sample(1f, true);
-			comp.enabled = false;
-		}
-		return comp;
+		return EndIfInstant(comp);
 	}
 }
 
 /// <summary>
-/// Tweens transform.localScale (and asks a UITable to re-lay out when updateTable is set).
+/// Tweens transform.localScale.
 /// </summary>
 public class TweenScale : UITweener
 {
 	public Vector3 from = Vector3.one;
 	public Vector3 to = Vector3.one;
-	public bool updateTable = false;
-
-	[System.NonSerialized] UITable mTable;
 
 	public Vector3 value
 	{
@@ -424,20 +388,6 @@ public class TweenScale : UITweener
 	protected override void OnUpdate (float factor, bool isFinished)
 	{
 		value = from * (1f - factor) + to * factor;
-
-		if (updateTable)
-		{
-			if (mTable == null)
-			{
-				mTable = NGUITools.FindInParents<UITable>(gameObject);
-				if (mTable == null)
-				{
-					updateTable = false;
-					return;
-				}
-			}
-			mTable.repositionNow = true;
-		}
 	}
 
 	static public TweenScale Begin (GameObject go, float duration, Vector3 scale)
@@ -446,11 +396,6 @@ public class TweenScale : UITweener
 		comp.from = comp.value;
 		comp.to = scale;
 
-		if (duration <= 0f)
-		{
-			comp.Sample(1f, true);
-			comp.enabled = false;
-		}
-		return comp;
+		return EndIfInstant(comp);
 	}
 }

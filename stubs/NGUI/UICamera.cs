@@ -14,7 +14,6 @@ public class UICamera : MonoBehaviour
 		public Vector2 pos;
 		public Vector2 lastPos;
 		public Vector2 delta;
-		public Vector2 totalDelta;
 		public Camera pressedCam;
 		public GameObject last;
 		public GameObject current;
@@ -23,7 +22,6 @@ public class UICamera : MonoBehaviour
 		public float clickTime = 0f;
 		public bool touchBegan = true;
 		public bool pressStarted = false;
-		public bool dragStarted = false;
 	}
 
 	static public List<UICamera> list = new List<UICamera>();

@@ -76,12 +76,6 @@ public class UIToggle : MonoBehaviour
 		}
 	}
 
-	public bool isChecked
-	{
-		get { return value; }
-		set { this.value = value; }
-	}
-
 	protected virtual void OnEnable () { list.Add(this); }
 
 	protected virtual void OnDisable () { list.Remove(this); }
@@ -177,12 +171,7 @@ public class UIProgressBar : MonoBehaviour
 				float before = this.value;
 				mValue = val;
 
-				if (before != this.value && current == null && EventDelegate.IsValid(onChange))
-				{
-					current = this;
-					EventDelegate.Execute(onChange);
-					current = null;
-				}
+				if (before != this.value) ForwardEvents();
 			}
 		}
 	}
@@ -190,7 +179,9 @@ public class UIProgressBar : MonoBehaviour
 	/// <summary>
 	/// NGUI runs onChange once when the bar starts.
 	/// </summary>
-	protected virtual void Start ()
+	protected virtual void Start () { ForwardEvents(); }
+
+	void ForwardEvents ()
 	{
 		if (current == null && EventDelegate.IsValid(onChange))
 		{

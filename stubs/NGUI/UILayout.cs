@@ -11,14 +11,6 @@ public class UIGrid : MonoBehaviour
 		Vertical,
 	}
 
-	public enum Sorting
-	{
-		None,
-		Alphabetic,
-		Horizontal,
-		Vertical,
-	}
-
 	public Arrangement arrangement = Arrangement.Horizontal;
 
 	/// <summary>
@@ -27,17 +19,6 @@ public class UIGrid : MonoBehaviour
 	public int maxPerLine = 0;
 	public float cellWidth = 200f;
 	public float cellHeight = 200f;
-
-	/// <summary>
-	/// Inactive children are skipped (and take no cell).
-	/// </summary>
-	public bool hideInactive = true;
-
-	/// <summary>
-	/// NGUI 3.0's switch for sorting the children by name (the same as sorting = Alphabetic).
-	/// </summary>
-	public bool sorted = false;
-	public Sorting sorting = Sorting.None;
 
 	[System.NonSerialized] bool mStarted = false;
 	[System.NonSerialized] bool mReposition = false;
@@ -71,20 +52,18 @@ public class UIGrid : MonoBehaviour
 		enabled = false;
 	}
 
-	public List<Transform> GetChildList ()
+	/// <summary>
+	/// The active children, in order; inactive ones take no cell (of a grid or a table).
+	/// </summary>
+	internal static List<Transform> ActiveChildren (Transform parent)
 	{
-		Transform myTrans = transform;
 		List<Transform> list = new List<Transform>();
 
-		for (int i = 0; i < myTrans.childCount; ++i)
+		for (int i = 0; i < parent.childCount; ++i)
 		{
-			Transform t = myTrans.GetChild(i);
-			if (!hideInactive || (t != null && NGUITools.GetActive(t.gameObject))) list.Add(t);
+			Transform t = parent.GetChild(i);
+			if (t != null && NGUITools.GetActive(t.gameObject)) list.Add(t);
 		}
-
-		if (sorted || sorting == Sorting.Alphabetic) list.Sort(delegate (Transform a, Transform b) { return string.CompareOrdinal(a.name, b.name); });
-		else if (sorting == Sorting.Horizontal) list.Sort(delegate (Transform a, Transform b) { return a.localPosition.x.CompareTo(b.localPosition.x); });
-		else if (sorting == Sorting.Vertical) list.Sort(delegate (Transform a, Transform b) { return b.localPosition.y.CompareTo(a.localPosition.y); });
 		return list;
 	}
 
@@ -102,7 +81,7 @@ public class UIGrid : MonoBehaviour
 
 		mReposition = false;
 
-		List<Transform> list = GetChildList();
+		List<Transform> list = ActiveChildren(transform);
 		int x = 0;
 		int y = 0;
 
@@ -126,82 +105,29 @@ public class UIGrid : MonoBehaviour
 
 public class UITable : MonoBehaviour
 {
-	public enum Direction
-	{
-		Down,
-		Up,
-	}
-
 	/// <summary>
 	/// Children per row; 0 for a single row.
 	/// </summary>
 	public int columns = 0;
-	public Direction direction = Direction.Down;
-	public Vector2 padding = Vector2.zero;
-	public bool sorted = false;
-	public bool hideInactive = true;
 
 	[System.NonSerialized] bool mStarted = false;
-	[System.NonSerialized] bool mReposition = false;
-
-	public bool repositionNow
-	{
-		get { return mReposition; }
-		set
-		{
-			if (value)
-			{
-				mReposition = true;
-				enabled = true;
-			}
-		}
-	}
 
 	protected virtual void Start ()
 	{
 		mStarted = true;
 		Reposition();
-		enabled = false;
-	}
-
-	protected virtual void LateUpdate ()
-	{
-		if (mReposition) Reposition();
-		enabled = false;
-	}
-
-	public List<Transform> children
-	{
-		get
-		{
-			Transform myTrans = transform;
-			List<Transform> list = new List<Transform>();
-
-			for (int i = 0; i < myTrans.childCount; ++i)
-			{
-				Transform child = myTrans.GetChild(i);
-				if (child != null && child.gameObject != null && (!hideInactive || NGUITools.GetActive(child.gameObject))) list.Add(child);
-			}
-			if (sorted) list.Sort(delegate (Transform a, Transform b) { return string.CompareOrdinal(a.name, b.name); });
-			return list;
-		}
 	}
 
 	/// <summary>
-	/// Lays the children out by the size of their widgets: left to right in rows of `columns`, rows going down
-	/// (or up), each cell as wide as its column's widest child and as high as its row's highest, plus padding.
+	/// Lays the active children out by the size of their widgets: left to right in rows of `columns`, rows going
+	/// down, each cell as wide as its column's widest child and as high as its row's highest. Before the table has
+	/// started this does nothing: Start lays them out (as in NGUI).
 	/// </summary>
 	public void Reposition ()
 	{
-		if (!mStarted)
-		{
-			mReposition = true;
-			return;
-		}
+		if (!mStarted) return;
 
-		mReposition = false;
-
-		List<Transform> list = children;
+		List<Transform> list = UIGrid.ActiveChildren(transform);
 		int count = list.Count;
 		if (count == 0) return;
 
@@ -217,7 +143,7 @@ public class UITable : MonoBehaviour
 		{
 			Transform t = list[i];
 			Vector3 min, max;
-			NGUIMath.CalculateRelativeWidgetBounds(t, t, !hideInactive, out min, out max);
+			NGUIMath.CalculateRelativeWidgetBounds(t, t, false, out min, out max);
 			Vector3 scale = t.localScale;
 			min = Vector3.Scale(min, scale);
 			max = Vector3.Scale(max, scale);
@@ -243,15 +169,14 @@ public class UITable : MonoBehaviour
 
 				Transform t = list[i];
 				Vector3 pos = t.localPosition;
-				// The child's left edge at the cell's left edge, its top (or bottom) edge at the row's edge.
-				pos.x = xOffset + padding.x - mins[i].x;
-				if (direction == Direction.Down) pos.y = -yOffset - padding.y - maxs[i].y;
-				else pos.y = yOffset + padding.y - mins[i].y;
+				// The child's left edge at the cell's left edge, its top edge at the row's top.
+				pos.x = xOffset - mins[i].x;
+				pos.y = -yOffset - maxs[i].y;
 				t.localPosition = pos;
 
-				xOffset += colWidth[c] + padding.x * 2f;
+				xOffset += colWidth[c];
 			}
-			yOffset += rowHeight[r] + padding.y * 2f;
+			yOffset += rowHeight[r];
 		}
 	}
 }
@@ -309,11 +234,6 @@ public class UIDragScrollView : MonoBehaviour
 public class UICenterOnChild : MonoBehaviour
 {
 	[System.NonSerialized] GameObject mCenteredObject;
-
-	/// <summary>
-	/// The child centred on by the last Recenter.
-	/// </summary>
-	public GameObject centeredObject { get { return mCenteredObject; } }
 
 	protected virtual void OnEnable () { Recenter(); }
 

@@ -63,15 +63,10 @@ public class UIAnchor : MonoBehaviour
 		Center,
 	}
 
-	public Camera uiCamera = null;
-	public GameObject container = null;
 	public Side side = Side.Center;
-	public bool runOnlyOnce = true;
 
 	/// <summary>
-	/// Offset as a fraction of the screen (or container) size; the game writes its y.
+	/// Offset as a fraction of the screen size; the game writes its y.
 	/// </summary>
 	public Vector2 relativeOffset = Vector2.zero;
-
-	public Vector2 pixelOffset = Vector2.zero;
 }

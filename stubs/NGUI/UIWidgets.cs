@@ -62,14 +62,6 @@ public abstract class UIRect : MonoBehaviour
 		}
 	}
 
-	public bool isAnchored
-	{
-		get
-		{
-			return leftAnchor.target != null || rightAnchor.target != null || topAnchor.target != null || bottomAnchor.target != null;
-		}
-	}
-
 	public void SetAnchor (GameObject go, int left, int bottom, int right, int top)
 	{
 		Transform t = (go != null) ? go.transform : null;
@@ -135,8 +127,6 @@ public class UIWidget : UIRect
 
 	public virtual int minWidth { get { return 2; } }
 	public virtual int minHeight { get { return 2; } }
-
-	public Vector2 localSize { get { return new Vector2(mWidth, mHeight); } }
 
 	/// <summary>
 	/// As in NGUI, changing the pivot moves the transform so that the widget stays where it was on screen.
@@ -254,7 +244,6 @@ public class UISprite : UIWidget
 	[SerializeField] Type mType = Type.Simple;
 	[SerializeField] FillDirection mFillDirection = FillDirection.Radial360;
 	[SerializeField] float mFillAmount = 1.0f;
-	[SerializeField] bool mInvert = false;
 
 	public UIAtlas atlas
 	{
@@ -274,22 +263,10 @@ public class UISprite : UIWidget
 		set { mType = value; }
 	}
 
-	public FillDirection fillDirection
-	{
-		get { return mFillDirection; }
-		set { mFillDirection = value; }
-	}
-
 	public float fillAmount
 	{
 		get { return mFillAmount; }
 		set { mFillAmount = Mathf.Clamp01(value); }
-	}
-
-	public bool invert
-	{
-		get { return mInvert; }
-		set { mInvert = value; }
 	}
 
 	public UISpriteData GetAtlasSprite ()
@@ -416,11 +393,4 @@ public class UIAtlas : MonoBehaviour
 
 public class UIFont : MonoBehaviour
 {
-	[SerializeField] int mDefaultSize = 16;
-
-	public int defaultSize
-	{
-		get { return mDefaultSize; }
-		set { mDefaultSize = value; }
-	}
 }

@@ -28,7 +28,6 @@ public class BillingResult
 	}
 
 	public bool isSuccess;
-	public bool isFailure { get { return !isSuccess; } }
 	public string message;
 }
 

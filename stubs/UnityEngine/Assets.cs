@@ -52,15 +52,12 @@ namespace UnityEngine
 		public void Apply() { }
 		public void Apply(bool updateMipmaps) { }
 		public void Resize(int w, int h) { width = w; height = h; }
-		public Color GetPixel(int x, int y) { return Color.clear; }
-		public void SetPixel(int x, int y, Color color) { }
 	}
 
 	public class AudioClip : Object
 	{
 		public float length { get; internal set; }
 		public int samples { get; internal set; }
-		public int channels { get; internal set; }
 		public int frequency { get; internal set; }
 	}
 
@@ -79,9 +76,6 @@ namespace UnityEngine
 		public Material(Shader shader) { this.shader = shader; }
 		public Material(Material source) { shader = source.shader; color = source.color; mainTexture = source.mainTexture; name = source.name; }
 		internal Material() { }
-		public void SetColor(string propertyName, Color c) { color = c; }
-		public Color GetColor(string propertyName) { return color; }
-		public void SetTexture(string propertyName, Texture t) { mainTexture = t; }
 	}
 
 	public class Renderer : Component
@@ -89,17 +83,12 @@ namespace UnityEngine
 		[SerializeField] bool m_Enabled = true;
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 		public Material material;
-		public Material sharedMaterial { get { return material; } set { material = value; } }
-		public Material[] materials { get { return material != null ? new[] { material } : new Material[0]; } set { material = value.Length > 0 ? value[0] : null; } }
-		public int sortingOrder;
-		public string sortingLayerName = "Default";
 		public bool isVisible { get { return m_Enabled && gameObject.activeInHierarchy; } }
 	}
 
 	public class LineRenderer : Renderer
 	{
 		public List<Vector3> positions = new List<Vector3> { Vector3.zero, Vector3.zero };
-		public bool useWorldSpace = true;
 		public float startWidth = 1f, endWidth = 1f;
 		public Color startColor = Color.white, endColor = Color.white;
 
@@ -111,8 +100,6 @@ namespace UnityEngine
 		public void SetPosition(int index, Vector3 position) { positions[index] = position; }
 		public Vector3 GetPosition(int index) { return positions[index]; }
 		public int positionCount { get { return positions.Count; } }
-		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
-		public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
 	}
 
 	public class TrailRenderer : Renderer
@@ -120,7 +107,6 @@ namespace UnityEngine
 		public float time = 5f;
 		public float startWidth = 1f;
 		public float endWidth = 1f;
-		public bool autodestruct;
 	}
 
 	public class ParticleSystem : Component
@@ -129,19 +115,12 @@ namespace UnityEngine
 		public bool loop = true;
 		public bool playOnAwake = true;
 		public float emissionRate = 10f;
-		public bool enableEmission = true;
 		public Color startColor = Color.white;
 		public float startLifetime = 5f;
-		public float startSize = 1f;
-		public float startSpeed = 5f;
-		public float startDelay;
-		public float playbackSpeed = 1f;
 		[NonSerialized] bool playing;
 		[NonSerialized] float playedAt;
 
 		public bool isPlaying { get { return playing && (loop || Time.time - playedAt < duration + startLifetime); } }
-		public bool isStopped { get { return !isPlaying; } }
-		public int particleCount { get { return isPlaying ? 1 : 0; } }
 		/// <summary>How many times Play was called (state for the renderer's stand-in).</summary>
 		[NonSerialized] public int timesPlayed;
 
@@ -163,7 +142,6 @@ namespace UnityEngine
 		public void Pause() { playing = false; }
 		public void Clear() { }
 		public void Clear(bool withChildren) { }
-		public void Emit(int count) { }
 		public void Simulate(float t) { }
 
 		IEnumerable<ParticleSystem> ChildSystems()
@@ -184,7 +162,6 @@ namespace UnityEngine
 		public float volume = 1f;
 		public float pitch = 1f;
 		public bool loop;
-		public bool mute;
 		public bool playOnAwake = true;
 		public float time;
 		[NonSerialized] bool playing;

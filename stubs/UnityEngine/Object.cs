@@ -16,10 +16,7 @@ namespace UnityEngine
 		[NonSerialized] string objectName = "";
 
 		public virtual string name { get { return objectName; } set { objectName = value ?? ""; } }
-		public HideFlags hideFlags { get; set; }
 		public int GetInstanceID() { return instanceId; }
-
-		internal bool IsAlive { get { return !destroyed; } }
 
 		public static bool operator ==(Object a, Object b)
 		{
@@ -45,7 +42,6 @@ namespace UnityEngine
 			if (obj == null) return;
 			EngineLoop.DestroyNow(obj);
 		}
-		public static void DestroyObject(Object obj, float t = 0f) { Destroy(obj, t); }
 
 		public static void DontDestroyOnLoad(Object target)
 		{
@@ -83,8 +79,6 @@ namespace UnityEngine
 			return (Object[])typed;
 		}
 	}
-
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 4, NotEditable = 8, HideAndDontSave = 13 }
 
 	// Instantiate as Unity does it: the hierarchy is rebuilt with fresh components (constructors and field initializers run),
 	// the serialized fields (public or [SerializeField], of serializable types) are copied, references to objects inside the

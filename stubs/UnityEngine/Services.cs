@@ -23,9 +23,7 @@ namespace UnityEngine
 		public static float smoothDeltaTime { get { return deltaTime; } }
 		public static float fixedDeltaTime = 1f / 30f;
 		public static float fixedTime { get; internal set; }
-		public static float maximumDeltaTime = 1f / 3f;
 		public static int frameCount { get; private set; }
-		public static float timeSinceLevelLoad { get { return time - timeSinceLevelLoadStart; } }
 		internal static float timeSinceLevelLoadStart;
 		internal static float fixedAccumulator;
 		static float scale = 1f;
@@ -77,15 +75,7 @@ namespace UnityEngine
 		public static int touchCount { get { return current.Length; } }
 		public static Touch[] touches { get { return current; } }
 		public static Touch GetTouch(int index) { return current[index]; }
-		public static bool multiTouchEnabled { get; set; }
-		public static Vector3 mousePosition { get; set; }
-		public static bool GetKey(KeyCode key) { return held.Contains(key); }
-		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
-		public static bool GetMouseButton(int button) { return false; }
-		public static bool GetMouseButtonDown(int button) { return false; }
-		public static bool GetMouseButtonUp(int button) { return false; }
-		public static float GetAxis(string axisName) { return 0f; }
 
 		/// <summary>The device: a touch that the next frame will report.</summary>
 		public static void QueueTouch(Touch touch) { nextTouches.Add(touch); }
@@ -117,13 +107,10 @@ namespace UnityEngine
 		public static int width = 800;
 		public static int height = 1200;
 		public static float dpi = 320f;
-		public static bool fullScreen { get; set; }
-		public static int sleepTimeout { get; set; }
 		public static ScreenOrientation orientation { get; set; }
 	}
 
 	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation }
-	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
 	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 
@@ -139,15 +126,9 @@ namespace UnityEngine
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
-		public static bool isMobilePlatform { get { return true; } }
 		public static SystemLanguage systemLanguage = SystemLanguage.English;
-		public static int targetFrameRate { get; set; }
-		public static bool runInBackground { get; set; }
 		public static string persistentDataPath = Path.Combine(Path.GetTempPath(), "game-data");
-		public static string temporaryCachePath { get { return persistentDataPath; } }
-		public static string dataPath { get { return AppContext.BaseDirectory; } }
 		public static string version = "1.0";
-		public static int loadedLevel { get { return EngineLoop.LoadedLevel; } }
 		/// <summary>The addresses that OpenURL was asked to open, in order.</summary>
 		public static readonly List<string> OpenedURLs = new List<string>();
 
@@ -167,7 +148,6 @@ namespace UnityEngine
 	{
 		/// <summary>Where log lines go; null to drop them.</summary>
 		public static TextWriter Out = Console.Error;
-		public static bool isDebugBuild { get { return false; } }
 
 		public static void Log(object message) { Write(LogType.Log, message, null); }
 		public static void Log(object message, Object context) { Write(LogType.Log, message, null); }
@@ -180,8 +160,6 @@ namespace UnityEngine
 			EngineLoop.Exceptions.Add(exception);
 			Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace);
 		}
-		public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color = default(Color), float duration = 0f) { }
 
 		static void Write(LogType type, object message, string stack)
 		{
@@ -236,8 +214,6 @@ namespace UnityEngine
 			return Values.TryGetValue(key, out e) && e.ValueKind == JsonValueKind.String ? e.GetString() : defaultValue;
 		}
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { dirty |= Values.Remove(key); }
-		public static void DeleteAll() { Values.Clear(); dirty = true; }
 		public static void Save() { dirty = true; Flush(); }
 
 		/// <summary>Writes pending changes to the file (the engine loop calls it every frame).</summary>
@@ -281,7 +257,6 @@ namespace UnityEngine
 	public static class AndroidJNI
 	{
 		public static int AttachCurrentThread() { return 0; }
-		public static int DetachCurrentThread() { return 0; }
 	}
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }

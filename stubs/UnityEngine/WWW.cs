@@ -18,7 +18,6 @@ namespace UnityEngine
 
 		public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
 		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-		public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null) { AddField(fieldName, Convert.ToBase64String(contents)); }
 
 		public byte[] data
 		{
@@ -45,7 +44,6 @@ namespace UnityEngine
 		public bool isDone { get; private set; }
 		public string error { get; private set; }
 		public float progress { get { return isDone ? 1f : 0f; } }
-		public float uploadProgress { get { return isDone ? 1f : 0f; } }
 		public Dictionary<string, string> responseHeaders { get; private set; }
 		public byte[] bytes { get { return body; } }
 		public string text { get { return Encoding.UTF8.GetString(body); } }
@@ -100,6 +98,5 @@ namespace UnityEngine
 		public void LoadImageIntoTexture(Texture2D t) { t.LoadImage(body); }
 		public void Dispose() { }
 		public static string EscapeURL(string s) { return Uri.EscapeDataString(s ?? "").Replace("%20", "+"); }
-		public static string UnEscapeURL(string s) { return Uri.UnescapeDataString((s ?? "").Replace("+", " ")); }
 	}
 }
