@@ -5,7 +5,7 @@
 //   wait SECONDS      runs the game for that much simulated time
 //   show              the renderer's stand-in: the current screen, popups and notices with their visible labels and buttons
 //                     (a slider with its value, a toggle with on/off, an input with its text: NAME=VALUE)
-//   key Escape        Android's back key (pressed and released)
+//   key Escape        Android's back key (pressed and released); while the offer wall is open, it closes the wall
 //   type NAME TEXT    types TEXT into the UIInput NAME and submits it
 //   slide NAME VALUE  moves the UISlider NAME to VALUE (0 to 1)
 //   pause / resume    the app goes to the background and comes back (OnApplicationPause)
@@ -32,6 +32,7 @@ namespace Host
 	public class GameHost : IDisposable
 	{
 		readonly GameOptions options;
+		readonly string clockFile;
 		TextWriter log;
 
 		public bool Ended { get { return EngineLoop.QuitRequested; } }
@@ -39,7 +40,9 @@ namespace Host
 		public GameHost(GameOptions options)
 		{
 			this.options = options;
-			EngineLoop.Reset();
+			// The clock is kept with the data folder: a start never goes back before the time the last run had reached.
+			clockFile = Path.Combine(options.DataPath, "clock");
+			EngineLoop.Reset(File.Exists(clockFile) ? long.Parse(File.ReadAllText(clockFile)) : 0);
 			ResetStatics();
 			Directory.CreateDirectory(options.DataPath);
 			Application.persistentDataPath = options.DataPath;
@@ -97,9 +100,15 @@ namespace Host
 				Util.SERVER_URL = Util.SERVER_TEST = Util.BASE_URL = Util.BASE_URL_TEST = options.ServerUrl;
 		}
 
-		public void Dispose()
+		void Save()
 		{
 			PlayerPrefs.Flush();
+			File.WriteAllText(clockFile, EngineLoop.ClockUtcTicks.ToString());
+		}
+
+		public void Dispose()
+		{
+			Save();
 			if (log != Console.Error) log.Dispose();
 			UnityEngine.Debug.Out = Console.Error;
 		}
@@ -156,7 +165,7 @@ namespace Host
 					default: return "unknown command: " + words[0];
 				}
 			}
-			finally { PlayerPrefs.Flush(); }
+			finally { Save(); }
 		}
 
 		// ---- the device ----
@@ -252,6 +261,8 @@ namespace Host
 		{
 			KeyCode code;
 			if (!Enum.TryParse(key, true, out code)) return "key: unknown key " + key;
+			// On the device the back key closes the offer wall while it is open, and the game does not see it.
+			if (code == KeyCode.Escape && TapjoyPlugin.OfferWallOpen) { TapjoyPlugin.CloseOffers(); Step(); return ""; }
 			Input.QueueKey(code, true);
 			Step();
 			Input.QueueKey(code, false);

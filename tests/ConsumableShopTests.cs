@@ -86,13 +86,23 @@ public class ConsumableShopTests
 	}
 
 	[Fact]
-	public void TheFreeDiamondButtonOpensTheOfferWall()
+	public void TheOfferWallClosesOnTheBackKeyAndItsPointsAreCreditedOnceThenTheShopTakesTaps()
 	{
 		using (TestGame game = AtMainMenu())
 		{
 			Open(game, "BtnDiamondPlus");
 			game.Do("tap BtnGetDiamondFree", "wait 1");
 			Assert.Contains("[offer wall open]", game.Show());
+			TapjoyPlugin.EarnTapPointsForTest(3);
+			game.Do("key Escape", "wait 2");
+
+			string screen = game.Show();
+			Assert.DoesNotContain("[offer wall open]", screen);
+			Assert.Contains("TxtDiamond: 8", screen);
+			Assert.Equal(8, PlayerPrefsX.GetIntArray("PlayerProperties")[2]);
+			game.Do("tap BtnBack");
+			Assert.True(game.Host.WaitUntil(() => game.Host.Find("pConsumableShop(Clone)") == null, 5f), game.Show());
+			Assert.Empty(EngineLoop.Exceptions);
 		}
 	}
 }

@@ -89,6 +89,9 @@ public class ConsumableShop : BasicScreen
                 TapjoyPlugin.GetDisplayAd();
 				
                 UIEventListener.Get(BtnGetDiamondFree.gameObject).onClick += OnTapjoyShow;
+                // Its own TapJoy hands it the points earned and its clicks back when the offer wall closes.
+                if (GetComponent<TapJoy>() == null)
+                    gameObject.AddComponent<TapJoy>();
 
                 uiPopup.OnCloseCallBack = "onClose";
                 uiPopup.OnCloseCaller = gameObject;

@@ -1029,6 +1029,8 @@ public class MainMenu : BasicScreen
     //Increase the diamonds of the current user when he earns them in Top offers  
 	private void OnTapJoyDiamondEarned(int numDiamond)
 	{
+		// The diamond shop, opened over the main menu (which then takes no clicks), credits the points through its own TapJoy.
+		if (!CanClick) return;
 		if (Util.checkNetwork(mPanel))
 		{
 			// Diamond count before the reward, kept so OnTapJoyDiamondUpdated can log the old

@@ -35,15 +35,15 @@ namespace UnityEngine
 
 		class InvokeCall { public MonoBehaviour target; public string method; public float time; public float repeat; }
 
-		/// <summary>Empties the world and restarts the clock, as a fresh start of the player.</summary>
-		public static void Reset()
+		/// <summary>Empties the world and restarts the clock, as a fresh start of the player: the clock starts at the wall
+		/// clock, or at notBefore (UTC ticks: where the last run's clock had reached) when that is later.</summary>
+		public static void Reset(long notBefore = 0)
 		{
 			foreach (GameObject go in objects.ToArray()) { go.destroyed = true; foreach (Component c in go.components) c.destroyed = true; }
 			objects.Clear(); tracked.Clear(); unstarted.Clear(); framed.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
 			SceneBuilders.Clear(); Exceptions.Clear();
 			pendingLevel = -1; pendingLoad = null; QuitRequested = false; LoadedLevel = 0;
-			// A restart never goes back in time: it starts no earlier than the last run's simulated clock had reached.
-			clockStartTicks = Math.Max(DateTimeOffset.UtcNow.UtcTicks, ClockUtcTicks);
+			clockStartTicks = Math.Max(DateTimeOffset.UtcNow.UtcTicks, notBefore);
 			Time.Reset();
 			// Each start of the player draws the same random numbers, so that a run is repeatable from its commands.
 			Random.InitState(0);
