@@ -3,7 +3,7 @@
 //   tap NAME          NGUI's click on the active object of that name (with an enabled collider); the newest one when
 //                     several match; NAME#k takes the k-th in creation order; A/B takes a B under an A
 //   wait SECONDS      runs the game for that much simulated time
-//   show              the renderer's stand-in: the current screen, popups and notices with their visible labels and buttons
+//   show              the renderer's stand-in: the current screen, popups, notices and debug tools with their visible labels and buttons
 //                     (a slider with its value, a toggle with on/off, an input with its text: NAME=VALUE)
 //   key Escape        Android's back key (pressed and released); while the offer wall is open, it closes the wall
 //   type NAME TEXT    types TEXT into the UIInput NAME and submits it
@@ -97,7 +97,11 @@ namespace Host
 			typeof(Util).GetField("goUtilizer", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, utilizer);
 			Util.utilizer = utilizer.GetComponent<Utilizer>();
 			if (!string.IsNullOrEmpty(options.ServerUrl))
-				Util.SERVER_URL = Util.SERVER_TEST = Util.BASE_URL = Util.BASE_URL_TEST = options.ServerUrl;
+			{
+				Util.SERVER_URL = Util.SERVER_TEST = options.ServerUrl;
+				// The base folder, one above the API's folder (as .../ninja/ is to .../ninja/ninja_api/requestApi).
+				Util.BASE_URL = Util.BASE_URL_TEST = new Uri(new Uri(options.ServerUrl), "../").ToString();
+			}
 		}
 
 		void Save()
@@ -297,10 +301,11 @@ namespace Host
 			if (go.GetComponent<UIPopUp>() != null) return "popup";
 			if (go.GetComponent<InfoBar>() != null) return "infobar";
 			if (go.GetComponent<BasicScreen>() != null) return "screen";
+			if (go.GetComponent<TimeMachine>() != null || go.GetComponent<FPS>() != null) return "debug";
 			return null;
 		}
 
-		/// <summary>What is on the screen: each screen, popup, notice and the InfoBar with their visible labels and buttons.</summary>
+		/// <summary>What is on the screen: each screen, popup, notice, the InfoBar and the debug tools with their visible labels and buttons.</summary>
 		public string Show()
 		{
 			StringBuilder sb = new StringBuilder();
@@ -311,6 +316,8 @@ namespace Host
 				if (kind == null) continue;
 				sb.AppendLine("[" + kind + " " + go.name.Replace("(Clone)", "") + "]");
 				List<string> buttons = new List<string>();
+				// A debug tool that is itself a control (the TimeMachine slider) is listed as one.
+				if (kind == "debug" && go.GetComponent<UISlider>() != null) buttons.Add(go.name + State(go.transform));
 				Describe(go.transform, go.transform, sb, buttons);
 				if (buttons.Count > 0) sb.AppendLine("  buttons: " + string.Join(" ", buttons));
 			}

@@ -33,8 +33,7 @@ public class ComponentTests
 			Assert.Equal(1f, Time.timeScale);
 			game.Do("slide TimeMachine 1", "wait 1");
 			Assert.Equal(2f, Time.timeScale);
-			UILabel fps = game.Host.Find("TxtFPS").GetComponent<UILabel>();
-			Assert.Equal("30.00 FPS", fps.text);
+			Assert.Contains("[debug TimeMachine]\n  buttons: TimeMachine=1\n[debug FPS]\n  TxtFPS: 30.00 FPS", game.Show());
 			game.Do("slide TimeMachine 0");
 			Assert.Equal(0f, Time.timeScale);
 			game.Do("slide TimeMachine 0.5");

@@ -20,6 +20,8 @@ public class StartTests
 			string screen = game.Show();
 			Assert.Contains("[popup pNoticeBoard]", screen);
 			Assert.Equal(2, Regex.Matches(screen, "TxtNoticeTitle: ").Count);
+			// The first entry's banner is the server's image (a failed fetch leaves Unity's 8x8 placeholder).
+			Assert.Equal(1, game.Host.Find("SprtNoticImg#1").GetComponent<UITexture>().mainTexture.width);
 			Assert.False(DirectTapPluginAndroid.Icon.Visible);
 			Assert.Empty(EngineLoop.Exceptions);
 		}

@@ -1,6 +1,6 @@
 // Stand-in for the game's server: the HTTP side. Listens on http://127.0.0.1:PORT/; a POST to any path is an API
-// request (form fields, application/x-www-form-urlencoded, as Unity's WWWForm sends them), answered with JSON;
-// anything else (e.g. a GET for a news banner under BASE_URL) gets 404.
+// request (form fields, application/x-www-form-urlencoded, as Unity's WWWForm sends them), answered with JSON; a GET
+// for a news banner that the table names (a path under BASE_URL) gets a blank placeholder image; anything else 404.
 using System;
 using System.Collections.Specialized;
 using System.IO;
@@ -65,7 +65,19 @@ public sealed class GameServerHost : IDisposable {
 			HttpListenerRequest request = context.Request;
 			HttpListenerResponse response = context.Response;
 			if(request.HttpMethod != "POST"){
-				response.StatusCode = 404;
+				string path = request.Url.AbsolutePath;
+				bool banner = request.HttpMethod == "GET" && Table.Instance.news.Exists(n => n.banner != null && path.EndsWith("/" + n.banner));
+				if(Echo != null){
+					lock(Echo){
+						Echo.WriteLine(request.HttpMethod + " " + path + " -> " + (banner ? 200 : 404));
+					}
+				}
+				if(banner){
+					response.ContentType = "image/png";
+					typeof(Table).Assembly.GetManifestResourceStream("GameServer.banner.png").CopyTo(response.OutputStream);
+				} else {
+					response.StatusCode = 404;
+				}
 				response.Close();
 				return;
 			}
