@@ -54,16 +54,14 @@ public class ShopNinjaTests
 		}
 	}
 
-	// No button in the code opens the luxury shop (code-notes-B §3.14): the test switches to it by its screen id from
-	// the shop, as the code's own switchScreen would, which is its only way in.
 	[Fact]
-	public void TheLuxuryShopSwitchedToByItsScreenIdOpensTheConsumableShopAndItsBackReturnsToTheShop()
+	public void TheShopsLuxuryButtonOpensTheLuxuryShopWhichOpensTheConsumableShopAndItsBackReturnsToTheShop()
 	{
 		using (TestGame game = new TestGame())
 		{
 			game.ToMainMenu();
 			ShopTests.ToShop(game);
-			Util.utilizer.switchScreen(game.Host.Find("Shop(Clone)"), BasicScreen.ScreenID.LuxuryShop);
+			game.Do("tap BtnLuxuryShop");
 			Assert.True(game.Host.WaitUntil(() => game.CanClick("LuxuryShop"), 3f), game.Show());
 			Assert.Null(game.Host.Find("Shop(Clone)"));
 

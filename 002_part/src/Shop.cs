@@ -90,6 +90,8 @@ public class Shop : BasicScreen {
 		NGUITools.SetActive(BtnMiscShop, true);
 		GameObject btnBack = Util.utilizer.FindChildByName(transform, "BtnBack").gameObject;
 		UIEventListener.Get(btnBack.gameObject).onClick +=OnBackClick;
+		GameObject btnLuxuryShop = Util.utilizer.FindChildByName(transform, "BtnLuxuryShop").gameObject;
+		UIEventListener.Get(btnLuxuryShop.gameObject).onClick +=OnLuxuryShopClick;
 		yield return new WaitForSeconds(0.1f);
 		// -1 means no sub-shop was showing yet, so switchSubShop skips the fade-out of the old
 		// panel and the info board, and cSwitchingCompleted selects the first entry instead of the
@@ -855,6 +857,12 @@ public class Shop : BasicScreen {
 		Util.utilizer.FindChildByName(tab.transform, "Background").GetComponent<UISprite>().MakePixelPerfect();
 	}
 	
+	private void OnLuxuryShopClick(GameObject go) {
+		if (CanClick) {
+			Util.utilizer.switchScreen(go, BasicScreen.ScreenID.LuxuryShop);
+		}
+	}
+
 	private void OnBackClick(GameObject go) {
 		
 		if (CanClick) {
