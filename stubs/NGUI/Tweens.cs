@@ -1,71 +1,31 @@
-// Stands in for NGUI 3.0's tweens: UITweener (timing, delay, style, easing, onFinished and the legacy
-// eventReceiver/callWhenFinished) and TweenAlpha, TweenColor, TweenPosition, TweenRotation, TweenScale with Begin.
-// They advance frame by frame in Update, on Time.deltaTime or, with ignoreTimeScale, on unscaled time.
-using System.Collections.Generic;
+// Stands in for NGUI 3.0's tweens as the game uses them: UITweener (duration, delay, ignoreTimeScale and the finish
+// call eventReceiver/callWhenFinished) and TweenAlpha, TweenColor, TweenPosition, TweenRotation, TweenScale with Begin.
+// They run once, in a straight line, frame by frame in Update, on Time.deltaTime or, with ignoreTimeScale, unscaled.
 using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
 {
-	static public UITweener current;
-
-	public enum Method
-	{
-		Linear,
-		EaseIn,
-		EaseOut,
-		EaseInOut,
-		BounceIn,
-		BounceOut,
-	}
-
-	public enum Style
-	{
-		Once,
-		Loop,
-		PingPong,
-	}
-
-	public Method method = Method.Linear;
-	public Style style = Style.Once;
 	public bool ignoreTimeScale = true;
 	public float delay = 0f;
 	public float duration = 1f;
-	public bool steeperCurves = false;
-
-	public List<EventDelegate> onFinished = new List<EventDelegate>();
 
 	/// <summary>
-	/// The legacy finish call: SendMessage(callWhenFinished, this tweener) to eventReceiver.
+	/// The finish call: SendMessage(callWhenFinished, this tweener) to eventReceiver.
 	/// </summary>
 	public GameObject eventReceiver;
 	public string callWhenFinished;
 
 	[System.NonSerialized] bool mStarted = false;
 	[System.NonSerialized] float mStartTime = 0f;
-	[System.NonSerialized] float mDuration = 0f;
-	[System.NonSerialized] float mAmountPerDelta = 1000f;
 	[System.NonSerialized] float mFactor = 0f;
-
-	public float amountPerDelta
-	{
-		get
-		{
-			if (mDuration != duration)
-			{
-				mDuration = duration;
-				mAmountPerDelta = Mathf.Abs((duration > 0f) ? 1f / duration : 1000f) * Mathf.Sign(mAmountPerDelta);
-			}
-			return mAmountPerDelta;
-		}
-	}
 
 	float Now { get { return ignoreTimeScale ? Time.realtimeSinceStartup : Time.time; } }
 
 	protected virtual void Start () { Update(); }
 
 	/// <summary>
-	/// NGUI's step: wait out the delay (counted from the first update after Begin or enabling), then advance the
-	/// factor; a Once tween samples its end, runs onFinished, sends callWhenFinished and turns itself off.
+	/// Waits out the delay (counted from the first update after Begin or enabling), then moves the factor from 0 to 1
+	/// in a straight line over the duration; at 1 it sends callWhenFinished and turns itself off.
 	/// </summary>
 	protected virtual void Update ()
 	{
@@ -80,48 +40,22 @@ public abstract class UITweener : MonoBehaviour
 
 		if (time < mStartTime) return;
 
-		mFactor += amountPerDelta * delta;
+		mFactor += Mathf.Abs(1f / duration) * delta;
 
-		if (style == Style.Loop)
-		{
-			if (mFactor > 1f) mFactor -= Mathf.Floor(mFactor);
-		}
-		else if (style == Style.PingPong)
-		{
-			if (mFactor > 1f)
-			{
-				mFactor = 1f - (mFactor - Mathf.Floor(mFactor));
-				mAmountPerDelta = -mAmountPerDelta;
-			}
-			else if (mFactor < 0f)
-			{
-				mFactor = -mFactor;
-				mFactor -= Mathf.Floor(mFactor);
-				mAmountPerDelta = -mAmountPerDelta;
-			}
-		}
-
-		if ((style == Style.Once) && (duration == 0f || mFactor > 1f || mFactor < 0f))
+		if (duration == 0f || mFactor > 1f)
 		{
 			mFactor = Mathf.Clamp01(mFactor);
-			Sample(mFactor, true);
-
-			UITweener before = current;
-			current = this;
-
-			EventDelegate.Execute(onFinished);
+			OnUpdate(mFactor, true);
 
 			if (eventReceiver != null && !string.IsNullOrEmpty(callWhenFinished))
 			{
 				eventReceiver.SendMessage(callWhenFinished, this, SendMessageOptions.DontRequireReceiver);
 			}
-			current = before;
 
-			// Off unless a callback has just restarted it.
-			if (duration == 0f || (mFactor == 1f && mAmountPerDelta > 0f || mFactor == 0f && mAmountPerDelta < 0f))
-				enabled = false;
+			// Off unless the call has just begun it again.
+			if (duration == 0f || mFactor == 1f) enabled = false;
 		}
-		else Sample(mFactor, false);
+		else OnUpdate(mFactor, false);
 	}
 
 	/// <summary>
@@ -129,73 +63,11 @@ public abstract class UITweener : MonoBehaviour
 	/// </summary>
 	protected virtual void OnDisable () { mStarted = false; }
 
-	public void Sample (float factor, bool isFinished)
-	{
-		float val = Mathf.Clamp01(factor);
-
-		if (method == Method.EaseIn)
-		{
-			val = 1f - Mathf.Sin(0.5f * Mathf.PI * (1f - val));
-			if (steeperCurves) val *= val;
-		}
-		else if (method == Method.EaseOut)
-		{
-			val = Mathf.Sin(0.5f * Mathf.PI * val);
-
-			if (steeperCurves)
-			{
-				val = 1f - val;
-				val = 1f - val * val;
-			}
-		}
-		else if (method == Method.EaseInOut)
-		{
-			const float pi2 = Mathf.PI * 2f;
-			val = val - Mathf.Sin(val * pi2) / pi2;
-
-			if (steeperCurves)
-			{
-				val = val * 2f - 1f;
-				float sign = Mathf.Sign(val);
-				val = 1f - Mathf.Abs(val);
-				val = 1f - val * val;
-				val = sign * val * 0.5f + 0.5f;
-			}
-		}
-		else if (method == Method.BounceIn)
-		{
-			val = BounceLogic(val);
-		}
-		else if (method == Method.BounceOut)
-		{
-			val = 1f - BounceLogic(1f - val);
-		}
-
-		OnUpdate(val, isFinished);
-	}
-
-	float BounceLogic (float val)
-	{
-		if (val < 0.363636f) val = 7.5685f * val * val;
-		else if (val < 0.727272f) val = 7.5625f * (val -= 0.545454f) * val + 0.75f;
-		else if (val < 0.90909f) val = 7.5625f * (val -= 0.818181f) * val + 0.9375f;
-		else val = 7.5625f * (val -= 0.9545454f) * val + 0.984375f;
-		return val;
-	}
-
-	public void Play (bool forward)
-	{
-		mAmountPerDelta = Mathf.Abs(amountPerDelta);
-		if (!forward) mAmountPerDelta = -mAmountPerDelta;
-		enabled = true;
-		Update();
-	}
-
 	abstract protected void OnUpdate (float factor, bool isFinished);
 
 	/// <summary>
-	/// NGUI 3.0's start of a tween: the component of type T on the object (added when missing) is rewound, set to
-	/// `duration`, Once and linear-timed, its legacy receiver cleared, and turned on. The delay is left as it was.
+	/// The start of a tween: the component of type T on the object (added when missing) is rewound, set to
+	/// `duration`, its finish call cleared, and turned on. The delay is left as it was.
 	/// </summary>
 	static public T Begin<T> (GameObject go, float duration) where T : UITweener
 	{
@@ -205,8 +77,6 @@ public abstract class UITweener : MonoBehaviour
 		comp.mStarted = false;
 		comp.duration = duration;
 		comp.mFactor = 0f;
-		comp.mAmountPerDelta = Mathf.Abs(comp.amountPerDelta);
-		comp.style = Style.Once;
 		comp.eventReceiver = null;
 		comp.callWhenFinished = null;
 		comp.enabled = true;
@@ -221,7 +91,7 @@ public abstract class UITweener : MonoBehaviour
 	{
 		if (comp.duration <= 0f)
 		{
-			comp.Sample(1f, true);
+			comp.OnUpdate(1f, true);
 			comp.enabled = false;
 		}
 		return comp;
