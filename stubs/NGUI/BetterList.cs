@@ -9,8 +9,6 @@ public class BetterList<T>
 	public T[] buffer;
 	public int size = 0;
 
-	public delegate int CompareFunc (T left, T right);
-
 	public IEnumerator<T> GetEnumerator ()
 	{
 		if (buffer != null)
@@ -50,8 +48,6 @@ public class BetterList<T>
 	}
 
 	public void Clear () { size = 0; }
-
-	public void Release () { size = 0; buffer = null; }
 
 	public void Add (T item)
 	{
@@ -134,32 +130,4 @@ public class BetterList<T>
 	}
 
 	public T[] ToArray () { Trim(); return buffer; }
-
-	public void Sort (CompareFunc comparer)
-	{
-		// NGUI's own in-place exchange sort over [0, size).
-		int start = 0;
-		int max = size - 1;
-		bool changed = true;
-
-		while (changed)
-		{
-			changed = false;
-
-			for (int i = start; i < max; ++i)
-			{
-				if (comparer(buffer[i], buffer[i + 1]) > 0)
-				{
-					T temp = buffer[i];
-					buffer[i] = buffer[i + 1];
-					buffer[i + 1] = temp;
-					changed = true;
-				}
-				else if (!changed)
-				{
-					start = (i == 0) ? 0 : i - 1;
-				}
-			}
-		}
-	}
 }
