@@ -7,22 +7,8 @@ using UnityEngine;
 
 public class iTween : MonoBehaviour {
 
-	public enum EaseType {
-		easeInQuad, easeOutQuad, easeInOutQuad,
-		easeInCubic, easeOutCubic, easeInOutCubic,
-		easeInQuart, easeOutQuart, easeInOutQuart,
-		easeInQuint, easeOutQuint, easeInOutQuint,
-		easeInSine, easeOutSine, easeInOutSine,
-		easeInExpo, easeOutExpo, easeInOutExpo,
-		easeInCirc, easeOutCirc, easeInOutCirc,
-		linear, spring,
-		easeInBounce, easeOutBounce, easeInOutBounce,
-		easeInBack, easeOutBack, easeInOutBack,
-		easeInElastic, easeOutElastic, easeInOutElastic,
-		punch
-	}
-
-	public enum LoopType { none, loop, pingPong }
+	// The ease types the game names; without one a tween slows down to its end (see Ease).
+	public enum EaseType { linear, easeInQuad, easeOutQuad }
 
 	// "move", "scale", "rotate" or "shake"; method "to", "by", "add" or "position" (Stop matches type + method).
 	public string type;
@@ -35,12 +21,10 @@ public class iTween : MonoBehaviour {
 	bool begun;
 	bool done;
 	bool paused;
-	bool reverse;
 	bool isLocal;
 	bool ignoreTimeScale;
 	Space space;
-	EaseType easeType;
-	LoopType loopType;
+	EaseType? easeType;
 	Vector3 from;
 	Vector3 to;
 	Vector3 applied;
@@ -51,10 +35,6 @@ public class iTween : MonoBehaviour {
 
 	public static Hashtable Hash(params object[] args) {
 		Hashtable hash = new Hashtable(StringComparer.OrdinalIgnoreCase);
-		if (args.Length % 2 != 0) {
-			Debug.LogError("iTween Error: Hash requires an even number of arguments!");
-			return null;
-		}
 		for (int i = 0; i < args.Length; i += 2) {
 			hash[args[i]] = args[i + 1];
 		}
@@ -110,8 +90,7 @@ public class iTween : MonoBehaviour {
 		tween.isLocal = tween.GetBool("islocal", false);
 		tween.ignoreTimeScale = tween.GetBool("ignoretimescale", false);
 		tween.space = tween.args["space"] is Space ? (Space)tween.args["space"] : Space.Self;
-		tween.easeType = type == "shake" ? EaseType.linear : tween.GetEnum("easetype", EaseType.easeOutExpo);
-		tween.loopType = tween.GetEnum("looptype", LoopType.none);
+		tween.easeType = type == "shake" ? EaseType.linear : tween.GetEaseType();
 	}
 
 	void Update() {
@@ -132,21 +111,12 @@ public class iTween : MonoBehaviour {
 		elapsed += dt;
 		if (elapsed < duration) {
 			float t = elapsed / duration;
-			Apply(Ease(easeType, reverse ? 1f - t : t), false);
+			Apply(Ease(easeType, t), false);
 			SendCallback("onupdate");
 			return;
 		}
-		Apply(reverse ? 0f : 1f, true);
-		if (loopType == LoopType.none) {
-			Dispose();
-		} else {
-			elapsed = 0f;
-			if (loopType == LoopType.pingPong) {
-				reverse = !reverse;
-			} else if (method != "to") {
-				applied = Vector3.zero;
-			}
-		}
+		Apply(1f, true);
+		Dispose();
 		SendCallback("oncomplete");
 	}
 
@@ -197,11 +167,12 @@ public class iTween : MonoBehaviour {
 		SendCallback("onstart");
 	}
 
+	// Puts the object at fraction e of the way, or exactly at the end (a path ends at its last point).
 	void Apply(float e, bool end) {
 		if (type == "move" && method == "to") {
 			Vector3 position;
 			if (end) {
-				position = e == 0f ? (path != null ? path[1] : from) : (path != null ? path[path.Length - 2] : to);
+				position = path != null ? path[path.Length - 2] : to;
 			} else {
 				position = path != null ? PathPoint(e) : from + (to - from) * e;
 			}
@@ -211,9 +182,9 @@ public class iTween : MonoBehaviour {
 				transform.position = position;
 			}
 		} else if (type == "scale") {
-			transform.localScale = end ? (e == 0f ? from : to) : from + (to - from) * e;
+			transform.localScale = end ? to : from + (to - from) * e;
 		} else if (type == "rotate" && method == "to") {
-			Vector3 angles = end ? (e == 0f ? from : to) : from + (to - from) * e;
+			Vector3 angles = end ? to : from + (to - from) * e;
 			if (isLocal) {
 				transform.localEulerAngles = angles;
 			} else {
@@ -228,7 +199,7 @@ public class iTween : MonoBehaviour {
 			}
 			Shake(offset);
 		} else {
-			Vector3 value = end ? (e == 0f ? Vector3.zero : to) : to * e;
+			Vector3 value = end ? to : to * e;
 			Vector3 delta = value - applied;
 			applied = value;
 			if (type == "rotate") {
@@ -362,69 +333,27 @@ public class iTween : MonoBehaviour {
 		return value == null ? fallback : Convert.ToBoolean(value);
 	}
 
-	T GetEnum<T>(string key, T fallback) where T : struct {
-		object value = args[key];
-		if (value is T) {
-			return (T)value;
+	// The "easetype" argument: an EaseType or its name; null (the default curve) when missing or another name.
+	EaseType? GetEaseType() {
+		object value = args["easetype"];
+		if (value is EaseType) {
+			return (EaseType)value;
 		}
-		T parsed;
-		if (value != null && Enum.TryParse<T>(value.ToString(), true, out parsed)) {
-			return parsed;
+		EaseType named;
+		if (value != null && Enum.TryParse<EaseType>(value.ToString(), true, out named)) {
+			return named;
 		}
-		return fallback;
+		return null;
 	}
 
-	// The standard easing curves, as a fraction of the way (0 at the start, 1 at the end).
-	static float Ease(EaseType ease, float t) {
+	// The fraction of the way at fraction t of the time: linear, a quadratic ease in or out, or by default an ease out
+	// that covers most of the way early and slows down to the end (1 - 2^(-10t), and 1 at the end).
+	static float Ease(EaseType? ease, float t) {
 		switch (ease) {
 			case EaseType.linear: return t;
-			case EaseType.easeInQuad: return In(t, 2);
-			case EaseType.easeOutQuad: return Out(t, 2);
-			case EaseType.easeInOutQuad: return InOut(t, 2);
-			case EaseType.easeInCubic: return In(t, 3);
-			case EaseType.easeOutCubic: return Out(t, 3);
-			case EaseType.easeInOutCubic: return InOut(t, 3);
-			case EaseType.easeInQuart: return In(t, 4);
-			case EaseType.easeOutQuart: return Out(t, 4);
-			case EaseType.easeInOutQuart: return InOut(t, 4);
-			case EaseType.easeInQuint: return In(t, 5);
-			case EaseType.easeOutQuint: return Out(t, 5);
-			case EaseType.easeInOutQuint: return InOut(t, 5);
-			case EaseType.easeInSine: return 1f - Mathf.Cos(t * Mathf.PI / 2f);
-			case EaseType.easeOutSine: return Mathf.Sin(t * Mathf.PI / 2f);
-			case EaseType.easeInOutSine: return (1f - Mathf.Cos(t * Mathf.PI)) / 2f;
-			case EaseType.easeInExpo: return t == 0f ? 0f : Mathf.Pow(2f, 10f * (t - 1f));
-			case EaseType.easeOutExpo: return t == 1f ? 1f : 1f - Mathf.Pow(2f, -10f * t);
-			case EaseType.easeInOutExpo:
-				if (t == 0f || t == 1f) return t;
-				return t < 0.5f ? Mathf.Pow(2f, 20f * t - 10f) / 2f : (2f - Mathf.Pow(2f, -20f * t + 10f)) / 2f;
-			case EaseType.easeInCirc: return 1f - Mathf.Sqrt(1f - t * t);
-			case EaseType.easeOutCirc: return Mathf.Sqrt(1f - (t - 1f) * (t - 1f));
-			case EaseType.easeInOutCirc:
-				return t < 0.5f ? (1f - Mathf.Sqrt(1f - 4f * t * t)) / 2f : (Mathf.Sqrt(1f - (2f * t - 2f) * (2f * t - 2f)) + 1f) / 2f;
-			case EaseType.spring:
-				return (Mathf.Sin(t * Mathf.PI * (0.2f + 2.5f * t * t * t)) * Mathf.Pow(1f - t, 2.2f) + t) * (1f + 1.2f * (1f - t));
-			case EaseType.easeInBounce: return 1f - Bounce(1f - t);
-			case EaseType.easeOutBounce: return Bounce(t);
-			case EaseType.easeInOutBounce: return t < 0.5f ? (1f - Bounce(1f - 2f * t)) / 2f : (1f + Bounce(2f * t - 1f)) / 2f;
-			case EaseType.easeInBack: return t * t * (2.70158f * t - 1.70158f);
-			case EaseType.easeOutBack: return 1f + (t - 1f) * (t - 1f) * (2.70158f * (t - 1f) + 1.70158f);
-			case EaseType.easeInOutBack: {
-				const float s = 1.70158f * 1.525f;
-				return t < 0.5f ? (2f * t) * (2f * t) * ((s + 1f) * 2f * t - s) / 2f : ((2f * t - 2f) * (2f * t - 2f) * ((s + 1f) * (2f * t - 2f) + s) + 2f) / 2f;
-			}
-			case EaseType.easeInElastic:
-				if (t == 0f || t == 1f) return t;
-				return -Mathf.Pow(2f, 10f * t - 10f) * Mathf.Sin((t * 10f - 10.75f) * (2f * Mathf.PI / 3f));
-			case EaseType.easeOutElastic:
-				if (t == 0f || t == 1f) return t;
-				return Mathf.Pow(2f, -10f * t) * Mathf.Sin((t * 10f - 0.75f) * (2f * Mathf.PI / 3f)) + 1f;
-			case EaseType.easeInOutElastic:
-				if (t == 0f || t == 1f) return t;
-				return t < 0.5f
-					? -(Mathf.Pow(2f, 20f * t - 10f) * Mathf.Sin((20f * t - 11.125f) * (2f * Mathf.PI / 4.5f))) / 2f
-					: Mathf.Pow(2f, -20f * t + 10f) * Mathf.Sin((20f * t - 11.125f) * (2f * Mathf.PI / 4.5f)) / 2f + 1f;
-			default: return t;
+			case EaseType.easeInQuad: return t * t;
+			case EaseType.easeOutQuad: return 1f - (1f - t) * (1f - t);
+			default: return t == 1f ? 1f : 1f - Mathf.Pow(2f, -10f * t);
 		}
 	}
 
@@ -434,17 +363,5 @@ public class iTween : MonoBehaviour {
 		if (delta > 180f) delta -= 360f;
 		if (delta < -180f) delta += 360f;
 		return delta;
-	}
-
-	static float In(float t, int power) { return Mathf.Pow(t, power); }
-	static float Out(float t, int power) { return 1f - Mathf.Pow(1f - t, power); }
-	static float InOut(float t, int power) { return t < 0.5f ? Mathf.Pow(2f, power - 1) * Mathf.Pow(t, power) : 1f - Mathf.Pow(-2f * t + 2f, power) / 2f; }
-
-	static float Bounce(float t) {
-		if (t < 1f / 2.75f) return 7.5625f * t * t;
-		if (t < 2f / 2.75f) { t -= 1.5f / 2.75f; return 7.5625f * t * t + 0.75f; }
-		if (t < 2.5f / 2.75f) { t -= 2.25f / 2.75f; return 7.5625f * t * t + 0.9375f; }
-		t -= 2.625f / 2.75f;
-		return 7.5625f * t * t + 0.984375f;
 	}
 }
