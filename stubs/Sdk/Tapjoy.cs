@@ -55,10 +55,8 @@ public static class TapjoyPlugin
 	public static bool OfferWallOpen;
 	/// <summary>True while the display ad is shown (ShowDisplayAd until HideDisplayAd).</summary>
 	public static bool DisplayAdVisible;
-	public static bool Connected;
 
 	public static void RequestTapjoyConnect(string appID, string secretKey, Dictionary<string, object> flags) {
-		Connected = true;
 		if (connectCallSucceeded != null)
 			connectCallSucceeded();
 	}

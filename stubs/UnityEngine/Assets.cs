@@ -57,8 +57,6 @@ namespace UnityEngine
 	public class AudioClip : Object
 	{
 		public float length { get; internal set; }
-		public int samples { get; internal set; }
-		public int frequency { get; internal set; }
 	}
 
 	public class Font : Object { }
@@ -180,7 +178,5 @@ namespace UnityEngine
 		public void PlayOneShot(AudioClip c, float volumeScale) { played.Add(c); }
 		public void Stop() { playing = false; }
 		public void Pause() { playing = false; }
-		public static void PlayClipAtPoint(AudioClip c, Vector3 position) { }
-		public static void PlayClipAtPoint(AudioClip c, Vector3 position, float volume) { }
 	}
 }

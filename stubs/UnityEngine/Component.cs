@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Component, Behaviour and MonoBehaviour: the lifecycle as Unity runs it (Awake when added to an
 // active object, OnEnable/OnDisable with activation, Start once before the first Update, OnDestroy), coroutines, Invoke,
-// SendMessage, and Unity 4's shortcut properties (rigidbody, collider, audio, camera, particleSystem, renderer).
+// SendMessage, and Unity 4's shortcut properties (rigidbody, collider, audio, camera).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -81,8 +81,6 @@ namespace UnityEngine
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
-		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 	}
 
 	public class Behaviour : Component

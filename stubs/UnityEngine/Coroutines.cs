@@ -23,7 +23,6 @@ namespace UnityEngine
 		public bool isDone { get; internal set; }
 		public float progress { get; internal set; }
 		public bool allowSceneActivation { get; set; }
-		public int priority { get; set; }
 	}
 
 	public sealed class Coroutine : YieldInstruction

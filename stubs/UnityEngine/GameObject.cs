@@ -64,11 +64,6 @@ namespace UnityEngine
 			if (!was && now) ActivateTree();
 			else if (was && !now) DeactivateTree();
 		}
-		public void SetActiveRecursively(bool state)
-		{
-			foreach (Transform child in transform.children.ToArray()) child.gameObject.SetActiveRecursively(state);
-			SetActive(state);
-		}
 
 		// Wakes up what is active in this subtree: Awake (once) then OnEnable for each enabled behaviour, object by object.
 		internal void ActivateTree()

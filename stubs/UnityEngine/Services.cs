@@ -73,7 +73,6 @@ namespace UnityEngine
 		static readonly List<KeyValuePair<KeyCode, bool>> nextKeys = new List<KeyValuePair<KeyCode, bool>>();
 
 		public static int touchCount { get { return current.Length; } }
-		public static Touch[] touches { get { return current; } }
 		public static Touch GetTouch(int index) { return current[index]; }
 		public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
 
@@ -107,10 +106,8 @@ namespace UnityEngine
 		public static int width = 800;
 		public static int height = 1200;
 		public static float dpi = 320f;
-		public static ScreenOrientation orientation { get; set; }
 	}
 
-	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation }
 
 	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 
@@ -151,8 +148,6 @@ namespace UnityEngine
 
 		public static void Log(object message) { Write(LogType.Log, message, null); }
 		public static void Log(object message, Object context) { Write(LogType.Log, message, null); }
-		public static void LogWarning(object message) { Write(LogType.Warning, message, null); }
-		public static void LogWarning(object message, Object context) { Write(LogType.Warning, message, null); }
 		public static void LogError(object message) { Write(LogType.Error, message, null); }
 		public static void LogError(object message, Object context) { Write(LogType.Error, message, null); }
 		public static void LogException(Exception exception)

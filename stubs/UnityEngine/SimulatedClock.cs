@@ -22,10 +22,7 @@ namespace System
 		}
 
 		public int Year { get { return View.Year; } }
-		public int Month { get { return View.Month; } }
-		public int Day { get { return View.Day; } }
 		public int Hour { get { return View.Hour; } }
-		public int Minute { get { return View.Minute; } }
 		public int Second { get { return View.Second; } }
 		public long Ticks { get { return View.Ticks; } }
 

@@ -129,7 +129,5 @@ namespace UnityEngine
 			if (relativeTo == Space.Self) mLocalRotation = mLocalRotation * q;
 			else rotation = q * rotation;
 		}
-		public void LookAt(Vector3 worldPosition) { rotation = Quaternion.LookRotation(worldPosition - position); }
-		public void LookAt(Transform target) { LookAt(target.position); }
 	}
 }
