@@ -5,10 +5,6 @@ public class DankDriver
 
 	public static DankDriver Instance { get { return instance; } }
 
-	/// <summary>True once the game asked to start tracking.</summary>
-	public bool Tracking;
-
 	public void StartTracking() {
-		Tracking = true;
 	}
 }

@@ -14,8 +14,6 @@ public static class DirectTapPluginAndroid
 	public static event Action<int> onFailedToReceiveAds;
 	public static Func<int, bool> isQuitOnShowNotPossible;
 
-	public static bool Started;
-
 	public class Starter
 	{
 		public Starter(string applicationCode) {
@@ -30,7 +28,6 @@ public static class DirectTapPluginAndroid
 		}
 
 		public void Start() {
-			Started = true;
 		}
 	}
 
