@@ -4,13 +4,6 @@ using Xunit;
 // The consumable shop (pConsumableShop): quest scrolls, coin packs, diamond packs through the billing stand-in, free diamonds.
 public class ConsumableShopTests
 {
-	static TestGame AtMainMenu()
-	{
-		TestGame game = new TestGame().ToMainMenu();
-		game.Do("tap BtnClose", "wait 1");
-		return game;
-	}
-
 	// Opens a page of the shop and waits for its packs to take taps.
 	static void Open(TestGame game, string button)
 	{
@@ -21,7 +14,7 @@ public class ConsumableShopTests
 	[Fact]
 	public void AQuestScrollPackSpendsItsDiamondsOnTheServerAndAddsTheScrollsWhichAreSaved()
 	{
-		using (TestGame game = AtMainMenu())
+		using (TestGame game = new TestGame().AtMainMenu())
 		{
 			Open(game, "BtnPlus");
 			game.Do("tap ConsumableItem(Clone)#1", "wait 1");
@@ -40,7 +33,7 @@ public class ConsumableShopTests
 	[Fact]
 	public void ACoinPackIsBoughtOnTheServerWhoseAnswerSetsCoinsAndDiamonds()
 	{
-		using (TestGame game = AtMainMenu())
+		using (TestGame game = new TestGame().AtMainMenu())
 		{
 			Open(game, "BtnCoinPlus");
 			game.Do("tap ConsumableItem(Clone)#1", "wait 1", "tap BtnConfirm", "wait 2");
@@ -54,7 +47,7 @@ public class ConsumableShopTests
 	[Fact]
 	public void AnUnpaidDiamondPackAddsNothingAndShowsTheCancelledNotice()
 	{
-		using (TestGame game = AtMainMenu())
+		using (TestGame game = new TestGame().AtMainMenu())
 		{
 			Open(game, "BtnDiamondPlus");
 			game.Do("tap ConsumableItem(Clone)#1", "pause", "resume", "wait 0.5");
@@ -70,7 +63,7 @@ public class ConsumableShopTests
 	[Fact]
 	public void APaidDiamondPackIsVerifiedWithTheServerWhichRefusesItSoNoDiamondsAreAdded()
 	{
-		using (TestGame game = AtMainMenu())
+		using (TestGame game = new TestGame().AtMainMenu())
 		{
 			Open(game, "BtnDiamondPlus");
 			game.Do("tap ConsumableItem(Clone)#2");
@@ -88,7 +81,7 @@ public class ConsumableShopTests
 	[Fact]
 	public void TheOfferWallClosesOnTheBackKeyAndItsPointsAreCreditedOnceThenTheShopTakesTaps()
 	{
-		using (TestGame game = AtMainMenu())
+		using (TestGame game = new TestGame().AtMainMenu())
 		{
 			Open(game, "BtnDiamondPlus");
 			game.Do("tap BtnGetDiamondFree", "wait 1");

@@ -8,13 +8,6 @@ using Xunit;
 // The main menu: quest timer, ranking, quests sent to friends, mailbox badge, top-ups and Tapjoy.
 public class MainMenuTests
 {
-	static TestGame AtMainMenu(TestGame game)
-	{
-		game.ToMainMenu();
-		game.Do("tap BtnClose", "wait 1");
-		return game;
-	}
-
 	// Seconds left on the quest countdown (TxtCounter, mm:ss).
 	static int Countdown(TestGame game)
 	{
@@ -25,21 +18,21 @@ public class MainMenuTests
 	[Fact]
 	public void AQuestScrollComesBackEvery1200SecondsUpToFiveAndTheCountdownIsKeptAcrossARestart()
 	{
-		using (TestGame game = AtMainMenu(new TestGame()))
+		using (TestGame game = new TestGame().AtMainMenu())
 		{
 			// A saved game whose player has four quest scrolls left.
 			int[] properties = PlayerPrefsX.GetIntArray("PlayerProperties");
 			properties[8] = 4;
 			PlayerPrefsX.SetIntArray("PlayerProperties", properties);
 			game.Restart();
-			AtMainMenu(game);
+			game.AtMainMenu();
 			Assert.Contains("TxtQuestNum: 4/5", game.Show());
 
 			game.Do("wait 300");
 			Assert.InRange(Countdown(game), 895, 900);
 			game.Do("pause");
 			game.Restart();
-			AtMainMenu(game);
+			game.AtMainMenu();
 			Assert.Contains("TxtQuestNum: 4/5", game.Show());
 			Assert.InRange(Countdown(game), 880, 900);
 
@@ -112,7 +105,7 @@ public class MainMenuTests
 	}
 
 	[Fact]
-	public void SendingAQuestFromAFriendsRowShowsTheServersCoinsAndTurnsTheRowToWaitingAndTheOwnRowSharesOnFacebook()
+	public void SendingAQuestFromAFriendsRowShowsTheServersCoinsTurnsTheRowToWaitingAndReachesTheFriendsMailboxBadgeAndTheOwnRowSharesOnFacebook()
 	{
 		using (GameServerHost server = new GameServerHost())
 		using (FbPlayer kenji = new FbPlayer("fb_kenji", "Kenji"))
@@ -135,22 +128,7 @@ public class MainMenuTests
 				Assert.Contains("TxtContent: " + LanguageManager.Instance.GetTextValue("notice.share_success"), game.Show());
 				Assert.Empty(EngineLoop.Exceptions);
 			}
-		}
-	}
-
-	[Fact]
-	public void TheMailboxBadgeCountsTheQuestsTheServerHoldsForThePlayer()
-	{
-		using (GameServerHost server = new GameServerHost())
-		using (FbPlayer kenji = new FbPlayer("fb_kenji", "Kenji"))
-		using (FbPlayer aiko = new FbPlayer("fb_aiko", "Aiko", kenji))
-		{
-			kenji.Register(server);
-			using (TestGame game = aiko.ConnectOnTitle(new TestGame(facebookPlayer: aiko.Path, sharedServer: server)))
-			{
-				game.Do("wait 3");
-				game.Do("tap " + SendButtonOf(game, "Kenji"), "wait 0.5");
-			}
+			// The friend's mailbox badge counts the quest the server holds for him.
 			using (TestGame game = kenji.ConnectOnTitle(new TestGame(facebookPlayer: kenji.Path, sharedServer: server)))
 				Assert.Contains("MailboxNotifNum: 1", game.Show());
 		}
@@ -159,7 +137,7 @@ public class MainMenuTests
 	[Fact]
 	public void TheInfoBarsPlusButtonsOpenTheConsumableShopOnItsDiamondAndCoinPages()
 	{
-		using (TestGame game = AtMainMenu(new TestGame()))
+		using (TestGame game = new TestGame().AtMainMenu())
 		{
 			game.Do("tap BtnDiamondPlus", "wait 4");
 			Assert.Contains("TxtUnitIcon: $0.99", game.Show());
@@ -177,7 +155,7 @@ public class MainMenuTests
 	[Fact]
 	public void TapjoyPointsEarnedFromTheNotEnoughDiamondNoticesOfferWallAreAddedOnTheServerAndShown()
 	{
-		using (TestGame game = AtMainMenu(new TestGame()))
+		using (TestGame game = new TestGame().AtMainMenu())
 		{
 			game.Do("tap BtnPlus", "wait 1", "tap ConsumableItem(Clone)#3", "wait 0.5");
 			Assert.Contains("TxtContent: " + LanguageManager.Instance.GetTextValue("notice.not_enough_diamond"), game.Show());

@@ -1,15 +1,11 @@
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 // The main menu's ways out: its screens (Profile, Shop, ShopNinja, Prepare) and popups (Options, Mailbox, Invite, the
 // quest plus button's consumable shop), and Android's back key on them (Main.OnQuitGame).
 public class NavigationTests
 {
-	static void Has(string text, string part)
-	{
-		Assert.True(text.Contains(part), "missing \"" + part + "\" in:\n" + text);
-	}
-
 	static void BackAtMainMenu(TestGame game, string left)
 	{
 		Assert.True(game.Host.WaitUntil(() => game.CanClick("MainMenu") && game.Host.Find(left + "(Clone)") == null, 5f), game.Show());
@@ -20,9 +16,8 @@ public class NavigationTests
 	[Fact]
 	public void TheMainMenusButtonsOpenTheirScreensAndPopupsAndTheBackKeyReturnsFromTheScreensOnly()
 	{
-		using (TestGame game = new TestGame().ToMainMenu())
+		using (TestGame game = new TestGame().AtMainMenu())
 		{
-			game.Do("tap BtnClose", "wait 1");
 			game.Do("tap BtnProfile");
 			Assert.True(game.Host.WaitUntil(() => game.CanClick("Profile"), 5f), game.Show());
 			Has(game.Show(), "[screen Profile]\n  TxtLevel: 1\n  TxtHp: 400\n  TxtBestScore: 0\n  TxtBestGoldRecord: 0\n  TxtBestKills: 0\n  TxtBossKills: 0\n  TxtQuestCount: 0\n  TxtCoin: 500\n  TxtDiamond: 5\n  buttons: BtnBack");

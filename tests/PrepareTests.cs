@@ -1,23 +1,12 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 // Prepare (the main menu's Start Quest) and ItemChooser: equipping weapons and support items before a battle, the third
 // weapon slot, the quest scrolls and their countdown, Battle and Back.
 public class PrepareTests
 {
-	static void Has(string text, string part)
-	{
-		Assert.True(text.Contains(part), "missing \"" + part + "\" in:\n" + text);
-	}
-
-	static TestGame AtMainMenu(TestGame game)
-	{
-		game.ToMainMenu();
-		game.Do("tap BtnClose", "wait 1");
-		return game;
-	}
-
 	/// <summary>A saved game whose player has that many quest scrolls, started again into the main menu.</summary>
 	static void SavedQuests(TestGame game, int quests)
 	{
@@ -25,7 +14,7 @@ public class PrepareTests
 		properties[8] = quests;
 		PlayerPrefsX.SetIntArray("PlayerProperties", properties);
 		game.Restart();
-		AtMainMenu(game);
+		game.AtMainMenu();
 	}
 
 	/// <summary>From the main menu into Prepare, once its last buttons are wired.</summary>
@@ -86,7 +75,7 @@ public class PrepareTests
 	[Fact]
 	public void PrepareShowsTheWeaponsAndItemsInUseTheNinjaAndTheQuestScrollsWhoseCountdownCreditsTheTimeAwayUpToFive()
 	{
-		using (TestGame game = AtMainMenu(new TestGame()))
+		using (TestGame game = new TestGame().AtMainMenu())
 		{
 			SavedQuests(game, 4);
 			ShopTests.ToShop(game);
@@ -115,7 +104,7 @@ public class PrepareTests
 	[Fact]
 	public void ASlotOpensTheChooserWhoseSelectPutsTheChosenWeaponOrItemInThatSlotAndSavesItAndWhoseCancelChangesNothing()
 	{
-		using (TestGame game = AtMainMenu(new TestGame()))
+		using (TestGame game = new TestGame().AtMainMenu())
 		{
 			ShopTests.Earn(game, 2);	// 2500 coins
 			ShopTests.ToShop(game);
@@ -162,7 +151,7 @@ public class PrepareTests
 	[Fact]
 	public void TheLockedThirdSlotIsBoughtOnTheServerWhoseCoinsAreTakenAndTheSlotOpensAndIsSavedButNotWithTooLittleCoin()
 	{
-		using (TestGame game = AtMainMenu(new TestGame()))
+		using (TestGame game = new TestGame().AtMainMenu())
 		{
 			ToPrepare(game);
 			game.Do("tap BtnWeapon3", "wait 1");
@@ -190,7 +179,7 @@ public class PrepareTests
 	[Fact]
 	public void BattleWithoutAQuestScrollShowsTheNoticeAndWithOneBoughtWithPlusStartsTheBattle()
 	{
-		using (TestGame game = AtMainMenu(new TestGame()))
+		using (TestGame game = new TestGame().AtMainMenu())
 		{
 			SavedQuests(game, 0);
 			ToPrepare(game);
@@ -213,7 +202,7 @@ public class PrepareTests
 	[Fact]
 	public void BackReturnsToTheMainMenu()
 	{
-		using (TestGame game = AtMainMenu(new TestGame()))
+		using (TestGame game = new TestGame().AtMainMenu())
 		{
 			ToPrepare(game);
 			game.Do("tap BtnBack");
@@ -227,7 +216,7 @@ public class PrepareTests
 	[Fact]
 	public void TheTimeAwayCreditLeavesScrollsBoughtAboveFive()
 	{
-		using (TestGame game = AtMainMenu(new TestGame()))
+		using (TestGame game = new TestGame().AtMainMenu())
 		{
 			SavedQuests(game, 4);
 			ToPrepare(game);

@@ -1,14 +1,10 @@
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 // The ninja shop (the main menu's and Prepare's BtnChangeNinja) and the luxury shop.
 public class ShopNinjaTests
 {
-	static void Has(string text, string part)
-	{
-		Assert.True(text.Contains(part), "missing \"" + part + "\" in:\n" + text);
-	}
-
 	static string Icon(TestGame game, string screen)
 	{
 		return game.Host.Find(screen + "(Clone)/SprtCharacterIcon").GetComponent<UISprite>().spriteName;

@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 // The shop (main menu's BtnShop): its sub-shops and tabs, buying, powering up, resetting and unlocking weapons, and
 // buying support items, against the server stand-in's table.
@@ -21,11 +22,6 @@ public class ShopTests
 		if (game.Host.Find("pNoticeBoard(Clone)") != null) game.Do("tap BtnClose", "wait 1");
 		Assert.Equal("", game.Do("tap BtnShop", "wait 4"));
 		Assert.True(game.CanClick("Shop"), game.Show());
-	}
-
-	static void Has(string text, string part)
-	{
-		Assert.True(text.Contains(part), "missing \"" + part + "\" in:\n" + text);
 	}
 
 	static void Tap(TestGame game, string name, float seconds = 1f)

@@ -68,11 +68,25 @@ public sealed class TestGame : IDisposable
 		return this;
 	}
 
+	/// <summary>Guest play into the main menu, and the news that opens on it closed.</summary>
+	public TestGame AtMainMenu()
+	{
+		ToMainMenu();
+		Do("tap BtnClose", "wait 1");
+		return this;
+	}
+
 	/// <summary>Whether the screen of that name is up and takes clicks.</summary>
 	public bool CanClick(string screen)
 	{
 		GameObject go = Host.Find(screen + "(Clone)");
 		return go != null && go.GetComponent<BasicScreen>().CanClick;
+	}
+
+	/// <summary>Asserts that the text holds the part, showing the text when it does not.</summary>
+	public static void Has(string text, string part)
+	{
+		Assert.True(text.Contains(part), "missing \"" + part + "\" in:\n" + text);
 	}
 
 	public void Dispose()
