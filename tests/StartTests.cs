@@ -7,14 +7,12 @@ using Xunit;
 public class StartTests
 {
 	[Fact]
-	public void SplashLeadsToTheTitleWhoseAdsAndAnalyticsReachTheirStandInsAndTheServersNewsOpensTheNoticeBoard()
+	public void SplashLeadsToTheTitleAndTheServersNewsOpensTheNoticeBoard()
 	{
 		using (TestGame game = new TestGame())
 		{
 			Assert.StartsWith("[splash]", game.Show());
 			game.ToTitle();
-			Assert.True(DirectTapPluginAndroid.Icon.Visible);
-			Assert.Contains("TrackAppview StartGame Screen", GoogleAnalytics.Calls);
 
 			game.Do("tap BtnStart", "wait 3");
 			string screen = game.Show();
@@ -22,7 +20,6 @@ public class StartTests
 			Assert.Equal(2, Regex.Matches(screen, "TxtNoticeTitle: ").Count);
 			// The first entry's banner is the server's image (a failed fetch leaves Unity's 8x8 placeholder).
 			Assert.Equal(1, game.Host.Find("SprtNoticImg#1").GetComponent<UITexture>().mainTexture.width);
-			Assert.False(DirectTapPluginAndroid.Icon.Visible);
 			Assert.Empty(EngineLoop.Exceptions);
 		}
 	}

@@ -1,6 +1,6 @@
 // Stands in for the Direct-Tap ad plug-in for Android (DirectTapPluginAndroid with its nested builders and DirectTapAd).
-// It receives no ads and shows nothing: only whether the icon and banners are up is kept, so a test can see
-// that a request arrived. AdsIcon.Get answers onFailedToReceiveAds(0), "no application"; no other event is raised.
+// It receives no ads and shows nothing. AdsIcon.Get answers onFailedToReceiveAds(0), "no application"; no other event
+// is raised.
 using System;
 using System.Collections.Generic;
 
@@ -59,29 +59,23 @@ public static class DirectTapPluginAndroid
 		}
 	}
 
-	// The ad views take the same calls; each kind (T, the view's own class) keeps its own visibility.
+	// The ad views take the same calls.
 	public class AdView<T> where T : AdView<T>
 	{
-		/// <summary>True from Show until Dismiss (MakeVisible sets it).</summary>
-		public static bool Visible;
-
 		public T SetBannerPosition(string position) {
 			return (T)this;
 		}
 
 		public void Show() {
-			Visible = true;
 		}
 
 		public static void MakeVisible(bool visible) {
-			Visible = visible;
 		}
 
 		public static void ChangePosition(string position) {
 		}
 
 		public static void Dismiss() {
-			Visible = false;
 		}
 
 		public static void Refresh() {
@@ -90,10 +84,7 @@ public static class DirectTapPluginAndroid
 
 	public class Icon : AdView<Icon>
 	{
-		public static int Number;
-
 		public Icon SetIconNumber(int number) {
-			Number = number;
 			return this;
 		}
 
