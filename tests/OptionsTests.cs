@@ -65,6 +65,10 @@ public class OptionsTests
 			game.Do("tap BtnLoad", "wait 1");
 			Assert.Contains("TxtContent: File not found", game.Show());
 
+			// A value the game's own parsing refuses raises in its handler: logged as Unity does, and the table goes on.
+			game.Do("type InpBaseDmg abc");
+			Assert.IsType<System.FormatException>(Assert.Single(EngineLoop.Exceptions));
+			EngineLoop.Exceptions.Clear();
 			game.Do("type InpBaseDmg 25", "type InpGrowthFactor 0.25", "type InpStock 40", "type InpRecoveryRate 0.5", "tap BtnSave", "wait 2");
 			string file = Directory.GetFiles(game.DataPath, "*.xml").Single();	// the table's file, named by the game
 			Assert.Contains("Successfully saved data to '" + file + "'", game.Show());

@@ -18,13 +18,13 @@ public class EventDelegate
 	}
 
 	/// <summary>
-	/// Calls each callback that the list held when the run began.
+	/// Calls each callback that the list held when the run began; one that raises is logged, and the rest still run.
 	/// </summary>
 	static public void Execute (List<EventDelegate> list)
 	{
 		foreach (EventDelegate del in list.ToArray())
 		{
-			if (del.callback != null) del.callback();
+			if (del.callback != null) UnityEngine.Messages.Guard(() => del.callback());
 		}
 	}
 

@@ -44,7 +44,7 @@ public static class FB
 
 	public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity = null) {
 		if (onInitComplete != null)
-			onInitComplete();
+			Messages.Guard(() => onInitComplete());
 	}
 
 	public static void GetAuthResponse(FacebookDelegate callback = null) {
@@ -105,7 +105,7 @@ public static class FB
 
 	static void answer(FacebookDelegate callback, string text, string error = null) {
 		if (callback != null)
-			callback(new FBResult(text, error));
+			Messages.Guard(() => callback(new FBResult(text, error)));
 	}
 
 	static string authText(bool cancelled) {

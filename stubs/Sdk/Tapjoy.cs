@@ -58,12 +58,12 @@ public static class TapjoyPlugin
 
 	public static void RequestTapjoyConnect(string appID, string secretKey, Dictionary<string, object> flags) {
 		if (connectCallSucceeded != null)
-			connectCallSucceeded();
+			Messages.Guard(() => connectCallSucceeded());
 	}
 
 	public static void GetTapPoints() {
 		if (getTapPointsSucceeded != null)
-			getTapPointsSucceeded(0);
+			Messages.Guard(() => getTapPointsSucceeded(0));
 	}
 
 	public static void ShowDefaultEarnedCurrencyAlert() {
@@ -71,7 +71,7 @@ public static class TapjoyPlugin
 
 	public static void GetDisplayAd() {
 		if (getDisplayAdSucceeded != null)
-			getDisplayAdSucceeded();
+			Messages.Guard(() => getDisplayAdSucceeded());
 	}
 
 	public static void ShowDisplayAd() {
@@ -79,7 +79,7 @@ public static class TapjoyPlugin
 			return;
 		DisplayAdVisible = true;
 		if (viewOpened != null)
-			viewOpened(TapjoyViewType.DISPLAY_AD);
+			Messages.Guard(() => viewOpened(TapjoyViewType.DISPLAY_AD));
 	}
 
 	public static void HideDisplayAd() {
@@ -87,7 +87,7 @@ public static class TapjoyPlugin
 			return;
 		DisplayAdVisible = false;
 		if (viewClosed != null)
-			viewClosed(TapjoyViewType.DISPLAY_AD);
+			Messages.Guard(() => viewClosed(TapjoyViewType.DISPLAY_AD));
 	}
 
 	public static void ShowOffers() {
@@ -96,7 +96,7 @@ public static class TapjoyPlugin
 		Debug.Log("Tapjoy stand-in: offer wall opened");
 		OfferWallOpen = true;
 		if (viewOpened != null)
-			viewOpened(TapjoyViewType.OFFERWALL);
+			Messages.Guard(() => viewOpened(TapjoyViewType.OFFERWALL));
 	}
 
 	/// <summary>Closes the offer wall, as the player would on the device.</summary>
@@ -106,12 +106,12 @@ public static class TapjoyPlugin
 		Debug.Log("Tapjoy stand-in: offer wall closed");
 		OfferWallOpen = false;
 		if (viewClosed != null)
-			viewClosed(TapjoyViewType.OFFERWALL);
+			Messages.Guard(() => viewClosed(TapjoyViewType.OFFERWALL));
 	}
 
 	/// <summary>Test hook: raises tapPointsEarned as if offers had paid out. Nothing else ever raises it.</summary>
 	public static void EarnTapPointsForTest(int points) {
 		if (tapPointsEarned != null)
-			tapPointsEarned(points);
+			Messages.Guard(() => tapPointsEarned(points));
 	}
 }

@@ -44,6 +44,14 @@ namespace UnityEngine
 
 		internal static bool Has(object target, string name) { return Find(target.GetType(), name).Length > 0; }
 
+		// A stand-in's direct call into the game's code (a callback, an event): an exception is logged as Unity does, and
+		// the stand-in goes on.
+		internal static void Guard(Action call)
+		{
+			try { call(); }
+			catch (Exception e) { Debug.LogException(e); }
+		}
+
 		// Calls the message; returns whether a receiver was found. Exceptions are logged as Unity does.
 		internal static bool Invoke(object target, string name, object arg, bool withArg)
 		{
