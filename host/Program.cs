@@ -1,5 +1,6 @@
 // The start: what Unity's player did. It builds the splash scene, then reads the device's commands from standard input,
-// one a line (see GameHost for the commands), until `quit`, the game quits, or the input ends.
+// one a line (see GameHost for the commands), until `quit`, the game quits, or the input ends. `Game lightning` runs
+// the LightningTest example instead (see LightningExample).
 using System;
 using Host;
 
@@ -7,6 +8,7 @@ public static class Program
 {
 	public static int Main(string[] args)
 	{
+		if (args.Length == 1 && args[0] == "lightning") return LightningExample.Run();
 		GameOptions options = GameOptions.Parse(args);
 		if (options == null)
 		{

@@ -6,14 +6,8 @@ public class LightningTestTests
 	[Fact]
 	public void EachFrameDrawsAJaggedLineFromTheObjectUntilAVertexLandsNearTheTarget()
 	{
-		EngineLoop.Reset();
-		GameObject target = new GameObject("Target");
-		target.transform.position = new Vector3(30f, 5f, 0f);
-		GameObject bolt = new GameObject("Bolt");
-		LineRenderer line = bolt.AddComponent<LineRenderer>();
-		LightningTest lightning = bolt.AddComponent<LightningTest>();
-		lightning.LR = line;
-		lightning.target = target;
+		LineRenderer line = Host.LightningExample.Build();
+		GameObject bolt = GameObject.Find("Bolt"), target = GameObject.Find("Target");
 
 		for (int frame = 0; frame < 3; frame++)
 		{
