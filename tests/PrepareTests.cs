@@ -99,6 +99,23 @@ public class PrepareTests
 			Assert.Empty(EngineLoop.Exceptions);
 		}
 	}
+	// Prepare's exits save the countdown as the main menu's do, so the time Prepare credited is not credited again behind Back.
+	[Fact]
+	public void TheTimeAwayThatPrepareCreditedIsNotCreditedAgainByTheMainMenu()
+	{
+		using (TestGame game = new TestGame().AtMainMenu())
+		{
+			SavedQuests(game, 0);
+			ToPrepare(game);
+			game.Do("tap BtnChangeNinja", "wait 2500", "tap BtnBack");
+			Assert.True(game.Host.WaitUntil(() => game.CanClick("Prepare"), 5f), game.Show());
+			Has(game.Show(), "TxtQuestNum: 2/5");
+			game.Do("wait 1", "tap BtnBack");
+			Assert.True(game.Host.WaitUntil(() => game.CanClick("MainMenu"), 5f), game.Show());
+			Has(game.Show(), "TxtQuestNum: 2/5");
+			Assert.Empty(EngineLoop.Exceptions);
+		}
+	}
 	// Two weapons and two items owned, each put in use as bought: the chooser lists the owned weapons (or all the support
 	// items) and Select puts the chosen one in the slot, swapping it with the slot it held.
 	[Fact]

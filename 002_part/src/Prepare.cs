@@ -294,6 +294,7 @@ public class Prepare : BasicScreen {
 		if (CanClick) {
 			CanClick = false;
 			GoogleAnalytics.instance.TrackSession(false);
+			gameSettings.SaveTimeQuestPause(TxtCounter.text);
 			Util.utilizer.switchScreen(go, ScreenID.MainMenu, true, string.Empty, true);
 		}
 	}
@@ -302,6 +303,7 @@ public class Prepare : BasicScreen {
 		if (CanClick) {
 			CanClick = false;
 			GoogleAnalytics.instance.TrackSession(false);
+			gameSettings.SaveTimeQuestPause(TxtCounter.text);
 			Util.utilizer.switchScreen(go, ScreenID.ShopNinja, false, string.Empty, true);
 		}
 	}
@@ -320,6 +322,7 @@ public class Prepare : BasicScreen {
 			{
 				CanClick = false;
 				GoogleAnalytics.instance.TrackSession(false);
+				gameSettings.SaveTimeQuestPause(TxtCounter.text);
 				Util.utilizer.switchScreen(go, ScreenID.Battle, false, string.Empty, false);
 				Util.utilizer.hideInfoBar();
 			}
@@ -334,6 +337,7 @@ public class Prepare : BasicScreen {
 		if (CanClick) {
 			CanClick = false;
 			GoogleAnalytics.instance.TrackSession(false);
+			gameSettings.SaveTimeQuestPause(TxtCounter.text);
 			// An empty slot goes to the shop instead of the chooser; the chooser receives the slot
 			// index to replace.
 			if(Util.utilizer.playerData.WeaponsInUse.size > 0) {
@@ -350,6 +354,7 @@ public class Prepare : BasicScreen {
 		if (CanClick) {
 			CanClick = false;
 			GoogleAnalytics.instance.TrackSession(false);
+			gameSettings.SaveTimeQuestPause(TxtCounter.text);
 			if(Util.utilizer.playerData.WeaponsInUse.size > 1) {
 				GameObject itemChooser = Util.utilizer.switchScreen (go, ScreenID.ItemChooser, false, string.Empty, true);
 				itemChooser.GetComponent<ItemChooser> ().ShopItemType = BaseItem.ItemTypes.AllyWeapon;
@@ -366,6 +371,7 @@ public class Prepare : BasicScreen {
 			// Slot three opens the chooser or shop only once 3 slots are owned; otherwise it
 			// offers to buy the slot.
 			if (Util.utilizer.playerData.NumWeaponSlots > 2) {
+				gameSettings.SaveTimeQuestPause(TxtCounter.text);
 				if(Util.utilizer.playerData.WeaponsInUse.size > 2) {
 					CanClick = false;
 					GoogleAnalytics.instance.TrackSession(false);
@@ -401,6 +407,7 @@ public class Prepare : BasicScreen {
 		if (CanClick) {
 			CanClick = false;
 			GoogleAnalytics.instance.TrackSession(false);
+			gameSettings.SaveTimeQuestPause(TxtCounter.text);
 			GameObject itemChooser = Util.utilizer.switchScreen (go, ScreenID.ItemChooser, false, string.Empty, true);
 			itemChooser.GetComponent<ItemChooser> ().ShopItemType = BaseItem.ItemTypes.SupportItem;
 			// SlotIndex -1 tells the chooser that no item is equipped in this slot.
@@ -416,6 +423,7 @@ public class Prepare : BasicScreen {
 		if (CanClick) {
 			CanClick = false;
 			GoogleAnalytics.instance.TrackSession(false);
+			gameSettings.SaveTimeQuestPause(TxtCounter.text);
 			GameObject itemChooser = Util.utilizer.switchScreen (go, ScreenID.ItemChooser, false, string.Empty, true);
 			itemChooser.GetComponent<ItemChooser> ().ShopItemType = BaseItem.ItemTypes.SupportItem;
 			if (Util.utilizer.playerData.ItemsInUse.size > 1) {
@@ -430,6 +438,7 @@ public class Prepare : BasicScreen {
 		if (CanClick) {
 			CanClick = false;
 			GoogleAnalytics.instance.TrackSession(false);
+			gameSettings.SaveTimeQuestPause(TxtCounter.text);
 			GameObject itemChooser = Util.utilizer.switchScreen (go, ScreenID.ItemChooser, false, string.Empty, true);
 			itemChooser.GetComponent<ItemChooser> ().ShopItemType = BaseItem.ItemTypes.SupportItem;
 			if (Util.utilizer.playerData.ItemsInUse.size > 2) {
@@ -538,6 +547,8 @@ public class Prepare : BasicScreen {
 		
 		// The remainder carries over, even when the cap discarded whole periods.
 		startTime = timePause % MainMenu.COUNTDOWN_SECONDS;
+		// Shown at once: the exits save it, and the label is empty until the first tick.
+		TxtCounter.text = string.Format("{0:00}:{1:00}", (MainMenu.COUNTDOWN_SECONDS - startTime) / 60, (MainMenu.COUNTDOWN_SECONDS - startTime) % 60);
 
 		checkMyQuest(); 
 
