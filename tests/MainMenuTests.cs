@@ -16,7 +16,7 @@ public class MainMenuTests
 	}
 
 	[Fact]
-	public void AQuestScrollComesBackEvery1200SecondsUpToFiveAndTheCountdownIsKeptAcrossARestart()
+	public void AQuestScrollComesBackEvery1200SecondsUpToFiveAndItAndTheCountdownAreKeptAcrossARestart()
 	{
 		using (TestGame game = new TestGame().AtMainMenu())
 		{
@@ -37,6 +37,10 @@ public class MainMenuTests
 			Assert.InRange(Countdown(game), 880, 900);
 
 			game.Do("wait " + (Countdown(game) + 1));
+			Assert.Contains("TxtQuestNum: 5/5\n  TxtCounter: 20:00", game.Show());
+			game.Do("pause");	// the scroll it earned is saved with it
+			game.Restart();
+			game.AtMainMenu();
 			Assert.Contains("TxtQuestNum: 5/5\n  TxtCounter: 20:00", game.Show());
 			game.Do("wait 1300");
 			Assert.Contains("TxtQuestNum: 5/5\n  TxtCounter: 20:00", game.Show());

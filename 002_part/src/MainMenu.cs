@@ -162,6 +162,7 @@ public class MainMenu : BasicScreen
 				quests = min;
 			}
 			Util.utilizer.playerData.MyQuests += quests;
+			gameSettings.SavePlayerProperties();
 		}
 		// The leftover seconds become the elapsed part of the current countdown, so the timer
 		// resumes partway through instead of restarting at 20:00.
@@ -197,6 +198,7 @@ public class MainMenu : BasicScreen
 				if ( currentTime == 0 )
 				{
 					Util.utilizer.playerData.MyQuests++;	
+					gameSettings.SavePlayerProperties();
 					currentTime     = COUNTDOWN_SECONDS;
 					startTime       = 0;
 					checkMyQuest();

@@ -543,6 +543,7 @@ public class Prepare : BasicScreen {
 			}
 
 			Util.utilizer.playerData.MyQuests += quest;
+			gameSettings.SavePlayerProperties();
 		}
 		
 		// The remainder carries over, even when the cap discarded whole periods.
@@ -584,6 +585,7 @@ public class Prepare : BasicScreen {
 				if (count == 0) {
 					
 					Util.utilizer.playerData.MyQuests ++;
+					gameSettings.SavePlayerProperties();
 					
 					count = MainMenu.COUNTDOWN_SECONDS;
 					
