@@ -230,4 +230,23 @@ public class ShopTests
 			Assert.Empty(EngineLoop.Exceptions);
 		}
 	}
+	// A saved game with four items in stock and one in use: a purchase fills the free slots from the stock, up to the three.
+	[Fact]
+	public void APurchaseFillsTheFreeItemSlotsFromTheStockButNoMoreThanThree()
+	{
+		using (TestGame game = new TestGame())
+		{
+			game.ToMainMenu();
+			PlayerPrefsX.SetIntArray("PlayerItemStock", new[] { 1, 1, 1, 1, 0, 0, 0, 0, 0, 0 });
+			PlayerPrefsX.SetIntArray("PlayerItemsInUse", new[] { 1 });
+			game.Restart();
+			game.ToMainMenu();
+			ToShop(game);
+			Tap(game, "BtnShopItem", 3);
+			Tap(game, "BtnBuy");	// Rice1
+			Tap(game, "BtnConfirm", 2);
+			Assert.Equal(new[] { 1, 2, 3 }, PlayerPrefsX.GetIntArray("PlayerItemsInUse"));
+			Assert.Empty(EngineLoop.Exceptions);
+		}
+	}
 }

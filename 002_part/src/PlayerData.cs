@@ -914,7 +914,7 @@ public class PlayerData : MonoBehaviour {
 				}
 				if(PlayerItems[i].CurrentInStock > 0){
 					++itemOnStock;
-					if(itemID != (BaseSupportItem.ItemIDs)(-1)){
+					if(itemID != (BaseSupportItem.ItemIDs)(-1) && ItemsInUse.size < 3){
 						PlayerItem newItem = (PlayerItem)ScriptableObject.CreateInstance("PlayerItem");
 		                newItem.ID = itemID;
 		                newItem.CurrentInStock = PlayerItems[i].CurrentInStock;
