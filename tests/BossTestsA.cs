@@ -492,7 +492,11 @@ public class BossTestsA
 			}
 			Assert.True(soulsHit && slashed && countered && struck, "souls " + soulsHit + " slash " + slashed + " countered " + countered + " struck " + struck);
 
-			Assert.True(FightUntil(game, () => boss.CurrentHP == 0, 120f), game.Show());
+			// it dies while its souls are out, its guard down (a hit takes 40), and re-forms no more
+			Assert.True(FightUntil(game, () => boss.CurrentHP <= 80, 120f) && game.Host.WaitUntil(() => souls.Any(Flying), 30f), game.Show());
+			for (float end = Time.time + 1.5f; Time.time < end && boss.CurrentHP > 0; ) Volley(game, boss, 1);
+			Assert.Equal(0, boss.CurrentHP);
+			Assert.Equal(0f, boss.Defense);
 			Assert.True(game.Host.WaitUntil(() => game.Show().Contains("TxtStageLevel: 7"), 6f), game.Show());
 			Assert.True(game.Host.WaitUntil(() => boss == null, 3f));
 			Assert.All(souls, soul => Assert.True(soul == null));

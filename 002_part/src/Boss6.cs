@@ -278,6 +278,8 @@ public class Boss6 : BaseEnemy {
 		yield return new WaitForSeconds(0.7f);
 		changeForm (forms.Normal);
 		yield return new WaitForSeconds(1.0f);
+		// A boss that died meanwhile has its souls destroyed (BaseEnemy.Die): it re-forms no more.
+		if(CurrentHP <= 0) yield break;
 		soulDivideFrom(transform.localPosition);
 		yield return new WaitForSeconds(1.0f);
 		isAttacking = false;
