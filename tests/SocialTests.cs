@@ -64,7 +64,9 @@ public class SocialTests
 			}
 			using (TestGame game = new TestGame(facebookPlayer: aiko.Path).ToMainMenu())
 			{
-				game.Do("tap BtnClose", "wait 1", "tap BtnConnectFB", "wait 3");
+				game.Do("tap BtnClose", "wait 1", "tap BtnConnectFB", "wait 0.5");
+				Assert.DoesNotContain(LanguageManager.Instance.GetTextValue("Server_error_04"), game.Show());	// the guest id still answers
+				game.Do("wait 2.5");
 				Assert.Equal("fb_aiko", PlayerID());
 				string screen = game.Show();
 				Assert.DoesNotContain("BtnConnectFB", screen);

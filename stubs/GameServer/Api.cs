@@ -180,15 +180,15 @@ internal sealed class Api {
 		};
 	}
 
-	// Method 10: a guest ("Me_...") becomes the Facebook user user_new. If user_new is already known, the player
-	// continues as that user; an unknown user_id with a new user_new makes a fresh user.
+	// Method 10: a guest ("Me_...") becomes the Facebook user user_new, its guest id still answering for the same record
+	// (the game sends it until it has saved the new one). If user_new is already known, the player continues as that
+	// user; an unknown user_id with a new user_new makes a fresh user.
 	object NewFacebookUser(NameValueCollection f, string userID){
 		string id = Text(f, "user_new").Trim();
 		User u;
 		if(!users.TryGetValue(id, out u)){
 			User guest;
 			if(userID != id && users.TryGetValue(userID, out guest)){
-				users.Remove(userID);
 				guest.ID = id;
 				users[id] = guest;
 				foreach(Mail m in mails){
@@ -373,8 +373,8 @@ internal sealed class Api {
 	object Ranking(NameValueCollection f, User u, DateTime now){
 		HashSet<string> friends = new HashSet<string>((f["friends"] ?? "").Split(',').Select(s => s.Trim().Trim('\'', '"').Trim()).Where(s => s.Length > 0));
 		friends.Add(u.ID);
-		List<User> byBest = users.Values.OrderByDescending(x => x.BestScore).ThenBy(x => x.ID, StringComparer.Ordinal).ToList();
-		List<User> byMax = users.Values.OrderByDescending(x => x.ScoreMax).ThenBy(x => x.ID, StringComparer.Ordinal).ToList();
+		List<User> byBest = users.Values.Distinct().OrderByDescending(x => x.BestScore).ThenBy(x => x.ID, StringComparer.Ordinal).ToList();
+		List<User> byMax = users.Values.Distinct().OrderByDescending(x => x.ScoreMax).ThenBy(x => x.ID, StringComparer.Ordinal).ToList();
 		return new Dictionary<string, object> {
 			{ "time_reset_rank", (long)(PeriodStart(now).AddDays(7) - now).TotalSeconds },
 			{ "top_friends", RankList(byBest.Where(x => friends.Contains(x.ID)).ToList(), u, now, int.MaxValue) },
