@@ -116,6 +116,23 @@ public class PrepareTests
 			Assert.Empty(EngineLoop.Exceptions);
 		}
 	}
+	// Leaving the app in Prepare saves its countdown too, so the next start does not credit again the time Prepare credited.
+	[Fact]
+	public void LeavingTheAppInPrepareSavesItsCountdown()
+	{
+		using (TestGame game = new TestGame().AtMainMenu())
+		{
+			SavedQuests(game, 0);
+			ToPrepare(game);
+			game.Do("tap BtnChangeNinja", "wait 2500", "tap BtnBack");
+			Assert.True(game.Host.WaitUntil(() => game.CanClick("Prepare"), 5f), game.Show());
+			game.Do("wait 1", "pause");
+			game.Restart();
+			game.AtMainMenu();
+			Has(game.Show(), "TxtQuestNum: 2/5");
+			Assert.Empty(EngineLoop.Exceptions);
+		}
+	}
 	// Two weapons and two items owned, each put in use as bought: the chooser lists the owned weapons (or all the support
 	// items) and Select puts the chosen one in the slot, swapping it with the slot it held.
 	[Fact]

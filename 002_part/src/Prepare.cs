@@ -558,6 +558,21 @@ public class Prepare : BasicScreen {
 	}
 	
 	/// <summary>
+	/// As the main menu's: leaving the app saves the countdown, coming back credits the time away.
+	/// </summary>
+	void OnApplicationFocus(bool value)
+	{
+		if (value)
+		{
+			caculateTimeQuest();
+		}
+		else
+		{
+			gameSettings.SaveTimeQuestPause(TxtCounter.text);
+		}
+	}
+
+	/// <summary>
 	/// OnGUI can run several times a frame; comparing DateTime seconds makes startTime rise at most
 	/// once per second.
 	/// </summary>
