@@ -8,7 +8,8 @@
 //   key Escape        Android's back key (pressed and released); while the offer wall is open, it closes the wall
 //   type NAME TEXT    types TEXT into the UIInput NAME and submits it
 //   slide NAME VALUE  moves the UISlider NAME to VALUE (0 to 1)
-//   pause / resume    the app goes to the background and comes back (OnApplicationPause)
+//   pause / resume    the app goes to the background and comes back (OnApplicationPause, OnApplicationFocus); in
+//                     between, wait runs no frames: only the clock goes on
 //   network off / on  the device loses its connection and gets it back
 //   touch A           a finger down at A in one frame and lifted there in the next (the battle's touch)
 //   swipe A B [SEC]   a finger down at A, moved frame by frame toward B and lifted at B SEC seconds of simulated
@@ -33,6 +34,7 @@ namespace Host
 	{
 		readonly GameOptions options;
 		readonly string clockFile;
+		bool paused;
 		TextWriter log;
 
 		public bool Ended { get { return EngineLoop.QuitRequested; } }
@@ -123,7 +125,8 @@ namespace Host
 			for (int i = 0; i < frames && !Ended; i++) EngineLoop.Step();
 		}
 
-		public void Wait(float seconds) { EngineLoop.Run(seconds); }
+		// In the background (between pause and resume) the app runs no frames; only the clock goes on.
+		public void Wait(float seconds) { if (paused) EngineLoop.Suspend(seconds); else EngineLoop.Run(seconds); }
 
 		/// <summary>Runs frames until the condition holds (true) or the time is up (false).</summary>
 		public bool WaitUntil(Func<bool> condition, float maxSeconds)
@@ -163,8 +166,9 @@ namespace Host
 						return "";
 					case "touch": return words.Length > 1 ? Touch(words[1]) : "usage: touch A";
 					case "swipe": return words.Length > 2 ? Swipe(words[1], words[2]) : "usage: swipe A B [SECONDS]";
-					case "pause": EngineLoop.SendToAll("OnApplicationPause", true); EngineLoop.SendToAll("OnApplicationFocus", false); return "";
-					case "resume": EngineLoop.SendToAll("OnApplicationFocus", true); EngineLoop.SendToAll("OnApplicationPause", false); return "";
+					// OnApplicationFocus follows OnApplicationPause, going to the background and coming back.
+					case "pause": paused = true; EngineLoop.SendToAll("OnApplicationPause", true); EngineLoop.SendToAll("OnApplicationFocus", false); return "";
+					case "resume": paused = false; EngineLoop.SendToAll("OnApplicationPause", false); EngineLoop.SendToAll("OnApplicationFocus", true); return "";
 					case "quit": EngineLoop.SendToAll("OnApplicationQuit", null); Application.Quit(); return "";
 					default: return "unknown command: " + words[0];
 				}

@@ -48,6 +48,26 @@ public class MainMenuTests
 		}
 	}
 
+	// In the background no frame runs: coming back credits the time away, saved once the game has its own figures back
+	// (it scrambles them in memory while away).
+	[Fact]
+	public void TimeAwayFromTheAppIsCreditedOnComingBackAndSavedWithThePlayersOwnFigures()
+	{
+		using (TestGame game = new TestGame().AtMainMenu())
+		{
+			int[] properties = PlayerPrefsX.GetIntArray("PlayerProperties");
+			properties[8] = 3;
+			PlayerPrefsX.SetIntArray("PlayerProperties", properties);
+			game.Restart();
+			game.AtMainMenu();
+			game.Do("pause", "wait 1300", "resume", "wait 1");
+			Assert.Contains("TxtQuestNum: 4/5", game.Show());
+			properties = PlayerPrefsX.GetIntArray("PlayerProperties");
+			Assert.Equal(new[] { 500, 5, 4 }, new[] { properties[1], properties[2], properties[8] });
+			Assert.Empty(EngineLoop.Exceptions);
+		}
+	}
+
 	// The ranking rows, top down: position, name and points.
 	static List<string> Rows(TestGame game)
 	{

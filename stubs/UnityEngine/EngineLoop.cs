@@ -106,6 +106,9 @@ namespace UnityEngine
 			PlayerPrefs.Flush();
 		}
 
+		/// <summary>The player is suspended (the app in the background) for that long: the clock moves on, no frame runs.</summary>
+		public static void Suspend(float seconds) { clockStartTicks += (long)((double)seconds * TimeSpan.TicksPerSecond); }
+
 		/// <summary>Runs frames for the given simulated time (at least one).</summary>
 		public static void Run(float seconds)
 		{
