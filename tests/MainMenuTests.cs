@@ -21,11 +21,7 @@ public class MainMenuTests
 		using (TestGame game = new TestGame().AtMainMenu())
 		{
 			// A saved game whose player has four quest scrolls left.
-			int[] properties = PlayerPrefsX.GetIntArray("PlayerProperties");
-			properties[8] = 4;
-			PlayerPrefsX.SetIntArray("PlayerProperties", properties);
-			game.Restart();
-			game.AtMainMenu();
+			game.SavedQuests(4);
 			Assert.Contains("TxtQuestNum: 4/5", game.Show());
 
 			game.Do("wait 300");
@@ -55,14 +51,10 @@ public class MainMenuTests
 	{
 		using (TestGame game = new TestGame().AtMainMenu())
 		{
-			int[] properties = PlayerPrefsX.GetIntArray("PlayerProperties");
-			properties[8] = 3;
-			PlayerPrefsX.SetIntArray("PlayerProperties", properties);
-			game.Restart();
-			game.AtMainMenu();
+			game.SavedQuests(3);
 			game.Do("pause", "wait 1300", "resume", "wait 1");
 			Assert.Contains("TxtQuestNum: 4/5", game.Show());
-			properties = PlayerPrefsX.GetIntArray("PlayerProperties");
+			int[] properties = PlayerPrefsX.GetIntArray("PlayerProperties");
 			Assert.Equal(new[] { 500, 5, 4 }, new[] { properties[1], properties[2], properties[8] });
 			Assert.Empty(EngineLoop.Exceptions);
 		}

@@ -8,13 +8,11 @@ using static TestGame;
 public class PrepareTests
 {
 	/// <summary>A saved game whose player has that many quest scrolls, started again into the main menu.</summary>
-	static void SavedQuests(TestGame game, int quests)
+	/// <summary>From Prepare into the ninja shop for that long, and Back into Prepare once it takes clicks.</summary>
+	static void AwayInShopNinja(TestGame game, int seconds)
 	{
-		int[] properties = PlayerPrefsX.GetIntArray("PlayerProperties");
-		properties[8] = quests;
-		PlayerPrefsX.SetIntArray("PlayerProperties", properties);
-		game.Restart();
-		game.AtMainMenu();
+		game.Do("tap BtnChangeNinja", "wait " + seconds, "tap BtnBack");
+		Assert.True(game.Host.WaitUntil(() => game.CanClick("Prepare"), 5f), game.Show());
 	}
 
 	/// <summary>From the main menu into Prepare, once its last buttons are wired.</summary>
@@ -77,7 +75,7 @@ public class PrepareTests
 	{
 		using (TestGame game = new TestGame().AtMainMenu())
 		{
-			SavedQuests(game, 4);
+			game.SavedQuests(4);
 			ShopTests.ToShop(game);
 			game.Do("tap BtnShopItem", "wait 3");
 			Buy(game);	// Rice1, 100 coins
@@ -93,8 +91,7 @@ public class PrepareTests
 			Assert.Null(Sprite(game, "BtnItem2/SprtItem"));
 			Assert.Equal("icon_minarai", Sprite(game, "SprtCharacterIcon"));
 
-			game.Do("tap BtnChangeNinja", "wait 2500", "tap BtnBack");
-			Assert.True(game.Host.WaitUntil(() => game.CanClick("Prepare"), 5f), game.Show());
+			AwayInShopNinja(game, 2500);
 			Has(game.Show(), "TxtQuestNum: 5/5\n  TxtCounter: 20:00");
 			Assert.Empty(EngineLoop.Exceptions);
 		}
@@ -105,10 +102,9 @@ public class PrepareTests
 	{
 		using (TestGame game = new TestGame().AtMainMenu())
 		{
-			SavedQuests(game, 0);
+			game.SavedQuests(0);
 			ToPrepare(game);
-			game.Do("tap BtnChangeNinja", "wait 2500", "tap BtnBack");
-			Assert.True(game.Host.WaitUntil(() => game.CanClick("Prepare"), 5f), game.Show());
+			AwayInShopNinja(game, 2500);
 			Has(game.Show(), "TxtQuestNum: 2/5");
 			game.Do("wait 1", "tap BtnBack");
 			Assert.True(game.Host.WaitUntil(() => game.CanClick("MainMenu"), 5f), game.Show());
@@ -122,10 +118,9 @@ public class PrepareTests
 	{
 		using (TestGame game = new TestGame().AtMainMenu())
 		{
-			SavedQuests(game, 0);
+			game.SavedQuests(0);
 			ToPrepare(game);
-			game.Do("tap BtnChangeNinja", "wait 2500", "tap BtnBack");
-			Assert.True(game.Host.WaitUntil(() => game.CanClick("Prepare"), 5f), game.Show());
+			AwayInShopNinja(game, 2500);
 			game.Do("wait 1", "pause");
 			game.Restart();
 			game.AtMainMenu();
@@ -215,7 +210,7 @@ public class PrepareTests
 	{
 		using (TestGame game = new TestGame().AtMainMenu())
 		{
-			SavedQuests(game, 0);
+			game.SavedQuests(0);
 			ToPrepare(game);
 			Has(game.Show(), "TxtQuestNum: 0/5");
 			game.Do("tap BtnBattle", "wait 0.5");
@@ -252,13 +247,12 @@ public class PrepareTests
 	{
 		using (TestGame game = new TestGame().AtMainMenu())
 		{
-			SavedQuests(game, 4);
+			game.SavedQuests(4);
 			ToPrepare(game);
 			game.Do("tap BtnPlus", "wait 1", "tap ConsumableItem(Clone)#1", "wait 1", "tap BtnConfirm", "wait 2");	// 2 scrolls
 			Has(game.Show(), "TxtQuestNum: 6/5");
 
-			game.Do("tap BtnChangeNinja", "wait 1300", "tap BtnBack");
-			Assert.True(game.Host.WaitUntil(() => game.CanClick("Prepare"), 5f), game.Show());
+			AwayInShopNinja(game, 1300);
 			Has(game.Show(), "TxtQuestNum: 6/5");
 			game.Do("wait 1", "tap BtnBack");
 			Assert.True(game.Host.WaitUntil(() => game.CanClick("MainMenu"), 5f), game.Show());

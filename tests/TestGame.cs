@@ -76,6 +76,16 @@ public sealed class TestGame : IDisposable
 		return this;
 	}
 
+	/// <summary>A saved game whose player has that many quest scrolls: written to the save, then a restart into the main menu.</summary>
+	public void SavedQuests(int quests)
+	{
+		int[] properties = PlayerPrefsX.GetIntArray("PlayerProperties");
+		properties[8] = quests;
+		PlayerPrefsX.SetIntArray("PlayerProperties", properties);
+		Restart();
+		AtMainMenu();
+	}
+
 	/// <summary>Whether the screen of that name is up and takes clicks.</summary>
 	public bool CanClick(string screen)
 	{

@@ -67,11 +67,7 @@ public sealed class GameServerHost : IDisposable {
 			if(request.HttpMethod != "POST"){
 				string path = request.Url.AbsolutePath;
 				bool banner = request.HttpMethod == "GET" && Table.Instance.news.Exists(n => n.banner != null && path.EndsWith("/" + n.banner));
-				if(Echo != null){
-					lock(Echo){
-						Echo.WriteLine(request.HttpMethod + " " + path + " -> " + (banner ? 200 : 404));
-					}
-				}
+				Log(request.HttpMethod + " " + path + " -> " + (banner ? 200 : 404));
 				if(banner){
 					response.ContentType = "image/png";
 					typeof(Table).Assembly.GetManifestResourceStream("GameServer.banner.png").CopyTo(response.OutputStream);
@@ -88,11 +84,7 @@ public sealed class GameServerHost : IDisposable {
 			NameValueCollection form = HttpUtility.ParseQueryString(request.Url.Query);
 			form.Add(HttpUtility.ParseQueryString(body));
 			string json = JsonSerializer.Serialize(api.Handle(form), jsonOptions);
-			if(Echo != null){
-				lock(Echo){
-					Echo.WriteLine("method_id=" + form["method_id"] + " user_id=" + form["user_id"] + " -> " + (json.Length > 300 ? json.Substring(0, 300) + "..." : json));
-				}
-			}
+			Log("method_id=" + form["method_id"] + " user_id=" + form["user_id"] + " -> " + (json.Length > 300 ? json.Substring(0, 300) + "..." : json));
 			byte[] bytes = Encoding.UTF8.GetBytes(json);
 			response.ContentType = "application/json; charset=utf-8";
 			response.ContentLength64 = bytes.Length;
@@ -104,7 +96,16 @@ public sealed class GameServerHost : IDisposable {
 				context.Response.Close();
 			} catch(Exception){
 			}
-			if(Echo != null) Echo.WriteLine("error: " + e.Message);
+			Log("error: " + e.Message);
+		}
+	}
+
+	// One line to the console program's output, whole, while requests are served at once.
+	void Log(string line){
+		if(Echo != null){
+			lock(Echo){
+				Echo.WriteLine(line);
+			}
 		}
 	}
 
