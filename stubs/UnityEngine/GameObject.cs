@@ -43,6 +43,8 @@ namespace UnityEngine
 
 		public Transform transform { get { return mTransform; } }
 		public GameObject gameObject { get { return this; } }
+		/// <summary>The scene the object lies in; an asset lies in none.</summary>
+		public SceneManagement.Scene scene { get { return new SceneManagement.Scene(registered && !isAsset); } }
 		public bool activeSelf { get { return activeSelfFlag; } }
 		public bool activeInHierarchy
 		{
@@ -222,4 +224,14 @@ namespace UnityEngine
 	}
 
 	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
+}
+
+namespace UnityEngine.SceneManagement
+{
+	public struct Scene
+	{
+		readonly bool valid;
+		internal Scene(bool valid) { this.valid = valid; }
+		public bool IsValid() { return valid; }
+	}
 }
