@@ -40,6 +40,10 @@ public class BaseShopSupportItem : MonoBehaviour {
 				NGUITools.SetActive(this.sprtBgEmpty, true);
 				
 				// Change the transparency of this Avatar.
+				TweenAlpha avatarTween = this.sprtItemAvatar.GetComponent<TweenAlpha>();
+				if(avatarTween != null) {
+					avatarTween.enabled = false;
+				}
 				this.sprtItemAvatar.GetComponent<UISprite>().alpha = 0.5f;
 				// Show item's unlock level.
 				if(this.txtUnlockLevel.GetComponent<UILabel>() != null) {
