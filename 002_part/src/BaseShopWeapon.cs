@@ -92,7 +92,7 @@ public class BaseShopWeapon : MonoBehaviour {
 				// Both unowned cases dim the avatar to 0.4; below the unlock level the slot shows
 				// the required level, otherwise the price.
 				if(Util.utilizer.playerData.Level < this.Weapon.GetComponent<BaseItem>().UnlockLevel){
-					this.sprtWeaponAvatar.GetComponent<UISprite>().alpha = 0.4f;
+					TweenAlpha.Begin(this.sprtWeaponAvatar , 0.8f , 0.4f);
 					NGUITools.SetActive(this.sprtLocked, true);
 					NGUITools.SetActive(this.txtUnlockLevel, true);
 					NGUITools.SetActive(this.sprtBgLocked, true);
@@ -100,7 +100,7 @@ public class BaseShopWeapon : MonoBehaviour {
 					if(this.txtUnlockLevel.GetComponent<UILabel>() != null)
 						this.txtUnlockLevel.GetComponent<UILabel>().text = this.Weapon.GetComponent<BaseItem>().UnlockLevel.ToString();
 				}else{
-					this.sprtWeaponAvatar.GetComponent<UISprite>().alpha = 0.4f;
+					TweenAlpha.Begin(this.sprtWeaponAvatar , 0.8f , 0.4f);
 					NGUITools.SetActive(this.sprtBgLocked, true);
 					NGUITools.SetActive(this.sprtBuy, true);
 					NGUITools.SetActive(this.sprtCoin, true);
