@@ -372,6 +372,28 @@ public class WeaponTests
 	}
 
 	[Fact]
+	public void TheFreeThrowsOfMaxStockStillEndOnTimeWhenTheNinjaFallsDuringThemAndIsRevived()
+	{
+		using (TestGame game = new TestGame())
+		{
+			BaseSupportItem.ItemIDs[] items = { BaseSupportItem.ItemIDs.MaxStock1, BaseSupportItem.ItemIDs.RevivalStone };
+			SaveItems(game, items, new[] { 1, 1 }, items);
+			game.Restart();
+			ToFirstStage(game);
+			BaseWeapon shuriken = Battle.WeaponInUse.GetComponent<BaseWeapon>();
+			Drag(game, "BtnItemPack", "BtnItem1");
+			Battle.GameOver();	// as the fatal hit does, within the 5 s of free throws
+			Assert.True(game.Host.WaitUntil(() => game.CanClick("pContinueConfirm"), 5f), game.Show());
+			game.Do("tap BtnContinue", "wait 6");
+			Assert.False(Battle.Over);
+			int stock = shuriken.CurrentInStock;
+			Assert.Equal("", game.Do("swipe 400,300 400,500 0.1"));
+			Assert.Equal(stock - 1, shuriken.CurrentInStock);
+			Assert.Empty(EngineLoop.Exceptions);
+		}
+	}
+
+	[Fact]
 	public void KillsDropKiSkillEnergyFillsTheSkillTo50TheButtonLightsWithItsInfoOnceAndSkillFireBurnsTheEnemiesAndSpendsThePower()
 	{
 		using (TestGame game = new TestGame())

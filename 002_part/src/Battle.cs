@@ -62,6 +62,11 @@ public class Battle : BasicScreen
     private float                           mPlayerConsummingRate = 1;
 
     /// <summary>
+    /// Time at which the current weapon stock boost ends.
+    /// </summary>
+    private float                           mWeaponStockBoostEnd;
+
+    /// <summary>
     /// List of items that are in a player's item slot.
     /// </summary>
     private BetterList<GameObject>          mItemList;
@@ -1833,6 +1838,9 @@ public class Battle : BasicScreen
             // This also stops the menu, next-level and boss coroutines, so each path below must
             // restart what it needs.
             StopAllCoroutines();
+            if (PlayerConsummingRate == 0) {
+                StartCoroutine("cMaximizeWeaponStock", Mathf.Max(0f, mWeaponStockBoostEnd - Time.time));
+            }
             Util.utilizer.moveBackground(0f); 
             
             if (pausePopup != null && pausePopup.GetComponent<UIPopUp>() != null) {
@@ -2460,6 +2468,7 @@ public class Battle : BasicScreen
         
         // Restarting the timer means a second boost extends the free-ammo time instead of ending
         // early.
+        mWeaponStockBoostEnd = Time.time + duration;
         StopCoroutine("cMaximizeWeaponStock");
         StartCoroutine("cMaximizeWeaponStock", duration);
     }
