@@ -63,7 +63,7 @@ public class BonusStageSelector : BasicScreen {
                                                                         System.Convert.ToInt32(eventNew["base_hp"].ToString()),
                                                                         System.Convert.ToInt32(eventNew["base_coin_drop"].ToString()),
                                                                         System.Convert.ToInt32(eventNew["rare_drop_rate"].ToString()),
-                                                                        System.Convert.ToInt32(eventNew["staying_duration"].ToString()),
+                                                                        System.Convert.ToSingle(eventNew["staying_duration"].ToString()),
                                                                         System.Convert.ToInt32(eventNew["time_end"].ToString()));
                         UIEventListener.Get(bonusStage).onClick += OnBonusStageSelected;
                         GetComponent<UIPopUp>().Effects[i] = bonusStage;
