@@ -178,7 +178,11 @@ public class Boss10 : BaseEnemy {
 
 		}
 
-		StartCoroutine(cStandStill());
+		if (AnimatedMode || transform.root.GetComponent<Battle>() == null) {
+			StartCoroutine(cAniStandStill());
+		} else {
+			StartCoroutine(cStandStill());
+		}
 	}
 
 	private IEnumerator cStandStill() {
