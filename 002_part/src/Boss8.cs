@@ -217,6 +217,8 @@ public class Boss8 : BaseEnemy {
 			this.currentBehavior = behaviors.Control;
 			this.spiritWolf.GetComponent<Boss8Wolf>().WolfTransform();
 		}
+		else
+			this.StandStill();
 	}
 	
 	private void flipAvatar(GameObject avatar){
