@@ -231,6 +231,11 @@ public class Boss9 : BaseEnemy {
 				NGUITools.SetActiveSelf(sprtWhiteForm, false);
 				StartCoroutine(cSpawnFoxes());
 			} else {
+				NGUITools.SetActiveSelf(SprtAvatar.gameObject, true);
+				TweenAlpha.Begin(panel, 0f, 1);
+				sprtWhiteForm.GetComponent<UISprite>().alpha = 0;
+				ChangeAvatar(avatarNamePrefix + "1", true);
+				NGUITools.SetActiveSelf(sprtWhiteForm, false);
 				standStill();
 			}
 		}
