@@ -161,12 +161,12 @@ public class DigitalClock : BaseAnimation
 		}
 		else
 		{
-			// The unit drops to hours and the duration is recomputed from Duration, so Duration 1
-			// becomes 3600 s.
+			// The unit drops to hours and the duration keeps the day total, so Duration 1
+			// stays 86400 s.
 			if (TimeUnit == Units.day)
 			{
 				TimeUnit = Units.hour;
-				durationInSeconds = Duration * 60 * 60;
+				durationInSeconds = Duration * 60 * 60 * 24;
 				txtUnit1.text = LanguageManager.Instance.GetTextValue("unit.time.hour");
 				txtUnit2.text = LanguageManager.Instance.GetTextValue("unit.time.minute");
 				txtUnit3.text = LanguageManager.Instance.GetTextValue("unit.time.second");
