@@ -136,6 +136,12 @@ public class FBManager : MonoBehaviour
 	void LogCallback(FBResult result)
 	{
 		Dictionary<string, object> dict = (Dictionary<string, object>)Json.Deserialize(result.Text);
+		if (result.Error != null || dict == null)
+		{
+			if ((eventReceiver != null) && (!string.IsNullOrEmpty(callWhenFinished)))
+				eventReceiver.SendMessage(callWhenFinished, result, SendMessageOptions.DontRequireReceiver);
+			return;
+		}
 		getUserItem(UserFB, dict);
 		
 		// The receiver is notified after player info is saved, but the friend list and any id
