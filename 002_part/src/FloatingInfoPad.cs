@@ -19,6 +19,9 @@ public class FloatingInfoPad : MonoBehaviour {
 	
 	bool canClick=false;
 	
+	bool textXStored=false;
+	float txtNameX, txtDescX;
+	
 	public GameObject Caller;
 	public string CallBack;
 	
@@ -38,7 +41,15 @@ public class FloatingInfoPad : MonoBehaviour {
 		
 		GetComponent<UIPanel>().depth=UIDepth;
 		
+		if(!textXStored){
+			txtNameX=TxtName.transform.localPosition.x;
+			txtDescX=TxtDesc.transform.localPosition.x;
+			textXStored=true;
+		}
+		
 		if(avatar!=null){
+			TxtName.transform.localPosition=new Vector3(txtNameX, TxtName.transform.localPosition.y, TxtName.transform.localPosition.z);
+			TxtDesc.transform.localPosition=new Vector3(txtDescX, TxtDesc.transform.localPosition.y, TxtDesc.transform.localPosition.z);
 			SprtAvatar.atlas=avatar.atlas;
 			SprtAvatar.spriteName=avatar.spriteName;
 			SprtAvatar.MakePixelPerfect();
@@ -46,6 +57,7 @@ public class FloatingInfoPad : MonoBehaviour {
 			
 		}
 		else{
+			NGUITools.SetActive(SprtAvatar.gameObject, false);
 			// With no avatar the texts shift left to x = -240 to fill its space.
 			TxtName.transform.localPosition=new Vector3(-240, TxtName.transform.localPosition.y, TxtName.transform.localPosition.z);
 			TxtDesc.transform.localPosition=new Vector3(-240, TxtDesc.transform.localPosition.y, TxtDesc.transform.localPosition.z);
