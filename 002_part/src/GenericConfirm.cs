@@ -144,8 +144,11 @@ public class GenericConfirm : BasePopupConfirm
                     if (child.GetComponent<UIInput>() != null)
                     {
                         // Submitting before sending applies typed text that has not been submitted
-                        // yet. It reads UIInput.current, not this child.
+                        // yet. It reads UIInput.current, so this child is made current for the call.
+                        UIInput previousInput = UIInput.current;
+                        UIInput.current = child.GetComponent<UIInput>();
                         OnInputSubmit();
+                        UIInput.current = previousInput;
                     }
                 }
             }
