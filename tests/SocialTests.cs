@@ -90,6 +90,8 @@ public class SocialTests
 			Assert.Contains(cancelled, game.Show());
 			game.Do("tap BtnArrowRight", "wait 0.5");
 			Assert.Contains("RankingTitleWorld: Top World", game.Show());
+			game.Do("tap BtnInvite", "wait 2", "tap BtnSearch", "wait 1");	// no friends to search
+			Assert.Empty(EngineLoop.Exceptions);
 			Assert.StartsWith("Me_", PlayerID());
 		}
 	}

@@ -313,7 +313,7 @@ public class Invite : BasicScreen
 	}
 	
 	private void OnSearchClick(GameObject go) {
-		if (CanClick) {
+		if (CanClick && FBManager.inst.ListFriendFB != null) {
 			GoogleAnalytics.instance.TrackSession(true);
 			GoogleAnalytics.instance.TrackEvent("ClickBtn", "Search Friend In Invite Scr", "ClickBtn", 0);
 			GoogleAnalytics.instance.TrackSession(false);
