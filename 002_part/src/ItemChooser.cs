@@ -330,7 +330,8 @@ public class ItemChooser : BasicScreen {
 
 	private void OnSelectClick(GameObject go){
 		
-		if (CanClick) {
+		// Nothing is chosen until a cell is clicked when no cell matched the slot's current one.
+		if (CanClick && LastClickedItem != null) {
 			// Clicks are blocked from here on so a second tap can't save the choice twice while
 			// the screen switches.
 			CanClick = false;
