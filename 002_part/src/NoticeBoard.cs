@@ -30,15 +30,18 @@ public class NoticeBoard : BasicScreen {
 		
 		GetComponent<BasicScreen>().Panels.Add(NewsPanel);
 		
-		// When there is no saved news the list stays empty, and this code neither hides Loading
-		// nor fades in the panel.
+		// When there is no saved news the list stays empty, and createNews still hides Loading
+		// and fades in the panel.
 		if(data != null && data.Length > 0)
 		{
 			IDictionary returnData = (IDictionary)MiniJSON.Json.Deserialize(data);
 			dat = (IList)returnData["dat"];
-			
-			StartCoroutine(createNews());
 		}
+		else
+		{
+			dat = new ArrayList();
+		}
+		StartCoroutine(createNews());
 	}
 
 	/// <summary>
