@@ -13,8 +13,8 @@ public class RotatingBackground : MonoBehaviour
         {
             if (t.GetComponent<AnimationSimpleRotate>() != null)
             {
-                // The start speed is read from the children before any coroutine runs, and all of
-                // them share it.
+                // The start speed is read from the children before any coroutine runs; each
+                // coroutine also keeps its own child's start speed.
                 initRotateSpeed = t.GetComponent<AnimationSimpleRotate>().rotateSpeed;
             }
             StartCoroutine(Interpolate(t, speed, factor));
@@ -24,12 +24,13 @@ public class RotatingBackground : MonoBehaviour
 	IEnumerator Interpolate(Transform child, float speed, float factor)
     {
         float pointInTime = 0;
+        float startSpeed = (child != null && child.GetComponent<AnimationSimpleRotate>() != null) ? child.GetComponent<AnimationSimpleRotate>().rotateSpeed : initRotateSpeed;
         // factor is the duration in seconds. With factor 3, at 1.5 s the speed is halfway between
         // start and target.
         while(pointInTime <= factor)
         {
 			if(child != null && child.GetComponent<AnimationSimpleRotate>() != null) {
-	            child.GetComponent<AnimationSimpleRotate>().rotateSpeed = Mathf.Lerp(initRotateSpeed, speed, (pointInTime / factor));
+	            child.GetComponent<AnimationSimpleRotate>().rotateSpeed = Mathf.Lerp(startSpeed, speed, (pointInTime / factor));
 			}
             pointInTime += Time.deltaTime;
             yield return 0;
