@@ -137,7 +137,10 @@ public class ShopEventItem : MonoBehaviour {
 	private void setRate(GameObject item) {
 		if (this.GridStars.transform.childCount < item.GetComponent<BaseItem>().Rate) {
 			// Where add the rest stars.
-			NGUITools.SetActive(this.GridStars.transform.GetChild(0).gameObject, true);
+			foreach (Transform starTemp in this.GridStars.transform) {
+				NGUITools.SetActive (starTemp.gameObject, true);
+				TweenAlpha.Begin (starTemp.gameObject, 0.1f, 1f);
+			}
 
 			StartCoroutine (cAddStars(item.GetComponent<BaseItem>().Rate - this.GridStars.transform.childCount));
 		} else {
