@@ -322,10 +322,10 @@ public class ShopNinja : BasicScreen {
 		
 		TxtCost.text = character.GetComponent<NinjaCharacter>().Cost.ToString();
 		
-		// The Stat1 row shows only if some bonus is positive; when both attack and coin bonuses
-		// are set, the coin bonus overwrites the attack one.
+		// The Stat1 row shows only an attack or coin bonus; when both are set, the coin bonus
+		// overwrites the attack one.
 		if (character.GetComponent<NinjaCharacter>().AddAttackPercentage + character.GetComponent<NinjaCharacter>().AddCoinPercentage + character.GetComponent<NinjaCharacter>().AddDiamondRatePercentage + character.GetComponent<NinjaCharacter>().AddExpPercentage + character.GetComponent<NinjaCharacter>().AddHpPercentage > 0) {
-			NGUITools.SetActive(Stat1, true);
+			NGUITools.SetActive(Stat1, false);
 			
 			if (character.GetComponent<NinjaCharacter>().AddAttackPercentage > 0) {
 				showBonusStat1(character.GetComponent<NinjaCharacter>().AddAttackPercentage, LanguageManager.Instance.GetTextValue("sprite.shop.txt_attk"));
