@@ -851,6 +851,12 @@ public class Utilizer : MonoBehaviour
 				{
 					audioSource.volume = i * 0.1f * musicSize;
 					yield return new WaitForSeconds (duration/volumeGap);
+					
+					// The music was started again during the fade-out, so it is left playing.
+					if (audioSource == BgmAudioSource && BgmIsPlaying)
+					{
+						yield break;
+					}
 				}
 				
 				// The source is only stopped after the fade-out reaches zero volume.
