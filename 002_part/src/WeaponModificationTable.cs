@@ -293,10 +293,21 @@ public class WeaponModificationTable: BasicScreen
 			// An empty weapon array in the file keeps the current list instead of clearing it.
 			if(collectionXml.Weapons.Length> 0 )
 			{
-				listWeapons = new List<TinyWeapon>();
+				// Saved entries are matched to the current list by name, so listWeapons keeps the
+				// order and length of listWeaponResources.
 				for (int i = 0; i < collectionXml.Weapons.Length; i++)
 				{
-					listWeapons.Add(collectionXml.Weapons[i]);
+					TinyWeapon saved = collectionXml.Weapons[i];
+					for (int j = 0; j < listWeapons.Count; j++)
+					{
+						if (listWeapons[j].Name == saved.Name)
+						{
+							listWeapons[j].BaseDamage = saved.BaseDamage;
+							listWeapons[j].DamageGrowthFactor = saved.DamageGrowthFactor;
+							listWeapons[j].BaseStock = saved.BaseStock;
+							listWeapons[j].RecoveryRate = saved.RecoveryRate;
+						}
+					}
 				}
 			}
 		}
