@@ -420,6 +420,10 @@ public class WeaponReset : BasePopupConfirm
 
             this.resetStats();
         }
+        else
+        {
+            CanClick = true;
+        }
         if (this.transform.root.GetComponent<BasicScreen>() != null)
         {
             this.transform.root.GetComponent<BasicScreen>().CanClick = true;
