@@ -47,14 +47,15 @@ public class eMetalCrashController : MonoBehaviour {
 	}
 	/// <summary>
 	/// Only objects that still have a ParticleSystem are stopped and moved, and the entry moved
-	/// back is the last one in the in-use list.
+	/// back is the object passed in, taken out of the in-use list.
 	/// </summary>
 	System.Collections.IEnumerator cRecycle(GameObject go) {
 		yield return new WaitForSeconds(0.4f);
 		if( go.GetComponent<ParticleSystem>() != null ) {
 			go.GetComponent<ParticleSystem>().Stop();
 		
-			listReady.Insert( listReady.size, listInUse.Pop() );
+			listInUse.Remove(go);
+			listReady.Insert( listReady.size, go );
 		}
 	}
 }
