@@ -19,6 +19,7 @@ public class eWeaponSpecialEffectController : MonoBehaviour {
 		if( listReady.size > 0 ) {
 			obj = listReady.Pop();
 			obj.transform.parent = target.transform;
+			obj.transform.localPosition = Vector3.zero;
 		} else {
 			obj = NGUITools.AddChild(target, eIceFrostResource);
 		}
