@@ -171,9 +171,12 @@ public class BaseShopWeapon : MonoBehaviour {
 	private void setRate(GameObject item){
 		NGUITools.SetActive(this.GridStars.gameObject , true);
 		if(this.GridStars.transform.childCount < item.GetComponent<BaseItem>().Rate){
-			// The first child is the template for new stars, so it must exist and be active before
-			// cloning starts.
-			NGUITools.SetActive(this.GridStars.transform.GetChild(0).gameObject , true);
+			// Stars hidden by an earlier SetUp are shown again; the first child is the template for
+			// new stars, so it must exist before cloning starts.
+			foreach(Transform child in this.GridStars.transform){
+				NGUITools.SetActive(child.gameObject, true);
+				TweenAlpha.Begin(child.gameObject , 0.1f , 1);
+			}
 			StartCoroutine(cAddStars(item.GetComponent<BaseItem>().Rate - this.GridStars.transform.childCount));
 		}else{
 			foreach(Transform child in this.GridStars.transform){
