@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The small components of the battle and the ninja shop (issue 19), where their holders put them.
+// The small components of the battle and the ninja shop, where their holders put them.
 public class BattleComponentTests
 {
 	static Battle Battle { get { return Fight.Battle; } }

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static Fight;
 
-// The battle (issue 14), each job from the start: main menu → Prepare → Battle → a stage. Stage 1's enemies throw at
+// The battle, each job from the start: main menu → Prepare → Battle → a stage. Stage 1's enemies throw at
 // most about 240 HP worth of shurikens at a player of 400 HP, so a player who doesn't fight lives to meet the boss,
 // whose 33-damage volleys then end the run; one who shoots the enemies as they come keeps nearly all of it.
 public class BattleTests

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static Fight;
 
-// The bonus stage and the treasure chest (issue 18), from the start: a saved game past the checkpoint (written between two
+// The bonus stage and the treasure chest, from the start: a saved game past the checkpoint (written between two
 // sessions as GameSettings writes it) → main menu → Prepare → Battle's level selector.
 public class BonusTests
 {

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static Fight;
 
-// The bosses of stages 1, 2, 3, 4 and 6 (issue 17), each met in a battle from the start: it comes after the stage's time,
+// The bosses of stages 1, 2, 3, 4 and 6, each met in a battle from the start: it comes after the stage's time,
 // its attacks hurt the player, it answers hits as its code says, and its death brings the next stage. Stages 2 to 6 are
 // fought by a veteran from a saved game, who throws at each enemy as it stands (a quick swipe: one throw hardly ever
 // misses a standing enemy).

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Bosses 7 to 11 (issue 17, second half), each from the start: main menu → Prepare → Battle → the checkpoint before its
+// Bosses 7 to 11, each from the start: main menu → Prepare → Battle → the checkpoint before its
 // stage, through the stages before it, to its own stage's boss part. The player comes from a saved game written between
 // two sessions (the second one offline, so that the server's record doesn't replace it): stage 10 passed, level 80
 // (3560 HP, attack 2.6) and a level-10 shuriken (110 damage, 286 a hit), strong enough to finish the bosses met on the

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Every enemy and its weapons (issue 16), each job from the start. A veteran's saved game (level 102 from exp not yet
+// Every enemy and its weapons, each job from the start. A veteran's saved game (level 102 from exp not yet
 // synced, checkpoints up to stage 20 passed, the battle tutorial done) opens a checkpoint stage from the level
 // selector. The enemies come on their timers at random places, so a Watch follows each one by its own state, frame by
 // frame, and checks every hit on the player: in each frame the HP drops by exactly the damage of the slashes, strikes,

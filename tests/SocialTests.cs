@@ -221,8 +221,8 @@ public class SocialTests
 		}
 	}
 
-	// Runs once the reward's data views exist: Rice2 (Prefabs/Object/Item, in ItemPackage) and MultiShuriken001
-	// (Prefabs/Object/Weapon, in WeaponPackage), which the shop issue writes.
+	// The rewards are Rice2 (Prefabs/Object/Item, in ItemPackage) and MultiShuriken001 (Prefabs/Object/Weapon, in
+	// WeaponPackage).
 	[Fact]
 	public void TheInviteRewardsAtFiveTenTwentyAndThirtyInvitesAreGrantedOnceEachAndSaved()
 	{

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The player's weapons, items and skill in a battle (issue 15), from the start: main menu → Prepare → Battle → stage 1.
+// The player's weapons, items and skill in a battle, from the start: main menu → Prepare → Battle → stage 1.
 // The weapons and items a test fights with come from saved data, written between two sessions as GameSettings writes
 // them (PlayerWeaponIDs/Levels/Stats/InUse, PlayerItemIDs/Stock/ItemsInUse). Stage 1 brings RangedNinja0 (9 HP) every
 // 9 s, RangedNinja1 (19 HP) every 15 s, from about 24 s NinjaSquad1a (three 9-HP members at (-180,260), (0,380) and
