@@ -192,7 +192,7 @@ public class DigitalClock : BaseAnimation
 
 				txtUnit1.pivot = UIWidget.Pivot.BottomLeft;
 				// Puts the day label 10 units right of txt1.
-				txtUnit1.transform.localPosition = new Vector3(txt1.transform.localPosition.x + ((float)10), txt1.transform.localPosition.y, 1);
+				txtUnit1.transform.localPosition = new Vector3(txt1.transform.localPosition.x + 10, txt1.transform.localPosition.y, 1);
 				break;
 
 			case UnitShowingOptions.all_except_day:

@@ -105,7 +105,7 @@ public static class Util  {
 			form.AddField("time_save", gameSettings.GetTimeSavePlayerProperties());
 		}
 		
-		form.AddField("current_os", (int)1);
+		form.AddField("current_os", 1);
 		
 		int timeZone = System.DateTime.Now.Hour - System.DateTime.UtcNow.Hour;
 		if(timeZone > 12){
