@@ -170,22 +170,17 @@ public class BaseShopWeapon : MonoBehaviour {
 	/// </summary>
 	private void setRate(GameObject item){
 		NGUITools.SetActive(this.GridStars.gameObject , true);
+		// Every star is reactivated first, also those an earlier SetUp hid. With 5 children and
+		// Rate 3, the last 2 are then hidden.
+		foreach(Transform child in this.GridStars.transform){
+			NGUITools.SetActive(child.gameObject, true);
+			TweenAlpha.Begin(child.gameObject , 0.1f , 1);
+		}
 		if(this.GridStars.transform.childCount < item.GetComponent<BaseItem>().Rate){
-			// Stars hidden by an earlier SetUp are shown again; the first child is the template for
-			// new stars, so it must exist before cloning starts.
-			foreach(Transform child in this.GridStars.transform){
-				NGUITools.SetActive(child.gameObject, true);
-				TweenAlpha.Begin(child.gameObject , 0.1f , 1);
-			}
+			// The first child is the template for new stars, so it must exist before cloning
+			// starts.
 			StartCoroutine(cAddStars(item.GetComponent<BaseItem>().Rate - this.GridStars.transform.childCount));
 		}else{
-			foreach(Transform child in this.GridStars.transform){
-				NGUITools.SetActive(child.gameObject, true);
-				TweenAlpha.Begin(child.gameObject , 0.1f , 1);
-			}
-
-			// Every star is reactivated first. With 5 children and Rate 3, the last 2 are then
-			// hidden.
 			removeStars(this.GridStars.transform.childCount - item.GetComponent<BaseItem>().Rate);
 		}
 	}

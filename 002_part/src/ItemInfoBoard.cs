@@ -243,18 +243,13 @@ public class ItemInfoBoard : MonoBehaviour {
 	}
 
 	void setRate(GameObject item) {
+		foreach (Transform child in GridStars.transform) {
+			NGUITools.SetActive(child.gameObject, true);
+			TweenAlpha.Begin(child.gameObject, 0.1f, 1.0f);
+		}
 		if (GridStars.transform.childCount < item.GetComponent<BaseItem>().Rate) {
-			foreach (Transform child in GridStars.transform) {
-				NGUITools.SetActive(child.gameObject, true);
-				TweenAlpha.Begin(child.gameObject, 0.1f, 1.0f);
-			}
-			NGUITools.SetActive(GridStars.transform.GetChild(0).gameObject, true);			
 			StartCoroutine(cAddStars(item.GetComponent<BaseItem>().Rate - GridStars.transform.childCount));
 		} else {
-			foreach (Transform child in GridStars.transform) {
-				NGUITools.SetActive(child.gameObject, true);
-				TweenAlpha.Begin(child.gameObject, 0.1f, 1.0f);
-			}
 			removeStars(GridStars.transform.childCount - item.GetComponent<BaseItem>().Rate);
 		}
 	}

@@ -135,20 +135,15 @@ public class ShopEventItem : MonoBehaviour {
 	/// extras from the end of the grid.
 	/// </summary>
 	private void setRate(GameObject item) {
+		foreach (Transform starTemp in this.GridStars.transform) {
+			NGUITools.SetActive (starTemp.gameObject, true);
+			
+			TweenAlpha.Begin (starTemp.gameObject, 0.1f, 1f);			
+		}
 		if (this.GridStars.transform.childCount < item.GetComponent<BaseItem>().Rate) {
 			// Where add the rest stars.
-			foreach (Transform starTemp in this.GridStars.transform) {
-				NGUITools.SetActive (starTemp.gameObject, true);
-				TweenAlpha.Begin (starTemp.gameObject, 0.1f, 1f);
-			}
-
 			StartCoroutine (cAddStars(item.GetComponent<BaseItem>().Rate - this.GridStars.transform.childCount));
 		} else {
-			foreach (Transform starTemp in this.GridStars.transform) {
-				NGUITools.SetActive (starTemp.gameObject, true);
-				
-				TweenAlpha.Begin (starTemp.gameObject, 0.1f, 1f);			
-			}
 			removeStars (this.GridStars.transform.childCount - item.GetComponent<BaseItem>().Rate);
 		}
 	}

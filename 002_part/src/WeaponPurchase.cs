@@ -94,19 +94,15 @@ public class WeaponPurchase : BasePopupConfirm
 	{
 		// Child 0 of the grid is the star template and must exist, since both the add path and
 		// cAddStars read it.
+		foreach (Transform child in GridStars.transform) {
+			NGUITools.SetActive(child.gameObject, true);
+			TweenAlpha.Begin(child.gameObject, 0.1f, 1f);
+		}
 		if (GridStars.transform.childCount < item.GetComponent<BaseItem>().Rate) {
-			foreach (Transform child in GridStars.transform) {
-				NGUITools.SetActive(child.gameObject, true);
-				TweenAlpha.Begin(child.gameObject, 0.1f, 1f);
-			}
 			// Missing stars are built over several frames, so the count is not final when SetUp
 			// returns.
 			StartCoroutine(cAddStars(item.GetComponent<BaseItem>().Rate - GridStars.transform.childCount));
 		} else {
-			foreach (Transform child in GridStars.transform) {
-				NGUITools.SetActive(child.gameObject, true);
-				TweenAlpha.Begin(child.gameObject, 0.1f, 1f);
-			}
 			// Surplus stars are hidden, not destroyed, so a later popup with a higher rate can
 			// reuse them.
 			removeStars(GridStars.transform.childCount - item.GetComponent<BaseItem>().Rate);
