@@ -224,18 +224,15 @@ public class Boss9 : BaseEnemy {
 	
 	private void foxesUp () {
 		if (transform.root.GetComponent<Battle>() != null && CurrentHP > 0) {
+			NGUITools.SetActiveSelf(SprtAvatar.gameObject, true);
+			sprtWhiteForm.GetComponent<UISprite>().alpha = 0;
+			ChangeAvatar(avatarNamePrefix + "1", true);
+			NGUITools.SetActiveSelf(sprtWhiteForm, false);
 			if (!transform.root.GetComponent<Battle>().Over) {
-				NGUITools.SetActiveSelf(SprtAvatar.gameObject, true);
-				sprtWhiteForm.GetComponent<UISprite>().alpha = 0;
-				ChangeAvatar(avatarNamePrefix + "1", true);
-				NGUITools.SetActiveSelf(sprtWhiteForm, false);
 				StartCoroutine(cSpawnFoxes());
 			} else {
-				NGUITools.SetActiveSelf(SprtAvatar.gameObject, true);
+				// heartsUp faded the panel out; with no foxes to come the boss is shown again here.
 				TweenAlpha.Begin(panel, 0f, 1);
-				sprtWhiteForm.GetComponent<UISprite>().alpha = 0;
-				ChangeAvatar(avatarNamePrefix + "1", true);
-				NGUITools.SetActiveSelf(sprtWhiteForm, false);
 				standStill();
 			}
 		}
