@@ -166,7 +166,6 @@ public class DigitalClock : BaseAnimation
 			if (TimeUnit == Units.day)
 			{
 				TimeUnit = Units.hour;
-				durationInSeconds = Duration * 60 * 60 * 24;
 				txtUnit1.text = LanguageManager.Instance.GetTextValue("unit.time.hour");
 				txtUnit2.text = LanguageManager.Instance.GetTextValue("unit.time.minute");
 				txtUnit3.text = LanguageManager.Instance.GetTextValue("unit.time.second");
