@@ -6,17 +6,10 @@ using System.Collections;
 /// </summary>
 public class RotatingBackground : MonoBehaviour 
 {
-    float initRotateSpeed;
     public void MoveBackground(float speed, float factor = 3)
     {
         foreach (Transform t in transform)
         {
-            if (t.GetComponent<AnimationSimpleRotate>() != null)
-            {
-                // The start speed is read from the children before any coroutine runs; each
-                // coroutine also keeps its own child's start speed.
-                initRotateSpeed = t.GetComponent<AnimationSimpleRotate>().rotateSpeed;
-            }
             StartCoroutine(Interpolate(t, speed, factor));
         }
     }
@@ -24,7 +17,8 @@ public class RotatingBackground : MonoBehaviour
 	IEnumerator Interpolate(Transform child, float speed, float factor)
     {
         float pointInTime = 0;
-        float startSpeed = (child != null && child.GetComponent<AnimationSimpleRotate>() != null) ? child.GetComponent<AnimationSimpleRotate>().rotateSpeed : initRotateSpeed;
+        // Each child eases from its own start speed.
+        float startSpeed = child.GetComponent<AnimationSimpleRotate>() != null ? child.GetComponent<AnimationSimpleRotate>().rotateSpeed : speed;
         // factor is the duration in seconds. With factor 3, at 1.5 s the speed is halfway between
         // start and target.
         while(pointInTime <= factor)
