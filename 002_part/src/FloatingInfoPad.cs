@@ -19,11 +19,17 @@ public class FloatingInfoPad : MonoBehaviour {
 	
 	bool canClick=false;
 	
-	bool textXStored=false;
+	// The texts' own x, to go back to after a popup without avatar moved them.
 	float txtNameX, txtDescX;
 	
 	public GameObject Caller;
 	public string CallBack;
+	
+	void Awake()
+	{
+		txtNameX=TxtName.transform.localPosition.x;
+		txtDescX=TxtDesc.transform.localPosition.x;
+	}
 	
 	void Start()
 	{
@@ -40,12 +46,6 @@ public class FloatingInfoPad : MonoBehaviour {
 		CallBack=callback;
 		
 		GetComponent<UIPanel>().depth=UIDepth;
-		
-		if(!textXStored){
-			txtNameX=TxtName.transform.localPosition.x;
-			txtDescX=TxtDesc.transform.localPosition.x;
-			textXStored=true;
-		}
 		
 		if(avatar!=null){
 			TxtName.transform.localPosition=new Vector3(txtNameX, TxtName.transform.localPosition.y, TxtName.transform.localPosition.z);
