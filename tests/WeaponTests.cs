@@ -389,6 +389,7 @@ public class WeaponTests
 			int stock = shuriken.CurrentInStock;
 			Assert.Equal("", game.Do("swipe 400,300 400,500 0.1"));
 			Assert.Equal(stock - 1, shuriken.CurrentInStock);
+			Assert.Empty(PlayerPrefsX.GetIntArray("PlayerItemsInUse"));	// both used up
 			Assert.Empty(EngineLoop.Exceptions);
 		}
 	}

@@ -191,10 +191,8 @@ public class GameSettings : MonoBehaviour
             itemInUseIDs.Add((int)Util.utilizer.playerData.ItemsInUse[i].ID);
         }
 
-        if (itemInUseIDs.size > 0)
-        {
-            PlayerPrefsX.SetIntArray("PlayerItemsInUse", itemInUseIDs.ToArray());
-        }
+        // Written even when empty, so items used up are not put back in use at the next load.
+        PlayerPrefsX.SetIntArray("PlayerItemsInUse", itemInUseIDs.ToArray());
 
     }
 
