@@ -302,6 +302,27 @@ public class BattleTests
 		}
 	}
 
+	// Offline the battle gets no server events; the result still runs its end of them and opens the unlocked panel.
+	[Fact]
+	public void OfflineTheResultOfABattleWithExpOpensTheUnlockedPanel()
+	{
+		using (TestGame game = new TestGame())
+		{
+			game.ToMainMenu();
+			game.Do("network off");
+			ToBattle(game);
+			StartFirstStage(game);
+			BaseEnemy ninja = null;
+			Assert.True(game.Host.WaitUntil(() => (ninja = Hittable("RangedNinja0(Clone)")) != null, 16f), game.Show());
+			ThrowAt(game, ninja);
+			game.Do("wait 1", "tap BtnPause", "wait 1", "tap BtnQuit");
+			TouchGameOver(game);
+			Assert.True(game.Host.WaitUntil(() => game.CanClick("Result"), 5f), game.Show());
+			Assert.True(game.Host.WaitUntil(() => game.Host.Find("UnlockedPanel").GetComponent<UIPanel>().alpha == 1f, 5f));
+			Assert.Empty(EngineLoop.Exceptions);
+		}
+	}
+
 	[Fact]
 	public void LeavingTheAppMidBattleGuardsTheCountersAndTheyComeBackUnchanged()
 	{

@@ -61,7 +61,7 @@ public class Result : BasicScreen
 	[HideInInspector]
 	public string events = string.Empty;
 
-	IList eventsData;
+	IList eventsData = new ArrayList();
 	int countRepeat = 0;
 
 	#region getter/setter
@@ -236,7 +236,7 @@ public class Result : BasicScreen
 
         txtExp.text = expCurrentAtLevelX + "/" + expAtLevelX;
 
-		// Events are parsed only after this pause, so eventsData is still null during it.
+		// Events are parsed only after this pause, so eventsData is still empty during it.
 		yield return new WaitForSeconds (0.7f);
 		if (events != null && !events.Equals (string.Empty)) {
 			IDictionary data = (IDictionary)MiniJSON.Json.Deserialize (events);
