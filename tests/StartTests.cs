@@ -72,13 +72,15 @@ public class StartTests
 		}
 	}
 
-	[Fact]
-	public void ANewerVersionOnTheStoreShowsTheUpdatePromptWhoseConfirmOpensTheStoreAndQuits()
+	[Theory]
+	[InlineData("9.9.9")]
+	[InlineData("1.1.10")]	// newer than 1.1.6 by number, though older as a string
+	public void ANewerVersionOnTheStoreShowsTheUpdatePromptWhoseConfirmOpensTheStoreAndQuits(string versionOnStore)
 	{
 		using (TestGame game = new TestGame())
 		{
 			Assert.True(game.Host.WaitUntil(() => EngineLoop.LoadedLevel == 1 && Util.VersionOnStore.Length > 0, 20f));
-			Util.VersionOnStore = "9.9.9";
+			Util.VersionOnStore = versionOnStore;
 			Assert.True(game.Host.WaitUntil(() => game.Show().Contains("[popup pGenericConfirm]"), 10f));
 			game.Do("wait 1");
 			Assert.Contains(LanguageManager.Instance.GetTextValue("popup.updateapp"), game.Show());

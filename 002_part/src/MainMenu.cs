@@ -70,7 +70,7 @@ public class MainMenu : BasicScreen
 		Util.utilizer.moveBackground(1f);
 
 		// check update
-		if(String.Compare(Util.CurrentVersion, Util.VersionOnStore)<0){
+		if(Util.compareVersion(Util.CurrentVersion, Util.VersionOnStore)<0){
 			Util.showPopUpCheckUpdate();
 		}
 		

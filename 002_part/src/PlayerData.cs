@@ -1099,11 +1099,10 @@ public class PlayerData : MonoBehaviour {
             Util.VersionOnStore = Util.CurrentVersion;
         }
 
-        // Versions are compared as strings, not numerically. A build older than the store version
-        // never uploads.
-        if(string.Compare(Util.CurrentVersion, Util.VersionOnStore) >= 0) {  // compare version on server and client
+        // A build older than the store version never uploads.
+        if(Util.compareVersion(Util.CurrentVersion, Util.VersionOnStore) >= 0) {  // compare version on server and client
             // a build newer than the store version uses the test servers
-            if(string.Compare(Util.CurrentVersion, Util.VersionOnStore) > 0) {
+            if(Util.compareVersion(Util.CurrentVersion, Util.VersionOnStore) > 0) {
                 Util.BASE_URL = Util.BASE_URL_TEST;
                 Util.SERVER_URL = Util.SERVER_TEST;
             }

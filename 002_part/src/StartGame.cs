@@ -14,8 +14,7 @@ public class StartGame : BasicScreen {
 
 	void Start () {
 		DankDriver.Instance.StartTracking();
-		// Ordinal string compare, so "1.10" sorts before "1.9"; versions need equal-width parts.
-		if (string.Compare (Util.CurrentVersion, Util.VersionOnStore) < 0) {
+		if (Util.compareVersion (Util.CurrentVersion, Util.VersionOnStore) < 0) {
 			Util.showPopUpCheckUpdate();
 		}
 

@@ -465,6 +465,21 @@ public static class Util  {
 		return methodId;
 	}
 
+	// Compares two versions part by part as numbers, so "1.1.10" is newer than "1.1.9"; a missing part
+	// counts as 0. Below zero when a is older than b, as string.Compare, whose order a version with a
+	// part that is no number keeps.
+	public static int compareVersion(string a, string b){
+		string[] pa = a.Split('.'), pb = b.Split('.');
+		for(int i = 0; i < Math.Max(pa.Length, pb.Length); i++){
+			int x = 0, y = 0;
+			if((i < pa.Length && !int.TryParse(pa[i], out x)) || (i < pb.Length && !int.TryParse(pb[i], out y))){
+				return string.Compare(a, b);
+			}
+			if(x != y) return x.CompareTo(y);
+		}
+		return 0;
+	}
+
 	//show popup check update version when relaunch game... GoToUpadate
 	public static void showPopUpCheckUpdate(){
 		GameObject goGenericConfirm = NGUITools.AddChild(Util.utilizer.InfoBar.transform.parent.gameObject,utilizer.getScreen(BasicScreen.ScreenID.GenericConfirm));
