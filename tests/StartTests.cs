@@ -1,5 +1,9 @@
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -37,7 +41,37 @@ public class StartTests
 			Assert.StartsWith("Me_", Util.utilizer.GetComponent<GameSettings>().GetPlayerID());
 			Assert.Contains("TxtCoin: 500", game.Show());
 			Assert.Equal(5, Util.utilizer.playerData.Diamond);
+
+			// A server whose answers are no JSON, or JSON without its "dat", still lets the start open the main menu.
+			foreach (string answer in new[] { "<html>Service Unavailable</html>", "{\"ret\":true}" })
+			using (HttpListener server = new HttpListener())
+			{
+				string url = "http://127.0.0.1:" + FreePort() + "/";
+				server.Prefixes.Add(url);
+				server.Start();
+				Task.Run(async () =>
+				{
+					while (server.IsListening)
+					{
+						HttpListenerContext context = await server.GetContextAsync();
+						byte[] body = Encoding.UTF8.GetBytes(answer);
+						context.Response.OutputStream.Write(body, 0, body.Length);
+						context.Response.Close();
+					}
+				});
+				game.Restart(serverUrl: url + "ninja/ninja_api/requestApi");
+				game.ToMainMenu();
+			}
 		}
+	}
+
+	static int FreePort()
+	{
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		return port;
 	}
 
 	[Fact]

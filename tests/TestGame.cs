@@ -26,22 +26,22 @@ public sealed class TestGame : IDisposable
 		Start(server);
 	}
 
-	void Start(bool withServer)
+	void Start(bool withServer, string serverUrl = null)
 	{
 		Host = new GameHost(new GameOptions
 		{
 			DataPath = DataPath,
-			ServerUrl = withServer && Server != null ? Server.Url + "ninja/ninja_api/requestApi" : null,
+			ServerUrl = serverUrl ?? (withServer && Server != null ? Server.Url + "ninja/ninja_api/requestApi" : null),
 			FacebookPlayer = facebookPlayer,
 			ScreenSize = screen,
 		});
 	}
 
-	/// <summary>Quits and starts the program again on the same data folder, pointed at the server or not.</summary>
-	public void Restart(bool withServer = true)
+	/// <summary>Quits and starts the program again on the same data folder, pointed at the server, another address or none.</summary>
+	public void Restart(bool withServer = true, string serverUrl = null)
 	{
 		Host.Dispose();
-		Start(withServer);
+		Start(withServer, serverUrl);
 	}
 
 	/// <summary>Runs the commands; their output, joined.</summary>

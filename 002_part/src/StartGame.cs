@@ -185,7 +185,7 @@ public class StartGame : BasicScreen {
 			IList _dat = (IList)_response["dat"];
 			// The news is cached and the notice board opened only when "dat" has entries; the main
 			// menu opens whether or not the request succeeds.
-			if (_dat.Count > 0) {
+			if (_dat != null && _dat.Count > 0) {
 				Util.writeStringToFile(data,"news");
 
 				if(Util.utilizer.pNoticeBoard == null){

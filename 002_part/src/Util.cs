@@ -250,6 +250,10 @@ public static class Util  {
 			return false;
 		}else if(www.error == null){
 			IDictionary jsonData = (IDictionary)Json.Deserialize(www.text);
+			// An answer that is not JSON counts as a failed request.
+			if(jsonData == null){
+				return false;
+			}
 			bool ret = (bool) jsonData["ret"];			
 			if(!ret){							
 				if(panel != null){
