@@ -570,7 +570,7 @@ public class BaseWeapon : BaseItem {
 				iTween.Stop(gameObject,"Move");
 			}
 		}else{
-			if(collider.GetComponent<BaseWeapon>().weaponForm != WeaponForm.Bomb){
+			if(target.GetComponent<BaseWeapon>().weaponForm != WeaponForm.Bomb){
 				playClink();
 				transform.root.GetComponent<Battle>().EMCController.ShowAt(transform.position,false);
 
