@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
@@ -46,7 +45,7 @@ public class StartTests
 			foreach (string answer in new[] { "<html>Service Unavailable</html>", "{\"ret\":true}" })
 			using (HttpListener server = new HttpListener())
 			{
-				string url = "http://127.0.0.1:" + FreePort() + "/";
+				string url = "http://127.0.0.1:" + GameServerHost.FreePort() + "/";
 				server.Prefixes.Add(url);
 				server.Start();
 				Task.Run(async () =>
@@ -63,15 +62,6 @@ public class StartTests
 				game.ToMainMenu();
 			}
 		}
-	}
-
-	static int FreePort()
-	{
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		return port;
 	}
 
 	[Fact]

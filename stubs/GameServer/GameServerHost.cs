@@ -40,7 +40,7 @@ public sealed class GameServerHost : IDisposable {
 		Task.Run(Loop);
 	}
 
-	static int FreePort(){
+	public static int FreePort(){
 		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
 		probe.Start();
 		int p = ((IPEndPoint)probe.LocalEndpoint).Port;
